@@ -1,0 +1,24 @@
+namespace GalveDor
+{
+    using System.IO;
+    using System.Text;
+    using TorroRo;
+
+    public class CmdEnterBlackJackGameDesc : CmdDesc
+    {
+        public override void ReadFrom(BinaryReader reader)
+        {
+            base.ReadFrom(reader);
+        }
+
+        public override void WriteTo(BinaryWriter writer)
+        {
+            base.WriteTo(writer);
+        }
+
+        public override StringBuilder ToString(StringBuilder sb)
+        {
+            return base.ToString(sb);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalveDor
+{
+    public enum ServerType
+    {
+        Unknown,
+        MasterServer,
+        Host
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using DG.Tweening;
+
+namespace BlockPuzzleGame
+{
+    /// <summary>
+    /// Has no members, so attaching it adds no behaviour.
+    /// </summary>
+    public class AudioManager : MonoBehaviour
+    {
+    }
+}

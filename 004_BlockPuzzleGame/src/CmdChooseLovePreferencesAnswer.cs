@@ -1,0 +1,17 @@
+using System;
+using WelmeTix;
+using GalveDor;
+using TorroRo;
+
+[CmdHandler(typeof(CmdChooseLovePreferencesAnswerDesc))]
+public class CmdChooseLovePreferencesAnswer : CmdHandler<CmdChooseLovePreferencesAnswerDesc>
+{
+    public static event Action<CmdChooseLovePreferencesAnswerDesc> EventExecute;
+
+    public override void Execute()
+    {
+        // Marshalled to the main thread so subscribers may touch Unity objects from this event.
+        MainThread.Call(() =>
+            ActionExtentions.SafeInvoke(EventExecute, Desc));
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using WelmeTix;
+using TorroRo;
+using GalveDor;
+
+[CmdHandler(typeof(CmdEnterBlackJackGameAnswerDesc))]
+public class CmdEnterBlackJackGameAnswer : CmdHandler<CmdEnterBlackJackGameAnswerDesc>
+{
+	public static event Action<CmdEnterBlackJackGameAnswerDesc> EventExecute;
+	
+	//==== Socket methods ==================================================================================================
+	public override void Execute()
+	{
+		// Hands the answer to listeners on the main thread, where Unity objects can be used.
+		MainThread.Call(() => { EventExecute.SafeInvoke(this.Desc);
+		});
+	}
+}

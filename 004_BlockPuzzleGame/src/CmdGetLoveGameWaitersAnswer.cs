@@ -1,0 +1,17 @@
+using System;
+using WelmeTix;
+using GalveDor;
+using TorroRo;
+
+[CmdHandler(typeof(CmdGetLoveGameWaitersAnswerDesc))]
+public class CmdGetLoveGameWaitersAnswer : CmdHandler<CmdGetLoveGameWaitersAnswerDesc>
+{
+    public static event Action<CmdGetLoveGameWaitersAnswerDesc> EventExecute;
+
+    public override void Execute()
+    {
+        // Queued onto the main thread, so the waiter list reaches subscribers on a later call.
+        MainThread.Call(() =>
+            ActionExtentions.SafeInvoke(EventExecute, Desc));
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using TorroRo;
+using WelmeTix;
+using GalveDor;
+
+[CmdHandler(typeof(CmdThrowBlackJackDicesAnswerDesc))]
+public class CmdThrowBlackJackDicesAnswer : CmdHandler<CmdThrowBlackJackDicesAnswerDesc>
+{
+	public static event Action<CmdThrowBlackJackDicesAnswerDesc> EventExecute;
+	
+	//==== Socket methods ==================================================================================================
+	public override void Execute()
+	{
+		// Hands the answer to listeners on the main thread, where Unity objects can be used.
+		MainThread.Call(() => { EventExecute.SafeInvoke(this.Desc);
+		});
+	}
+}

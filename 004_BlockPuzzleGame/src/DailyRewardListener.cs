@@ -1,0 +1,12 @@
+using UnityEngine;
+
+
+public class DailyRewardListener : MonoBehaviour
+{
+    /// <summary>
+    /// Has an empty body.
+    /// </summary>
+    public void OnStartShowItems()
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Serializable; keep the order, since saved data holds the numbers.
+/// </summary>
+[Serializable]
+public enum ExperienceType
+{
+	Action,
+	Bones
+}

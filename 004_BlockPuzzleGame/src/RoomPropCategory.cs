@@ -1,0 +1,10 @@
+/// <summary>
+/// Selects which room slot a prop belongs to.
+/// </summary>
+public enum RoomPropCategory
+{
+	Wall,
+	Window,
+	GroupLeft,
+	GroupRight
+}

@@ -1,0 +1,36 @@
+/// <summary>
+/// Unknown is 0; later entries follow by implicit numbering.
+/// </summary>
+public enum SceneNames
+{
+	Unknown = 0,
+	AssetBundleDownloader,
+	DogSplashLoader,
+	SceneLoader,
+	EmptyLoader,
+	MainGame,
+	ARRoom,
+	ARRoomDesigner,
+	Selfie,
+	Education,
+	ShopPanel,
+	LoveGame,
+	BlackJackGame,
+	Swing,
+	BubbleShooter,
+	TheRings,
+	CosmoDog,
+	BurgerCannon,
+	DishDefense,
+	MiniGames,
+	BonusAttack,
+	BlockPuzzle,
+	HexPuzzle,
+	HealingPaw,
+	HealingFleas,
+	HealingShower,
+	HealingPills,
+	HealingCut,
+	HealingClaws,
+	HealingDentist,
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using WelmeTix;
+
+/// <summary>
+/// Replays the selfie pose each time the object is enabled.
+/// </summary>
+public class SelfieAnimalController : BaseAnimalController
+{
+    protected override void SetAnimator()
+    {
+        AnimalAnimator.SetInteger("Index", 20);
+        AnimalAnimator.Play("Selfie");
+    }
+
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+        SetAnimator();
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+[Serializable]
+public enum ShareTarget
+{
+	/// <summary>
+	/// Selfie is 0 and the default.
+	/// </summary>
+	Selfie,
+	Photo,
+	Video
+}

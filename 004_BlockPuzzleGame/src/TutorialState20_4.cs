@@ -1,0 +1,69 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+using WelmeTix;
+
+/// <summary>
+/// Shower step that waits for the shower instrument once more, as a rinse.
+/// </summary>
+public class TutorialState20_4 : TutorialState
+{
+	public TutorialState20_4() : base()
+	{
+
+	}
+
+	public override void Activate(TutorialManager tutorialManager)
+	{
+		base.Activate(tutorialManager);
+		TutorialType = TutorialStateType.T_20_4;
+
+		tutorial.SetActiveBackground(true);
+		tutorial.SetUnvisibleBackground(true);
+		tutorial.SetActiveButton(false);
+		tutorial.SetActiveInfo(false);
+
+		// Without a running shower game nothing is subscribed and only a skip can end this step.
+		if (ShowerGameController.runtime)
+		{
+			(ShowerGameController.runtime as ShowerGameController).OnInstumentAction.AddListener(OnInstrumentActived);
+		}
+
+		tutorial.ShowFinger(new Vector3(50, 750), TutorialManager.FingerType.Touch);
+	}
+
+	private void OnInstrumentActived(Instrument2D arg0)
+	{
+		// Any instrument other than the shower is ignored here.
+		if (arg0 as ShowerInstrument != null)
+		{
+			StateComplete();
+		}
+	}
+
+	public override void StateComplete()
+	{
+		if (ShowerGameController.runtime)
+		{
+			(ShowerGameController.runtime as ShowerGameController).OnInstumentAction.RemoveListener(OnInstrumentActived);
+		}
+
+		tutorial.DeselectButton();
+		base.StateComplete();
+	}
+
+	public override void SkipTutorial()
+	{
+		if (ShowerGameController.runtime)
+		{
+			(ShowerGameController.runtime as ShowerGameController).OnInstumentAction.RemoveListener(OnInstrumentActived);
+		}
+
+		// Skipping ends the shower group and marks 20_2 and 20_5 seen so the chain does not
+		// resume.
+		tutorial.SetTutorialComplete(TutorialGroupType.Shower);
+		Profile.Instance.TutorialSettings[TutorialStateType.T_20_2] = true;
+		Profile.Instance.TutorialSettings[TutorialStateType.T_20_5] = true;
+		base.SkipTutorial();
+	}
+}

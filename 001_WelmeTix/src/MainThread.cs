@@ -51,10 +51,9 @@ namespace WelmeTix
 			{
 				lock (m_functions)
 				{
-					// The action is removed only after it returns, so a throwing action stays at
-					// the front of the queue.
-					m_functions.Peek()();
-					m_functions.Dequeue();
+					// The action is removed before it runs, so a throwing action does not block
+					// the ones behind it.
+					m_functions.Dequeue()();
 				}
 			}
 		}

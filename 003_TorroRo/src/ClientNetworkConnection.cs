@@ -208,11 +208,15 @@ namespace TorroRo
 			if (length < 1)
 				return false;
 			
+			// One read may hold several commands back to back: each is decoded in turn.
+			Int32 offset = 0;
+			while (offset < length)
+			{
 			Int32 index = 0;
 			for(Int32 i = 0; i < 1; ++i)
 			{
 				index <<= 8;
-				index += data[i];
+				index += data[offset + i];
 			}
 			
 			Type cmdDescType = CommandsHandler.TryGetCmdDescByIndex(index);
@@ -220,16 +224,17 @@ namespace TorroRo
 				return false;
 
 			CmdDesc cmdDesc = CommandsCacher.GetDesc(cmdDescType);
-			using (MemoryStream memoryStream = new MemoryStream(data))
+			using (MemoryStream memoryStream = new MemoryStream(data, offset, length - offset))
 			{
-				// Skips the index byte; the reader sees the whole buffer, so ReadFrom must stop at
-				// its own fields.
+				// Skips the index byte; the reader sees only the received bytes, and ReadFrom stops
+				// at its own fields, where the next command starts.
 				memoryStream.Position += 1;
 				using (BinaryReader reader = new BinaryReader(memoryStream))
 				{
 					try
 					{
 						cmdDesc.ReadFrom(reader);
+						offset += (Int32)memoryStream.Position;
 					}
 					catch(Exception ex)
 					{
@@ -258,6 +263,7 @@ namespace TorroRo
 			if (!cmdDesc.DoesNotReturn)
 				CommandsCacher.ReturnDesc(cmdDesc);
 			CommandsCacher.ReturnHandler(cmdHandler);
+			}
 
 			return true;
 		}

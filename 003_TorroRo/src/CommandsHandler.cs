@@ -194,9 +194,9 @@ namespace TorroRo
 					return s_cmdDescs.Count <= maxSize;
 				}, "Application containt more commands '" + s_cmdDescs.Count + "' than command index size");
 
-				// Sorting by full name makes the indexes independent of load order, as long as
-				// both ends have the same types.
-				s_cmdDescs = s_cmdDescs.OrderBy(t => t.FullName).ToList();
+				// Sorting by full name (ordinal, so no culture changes the order) makes the indexes
+				// independent of load order, as long as both ends have the same types.
+				s_cmdDescs = s_cmdDescs.OrderBy(t => t.FullName, StringComparer.Ordinal).ToList();
 				
 				foreach (Type handler in s_cmdHandlers)
 				{

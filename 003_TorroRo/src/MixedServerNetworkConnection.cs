@@ -123,6 +123,9 @@ namespace TorroRo
         public bool SendAll(CmdDesc cmdDesc)
         {
             var isOk = true;
+            // Each transport sends the same descriptor, so it goes back to the pool once, after all.
+            bool doesNotReturn = cmdDesc.DoesNotReturn;
+            cmdDesc.DoesNotReturn = true;
             lock (m_connections)
             {
                 foreach (var connection in m_connections)
@@ -132,6 +135,9 @@ namespace TorroRo
                     isOk &= connection.SendAll(cmdDesc);
                 }
             }
+            cmdDesc.DoesNotReturn = doesNotReturn;
+            if (!doesNotReturn)
+                cmdDesc.ReturnToPool();
 
             return isOk;
         }

@@ -130,10 +130,15 @@ namespace TorroRo {
 				// Copies the clients so sending happens outside the lock.
 				clients = m_clients.Values.ToArray();
 			}
+			// The same descriptor is passed to every client, so it goes back to the pool once, after all.
+			bool doesNotReturn = cmdDesc.DoesNotReturn;
+			cmdDesc.DoesNotReturn = true;
 			foreach (var v in clients) {
-				// The same descriptor is passed to every client.
 				v.Send(cmdDesc);
 			}
+			cmdDesc.DoesNotReturn = doesNotReturn;
+			if (!doesNotReturn)
+				cmdDesc.ReturnToPool();
 			return true;
 		}
 

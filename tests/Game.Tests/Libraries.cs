@@ -1,0 +1,69 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using GalveDor;
+using TorroRo;
+using WelmeTix;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The services a host program sets up before the libraries run.
+	/// </summary>
+	public static class Libraries
+	{
+		public class TestMainThread : MainThread
+		{
+			public void Tick()
+			{
+				TickInternal();
+			}
+		}
+
+		// The command scan starts from the entry assembly, as in a game or server program.
+		[ModuleInitializer]
+		internal static void SetEntry()
+		{
+			Assembly.SetEntryAssembly(typeof(Libraries).Assembly);
+		}
+
+		public static void Init()
+		{
+			if (WelmeTix.Logger.Instance == null)
+				WelmeTix.Logger.Instance = new ConsoleLogger();
+			if (Ticker.Instance == null)
+				Ticker.Instance = new NetTicker();
+			if (StaticSettings.Instance == null)
+				StaticSettings.Instance = new KeyStaticSettings();
+			if (PingResolver.Instance == null)
+				PingResolver.Instance = new NetPingResolver();
+			if (MainThread.Instance == null)
+				MainThread.Instance = new TestMainThread();
+		}
+
+		public static int FreePort()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+
+		public static void WaitFor(Func<bool> condition, int timeoutMs = 10000)
+		{
+			var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+			while (!condition())
+			{
+				if (DateTime.UtcNow > end)
+					throw new TimeoutException("Condition not reached");
+				Thread.Sleep(10);
+			}
+		}
+	}
+}

@@ -1,7 +1,6 @@
 using WelmeTix;
 
 using UnityEngine;
-using UnityEngine.Profiling;
 
 /// <summary>
 /// Класс для загрузки ar контроллера.

@@ -44,7 +44,7 @@ public class AccountInfo {
     public bool IsNeedLoadAssetBundleAge {
         get {
             // Only the AgeA pet skips asset bundle loading.
-            if (MainManager.Instance.AnimalInfo.AnimalAge == AnimalAge.AgeA)
+            if (MainManager.Instance.AnimalInfo.AnimalAge == AnimalAge.Puppy)
                 return false;
             return true;
         }

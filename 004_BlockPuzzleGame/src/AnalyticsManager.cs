@@ -190,7 +190,7 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 
     public void LogScreen(SceneNames scene)
     {
-        if (scene == SceneNames.None)
+        if (scene == SceneNames.Unknown)
             return;
 
         // Mini-game visits are sent on every visit, before the once-only screen check below.

@@ -2,20 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// Each member name is also the PlayerPrefs key for its first-visit flag, so renaming one resets
-/// that flag for existing players.
-/// </summary>
-public enum SceneNames
-{
-    EditorGameScene,
-    FreezeGameScene,
-    LightsGameScene,
-    ManholeGameScene,
-    SnowGameScene,
-    SwampGameScene,
-}
-
 public class AnalyticsSettings
 {
     public bool ScratchTummy;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using WelmeTix;
 using UnityEngine;
-using Debug = WelmeTix.TMGDebug;
 
 /// <summary>
 /// Sleep need that fills while the pet sleeps and drains while it is awake, with the drain rate set

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using WelmeTix;
-using Debug = WelmeTix.TMGDebug;
 
 /// <summary>
 /// Owns the pet's behaviour list and decides which behaviour runs: idle by default, one queued
@@ -62,7 +61,7 @@ public class AnimalController : BaseAnimalController
         }
     }
 
-    public bool IsSceneLightActive
+    public override bool IsSceneLightActive
     {
         set { m_sceneLight.gameObject.SetActive(value); }
     }

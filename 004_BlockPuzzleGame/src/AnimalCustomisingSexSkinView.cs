@@ -23,7 +23,7 @@ public class AnimalCustomisingSexSkinView : MonoBehaviour
     [SerializeField]
     private float m_rotateSensitivity = 0.5f;
     [SerializeField]
-    private UISwipeArea m_swipeArea;
+    private GUISwipeArea m_swipeArea;
     [SerializeField]
     private SkinCustomizeItem m_skin1;
 	[SerializeField]

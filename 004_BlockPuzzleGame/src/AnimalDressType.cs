@@ -1,4 +1,3 @@
-using TMG;
 
 /// <summary>
 /// Values are grouped in hundreds (0, 100, 200, 300, 500, 600, 700, 800), so an outfit's band can

@@ -1,4 +1,3 @@
-using TMG;
 
 /// <summary>
 /// Values are implicit from zero, so inserting an entry shifts every later number.

@@ -195,7 +195,7 @@ public class AnimalSpeechRecognizer : MonoBehaviour {
 
 		// No internet means recognition is not started and the no-internet message board is shown.
 		if (Application.internetReachability == NetworkReachability.NotReachable) {
-			SingletonManual<MessageBoardManager>.Instance.Show(MessageBoardType.InternetNotReachable, null, null);
+			SingletonManual<MessageBoardManager>.Instance.Show(MessageBoardType.InternetNotReachable, (System.Action)null, null);
 			return;
 		}
 		

@@ -1,7 +1,5 @@
 using System.Linq;
 using WelmeTix;
-using WelmeTix.Localization;
-using WelmeTix.UI;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -21,7 +19,7 @@ public class AnimalUnpackingPanel : WindowBehavior
     }
 
     AnimalSkinType m_skinType = AnimalSkinType.Skin1;
-    AnimalSex m_animalSex = AnimalSex.AnimalMale;
+    AnimalSex m_animalSex = AnimalSex.Male;
     private GameObject SceneLight;
     protected void Awake()
     {

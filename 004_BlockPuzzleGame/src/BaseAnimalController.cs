@@ -62,6 +62,11 @@ public class BaseAnimalController : MonoBehaviour
         set { m_currentBehaviour = value; }
     }
 
+    public virtual bool IsSceneLightActive
+    {
+        set { }
+    }
+
     // Init
 
     public void Init(AnimalInfo animInfo)

@@ -77,7 +77,7 @@ public class CameraLickingController : MonoBehaviour
         }
 
         // player dog is in active mood
-        if (MainManager.Instance.AnimalManager.PlayerCurrentBehType != AnimalBehaviourType.Nothing)
+        if (MainManager.Instance.AnimalManager.PlayerCurrentBehType != AnimalBehaviourType.Idle)
         {
             return;
         }

@@ -1,4 +1,3 @@
-using TMG;
 
 /// <summary>
 /// Implicit numbering; append new sources at the end to keep stored values stable.

@@ -3,7 +3,6 @@ using WelmeTix;
 using UnityEngine;
 using UnityEngine.UI;
 
-using WindowListener = WelmeTix.WindowListener;
 
 
 public class DailyQuestUI : WindowBehavior
@@ -55,7 +54,7 @@ public class DailyQuestUI : WindowBehavior
             {
                 m_Rewards[i].SetRewardInfo(m_RewardSprites[0], rewards[i].Count);
             }
-            else if (rewards[i].RewardType == RewardType.Energy)
+            else if (rewards[i].RewardType == RewardType.Bones)
             {
                 m_Rewards[i].SetRewardInfo(m_RewardSprites[1], rewards[i].Count);
             }

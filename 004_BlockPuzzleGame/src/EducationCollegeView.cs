@@ -68,7 +68,7 @@ public class EducationCollegeView : EducationInstitutionView
 					!keyWord.IsLeart)
 				{
 					SingletonManual<MessageBoardManager>.Instance.Show(
-						MessageBoardType.EducationNeedLearnPrevious, null, null);
+						MessageBoardType.EducationNeedLearnPrevious, (System.Action)null, null);
 					return false;
 				}
 			}

@@ -1,5 +1,4 @@
 using System;
-using TMG;
 
 /// <summary>
 /// Unknown is 0, so a default value means no institution.

@@ -403,7 +403,7 @@ public class EducationInstitutionView : MonoBehaviour
 	{
 		if (m_requiredLevel > SingletonManual<MainManager>.Instance.AnimalInfo.AnimalLevel)
 		{
-			SingletonManual<MessageBoardManager>.Instance.Show(NotEnoughLevelMessage, null, null, m_requiredLevel.ToString());
+			SingletonManual<MessageBoardManager>.Instance.Show(NotEnoughLevelMessage, (System.Action)null, null, m_requiredLevel.ToString());
 			return false;
 		}
 

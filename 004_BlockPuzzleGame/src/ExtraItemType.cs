@@ -1,4 +1,3 @@
-using TMG;
 
 /// <summary>
 /// Implicit numbering from zero; append new items at the end.
@@ -9,5 +8,6 @@ public enum ExtraItemType
 		Potion,
 		FoodPack,
 		ClothPack,
-		TVShow
+		TVShow,
+		Gift
 }

@@ -4,7 +4,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Facebook.Unity;
 using UnityEngine.Purchasing;
-using Facebook.MiniJSON;
 
 /// <summary>
 /// Each event method returns silently while the Facebook SDK is not initialized, so events sent

@@ -1,4 +1,3 @@
-using TMG;
 
 /// <summary>
 /// None is 0 and is BalanceSkip, so it stays out of the balance listing.

@@ -49,7 +49,7 @@ public class GameControll : MonoBehaviour {
             var instWound = Instantiate(m_Wounds[idWound].gameObject, m_WoundsPos[idWoundPos].position, m_WoundsPos[idWoundPos].rotation);
 
             instWound.gameObject.transform.parent = m_WoundsPos[idWoundPos];
-            if (instWound.GetComponent<Wound>().IsWound == Wound.WoundStatus.wound)
+            if (instWound.GetComponent<Wound>().IsWound == Wound.Wounds.splinter)
             {
                 m_WoundsPos[idWoundPos].GetChild(0).gameObject.SetActive(true);
             }

@@ -1,4 +1,3 @@
-using PeldaFenTools;
 using WelmeTix;
 using UnityEngine;
 using UnityEngine.SceneManagement;

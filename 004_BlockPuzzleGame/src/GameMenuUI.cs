@@ -7,7 +7,6 @@ using UnityEngine.Advertisements;
 
 
 using UnityEngine.Events;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 public class GameMenuUI : MonoBehaviour
@@ -463,7 +462,7 @@ public class GameMenuUI : MonoBehaviour
         // The daily reward only appears after T_23 is done. If a window is already open the reward
         // is queued behind it instead of replacing it.
         if (SingletonManual<Profile>.Instance.TutorialSettings[TutorialStateType.T_23] &&
-            SingletonManual<Profile>.Instance.DailyRewardSettings.CheckDailyReward() != DailyRewardContentType.None)
+            SingletonManual<Profile>.Instance.DailyRewardSettings.CheckDailyReward() != DailyRewardStatus.Complete)
         {
             if (WindowController.runtime.CurrentWindow != null)
             {
@@ -922,7 +921,7 @@ public class GameMenuUI : MonoBehaviour
         }
 
         MessageBoardType messageType = SingletonManual<MainManager>.Instance.AnimalInfo.DiseaseValue.ToMessageBoardType();
-        if (messageType != MessageBoardType.None && !SingletonManual<MessageBoardManager>.Instance.IsShowing)
+        if (messageType != MessageBoardType.Unknown && !SingletonManual<MessageBoardManager>.Instance.IsShowing)
         {
             SingletonManual<MessageBoardManager>.Instance.Show(messageType, OnHealDiseaseClicked, OnBuyDiseasePotionClicked);
             m_isWaitingDisease = false;
@@ -975,7 +974,7 @@ public class GameMenuUI : MonoBehaviour
     /// </summary>
     void OnPartRecognized(string parts)
     {
-        List<KeyWordInfo> keyWords = SingletonManual<MainManager>.Instance.AnimalInfo.KeyWords;
+        IList<KeyWordInfo> keyWords = SingletonManual<MainManager>.Instance.AnimalInfo.KeyWords;
         for(int i = 0; i < keyWords.Count; ++i)
         {
             if(!keyWords[i].IsLeart)

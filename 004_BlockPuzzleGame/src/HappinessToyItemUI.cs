@@ -1,5 +1,4 @@
 using WelmeTix;
-using WelmeTix.Message;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -21,7 +21,7 @@ public class LoadManager : MonoBehaviour
 	{
 		get
 		{
-			return WelmeTix.SingletonManual<Profile>.Instance.AccountSettings.IsARRoom ? SceneNames.ARMainGame : SceneNames.MainGame;
+			return WelmeTix.SingletonManual<Profile>.Instance.AccountSettings.IsARRoom ? SceneNames.ARRoom : SceneNames.MainGame;
 		}
 	}
 

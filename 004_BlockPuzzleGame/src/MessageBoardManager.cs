@@ -300,7 +300,7 @@ public class MessageBoardManager : SingletonManual<MessageBoardManager>
     /// Callbacks are stored before the board is built, replacing those of any earlier Show call.
     /// The type decides the view, its button labels and whether the board survives a button press.
     /// </summary>
-    public void Show(MessageBoardType msgType, System.Action confirmCallback, System.Action cancelCallback = null, params object[] args)
+    public void Show(MessageBoardType msgType, System.Action confirmCallback = null, System.Action cancelCallback = null, params object[] args)
     {
         // Every Show starts non-permanent. Only the cases below that set m_isPermanent keep the
         // board open after a button press, and its callbacks still run.

@@ -1,4 +1,3 @@
-using WelmeTix.Action;
 using UnityEngine;
 using UnityEngine.UI;
 

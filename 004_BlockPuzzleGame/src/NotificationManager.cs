@@ -137,9 +137,9 @@ public class NotificationManager
         //push11,push12,push13
         if (Profile.Instance.TutorialSettings[TutorialStateType.T_23])
         {
-            DailyRewardState status = Profile.Instance.DailyRewardSettings.CheckDailyReward();
+            DailyRewardStatus status = Profile.Instance.DailyRewardSettings.CheckDailyReward();
 
-            if (status == DailyRewardState.Expired)
+            if (status == DailyRewardStatus.NeedRestore)
             {
                 DateTime tommorow = DateTime.Now.AddDays(1);
                 // The int Range excludes its upper bound, so the index is 11, 12 or 13 and never

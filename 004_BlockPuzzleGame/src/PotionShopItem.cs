@@ -201,7 +201,7 @@ public class PotionShopItem : ExtraShopItem
             case PotionType.TransformAgePermanentAdult:
             case PotionType.TransformAgePermanentOld:
                 SingletonManual<MessageBoardManager>.Instance.Show(
-                    MessageBoardType.PotionPermanentActive, null, null
+                    MessageBoardType.PotionPermanentActive, (System.Action)null, null
                     , string.Empty, false, true
                     , PotionType.TransformCancel
                     );
@@ -209,7 +209,7 @@ public class PotionShopItem : ExtraShopItem
             case PotionType.TransformAgeUp:
             case PotionType.TransformAgeDown:
                 SingletonManual<MessageBoardManager>.Instance.Show(
-                    MessageBoardType.PotionPermanentCancel, null, null,
+                    MessageBoardType.PotionPermanentCancel, (System.Action)null, null,
                     string.Empty, false, true, 
                     PotionType.TransformCancel
                     );

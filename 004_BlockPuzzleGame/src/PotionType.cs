@@ -1,4 +1,3 @@
-using TMG;
 
 /// <summary>
 /// Value 3 is skipped; ChangeSkin is 4 and later entries continue from 5.

@@ -1,4 +1,3 @@
-using TMG;
 
 /// <summary>
 /// Append new props at the end to keep stored values.

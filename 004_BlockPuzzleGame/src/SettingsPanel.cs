@@ -723,7 +723,7 @@ public class SettingsPanel : MonoBehaviour
 
         if (this.m_cloudSync.CloudStatus == CloudStatus.Unauthed)
         {
-            MessageBoardManager.Instance.Show(MessageBoardType.CloudNotAuthed, null, this.OnOpenCloudSettingsClicked);
+            MessageBoardManager.Instance.Show(MessageBoardType.CloudNotAuthed, (System.Action)null, this.OnOpenCloudSettingsClicked);
             return;
         }
 
@@ -746,7 +746,7 @@ public class SettingsPanel : MonoBehaviour
         {
             if (this.m_cloudSync.CloudStatus == CloudStatus.Unauthed)
             {
-                MessageBoardManager.Instance.Show(MessageBoardType.CloudNotAuthed, null, this.OnOpenCloudSettingsClicked);
+                MessageBoardManager.Instance.Show(MessageBoardType.CloudNotAuthed, (System.Action)null, this.OnOpenCloudSettingsClicked);
                 return;
             }
 

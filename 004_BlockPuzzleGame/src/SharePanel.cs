@@ -2,10 +2,7 @@ using System;
 
 using Object = UnityEngine.Object;
 
-using TMG.Controllers;
-using TMGAndroidExtension;
 using WelmeTix;
-using TMG.Stores;
 
 using UnityEngine;
 using UnityEngine.UI;

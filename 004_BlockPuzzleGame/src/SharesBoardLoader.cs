@@ -60,7 +60,7 @@ public class SharesBoardLoader : MonoBehaviour {
     /// </summary>
     private void CheckFirstPurchase(SharesTypeInfo shareInfo)
     {
-        if (Profile.Instance.AnalyticsSettings.PayerStatus != PayerStatus.Payer)
+        if (Profile.Instance.AnalyticsSettings.PayerStatus != PlayerStatus.payer)
         {
             return;
         }

@@ -21,7 +21,7 @@ public class ShopClothView : MonoBehaviour {
     private GameObject m_floor;
 
     [SerializeField]
-    private UISwipeArea m_swipeArea;
+    private GUISwipeArea m_swipeArea;
 
     [SerializeField]
     private Button m_buyButton;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using WelmeTix;
-using WelmeTix.Reward;
 
 /// <summary>
 /// Lock overlay on a shop item. It shows the unlock level and plays the removal animation.

@@ -6,10 +6,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using WelmeTix;
-using WelmeTix.Reward;
 
 using Object = UnityEngine.Object;
-using CI.TMGAnalytics;
 
 /// <summary>
 /// Shop window. It switches the tab views, shows the coin balance, flags new items, places the pet

@@ -1,4 +1,3 @@
-using ProjectAya;
 using System.Collections.Generic;
 using System.Linq;
 using WelmeTix;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TMG.NFMT2;
 using System;
 using UnityEngine.SceneManagement;
 

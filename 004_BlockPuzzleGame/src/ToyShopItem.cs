@@ -126,7 +126,7 @@ public class ToyShopItem : ShopItemLockable<ToyType>
 
         if (isFreebie == false)
         {
-            SingletonManual<MainManager>.Instance.AccountInfo.SpendCoins(Price, CoinSpendType.ToyBuy, ItemType.ToString());
+            SingletonManual<MainManager>.Instance.AccountInfo.SpendCoins(Price, CoinSpendType.BuyToy, ItemType.ToString());
         }
 
         SingletonManual<MainManager>.Instance.AnimalInfo[ItemType] += SellCount;

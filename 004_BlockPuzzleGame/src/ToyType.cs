@@ -1,4 +1,3 @@
-using TMG;
 
 /// <summary>
 /// None is 0 and BalanceSkip; toys start at Ball.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using WelmeTix;
-using WelmeTix.Repository;
 using UnityEngine;
 using UnityEngine.UI;
 

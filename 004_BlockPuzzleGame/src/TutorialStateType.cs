@@ -1,4 +1,3 @@
-using TMG;
 
 /// <summary>
 /// Values run in step order; T_12_3 is not present, and None sits last rather than at 0.

@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
-using TMGAndroidExtension;
 using WelmeTix;
-using WelmeTix.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 

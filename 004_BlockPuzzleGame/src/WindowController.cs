@@ -5,8 +5,6 @@ using System.IO;
 using WelmeTix;
 using UnityEngine;
 
-public enum WindowName { DailyRewardPanel, LevelMapPanel };
-
 public class WindowController : MonoBehaviour
 {
     public static WindowController runtime;

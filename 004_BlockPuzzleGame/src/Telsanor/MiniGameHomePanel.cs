@@ -90,7 +90,7 @@ namespace Telsanor
             if (LoadManager.CurrentScene != SceneNames.HealingShower)
             {
                 AnimalInfo animalInfo = SingletonManual<MainManager>.Instance.AnimalInfo;
-                if (animalInfo.DiseaseValue != DiseaseState.None && animalInfo.DiseaseValue != DiseaseState.Healed)
+                if (animalInfo.DiseaseValue != DiseaseState.Normal && animalInfo.DiseaseValue != DiseaseState.Healed)
                 {
                     animalInfo.HealDisease();
                 }

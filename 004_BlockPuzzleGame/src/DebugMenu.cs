@@ -1,0 +1,3 @@
+public class DebugMenu : SingletonGameObjectManual<DebugMenu>
+{
+}

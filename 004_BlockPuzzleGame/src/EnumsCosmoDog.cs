@@ -1,0 +1,10 @@
+/// <summary>
+/// Clip indices of the Cosmo Dog mini-game's SoundObject.
+/// </summary>
+public static class EnumsCosmoDog
+{
+	public enum SoundType
+	{
+		Obstacle
+	}
+}

@@ -1,0 +1,110 @@
+// Stand-in for the Facebook Unity SDK (Facebook.Unity): initialised, not logged in; a login reports "cancelled"
+// unless a test sets FB.TestUserId (then it logs in with that user); app invites and app events are recorded in
+// the static lists FB.Invites and FB.AppEvents. Graph API calls answer with an error (no network).
+using System;
+using System.Collections.Generic;
+
+namespace Facebook.Unity
+{
+	public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+	public enum HttpMethod { GET, POST, DELETE }
+
+	public interface IResult
+	{
+		string Error { get; }
+		bool Cancelled { get; }
+		string RawResult { get; }
+	}
+
+	public interface ILoginResult : IResult { }
+	public interface IGraphResult : IResult { }
+	public interface IAppInviteResult : IResult { }
+
+	internal class Result : ILoginResult, IGraphResult, IAppInviteResult
+	{
+		public string Error { get; set; }
+		public bool Cancelled { get; set; }
+		public string RawResult { get; set; }
+	}
+
+	public class AccessToken
+	{
+		public static AccessToken CurrentAccessToken { get; internal set; }
+		public string UserId { get; private set; }
+		public string TokenString { get; private set; }
+
+		internal AccessToken(string userId)
+		{
+			UserId = userId;
+			TokenString = Guid.NewGuid().ToString("N");
+		}
+	}
+
+	public static class FB
+	{
+		/// <summary>Test-facing: when set, a login succeeds as this user id; when null (default) the login is cancelled.</summary>
+		public static string TestUserId;
+
+		/// <summary>App events as logged: name, value to sum, parameters (purchases are logged as "fb_mobile_purchase").</summary>
+		public static readonly List<KeyValuePair<string, Dictionary<string, object>>> AppEvents = new List<KeyValuePair<string, Dictionary<string, object>>>();
+
+		/// <summary>App links of the invites sent.</summary>
+		public static readonly List<Uri> Invites = new List<Uri>();
+
+		public static bool IsInitialized { get { return true; } }
+
+		public static void ActivateApp() { }
+
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+		{
+			Result result = new Result();
+			if (string.IsNullOrEmpty(TestUserId))
+			{
+				result.Cancelled = true;
+			}
+			else
+			{
+				AccessToken.CurrentAccessToken = new AccessToken(TestUserId);
+				result.RawResult = "{\"user_id\":\"" + TestUserId + "\"}";
+			}
+			if (callback != null)
+			{
+				callback(result);
+			}
+		}
+
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
+		{
+			if (callback != null)
+			{
+				callback(new Result { Error = "No network in the stand-in" });
+			}
+		}
+
+		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
+		{
+			AppEvents.Add(new KeyValuePair<string, Dictionary<string, object>>(logEvent, parameters));
+		}
+
+		public static void LogPurchase(float logPurchase, string currency = null, Dictionary<string, object> parameters = null)
+		{
+			Dictionary<string, object> values = parameters != null ? new Dictionary<string, object>(parameters) : new Dictionary<string, object>();
+			values["price"] = logPurchase;
+			values["currency"] = currency;
+			AppEvents.Add(new KeyValuePair<string, Dictionary<string, object>>("fb_mobile_purchase", values));
+		}
+
+		public static class Mobile
+		{
+			public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl = null, FacebookDelegate<IAppInviteResult> callback = null)
+			{
+				Invites.Add(appLinkUrl);
+				if (callback != null)
+				{
+					callback(new Result { RawResult = "{\"didComplete\":true}" });
+				}
+			}
+		}
+	}
+}

@@ -58,7 +58,7 @@ public class AssetBundleDownloader
 		}
 	}
 
-	const string AssetBundlesUrl = "203.0.113.10/assetbundles/";
+	static readonly string AssetBundlesUrl = ServerAddress.Web("203.0.113.10") + "/assetbundles/";
 
 	const string TempFileExtention = "temp";
 

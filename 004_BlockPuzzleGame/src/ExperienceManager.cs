@@ -363,7 +363,7 @@ public class ExperienceManager : Singleton<ExperienceManager>
         callback.SafeInvoke(levels);
     }
 
-    private const string ApiWebAddress = "203.0.113.10";
+    private static readonly string ApiWebAddress = ServerAddress.Web("203.0.113.10");
 
     private const string SetLevelPageName = "user/set_level.php";
     private const string GetLevelPageName = "user/get_level.php";

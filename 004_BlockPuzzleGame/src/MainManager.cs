@@ -50,6 +50,9 @@ public class MainManager : SingletonManual<MainManager>
 
         CommandsCacher.Init();
 
+        MultiplayerManager = new MultiplayerManager();
+        MultiplayerManager.Start();
+
         AccountInfo = new AccountInfo(Profile.Instance);
         AnimalInfo = new AnimalInfo(Profile.Instance);
         TutorialStateInfo = new TutorialStateInfo();

@@ -17,7 +17,7 @@ using UnityEngine;
 /// </summary>
 public class MultiplayerManager
 {
-    public const string ServerUrl = "203.0.113.10";
+    public static readonly string ServerUrl = ServerAddress.Host("203.0.113.10");
 
     /// <summary>
     /// Seconds allowed for a connect attempt, checked in OnTick; master and host attempts share one

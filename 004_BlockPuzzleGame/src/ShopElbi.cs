@@ -59,7 +59,7 @@ public class ShopElbi : MonoBehaviour
 
     private string DogInfoUrl
     {
-        get { return string.Format("http://{0}/{1}", "203.0.113.10", "elbi/dog_info.php"); }
+        get { return string.Format("http://{0}/{1}", ServerAddress.Web("203.0.113.10"), "elbi/dog_info.php"); }
     }
 
     protected void Awake() { }

@@ -39,7 +39,7 @@ public class VersionChecker : MonoBehaviour {
 	private string ServerVersionAddress {
 		get {
 			string platformName = RuntimePlatform.Android.ToString().ToLower();
-			return string.Format("http://{0}/versiong.php?platform={1}", "203.0.113.10", platformName);
+			return string.Format("http://{0}/versiong.php?platform={1}", ServerAddress.Web("203.0.113.10"), platformName);
 		}
 	}
 	#endregion

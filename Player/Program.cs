@@ -16,34 +16,8 @@ public static class Program
 	{
 		string dataPath = args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "PlayerData");
 		float seconds = args.Length > 1 ? float.Parse(args[1], CultureInfo.InvariantCulture) : 20f;
-		Directory.CreateDirectory(dataPath);
-		// The servers are the stand-in on this machine unless the setting names others.
-		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_ADDRESS")))
-			Environment.SetEnvironmentVariable("GAME_SERVER_ADDRESS", "127.0.0.1:8080");
 
-		EngineHost.Reset(dataPath, SceneNames.DogSplashLoader.ToString());
-		SceneManager.sceneLoaded += (scene, mode) =>
-		{
-			Console.WriteLine("Scene loaded: " + scene.name);
-			// The loader scenes' one object: the loading screen with its tip label and progress bar.
-			if (scene.name == SceneNames.SceneLoader.ToString() || scene.name == SceneNames.EmptyLoader.ToString())
-			{
-				var loader = new GameObject("LoadService");
-				loader.SetActive(false);
-				LoadService service = loader.AddComponent<LoadService>();
-				Set(service, "m_InfoLabel", new GameObject("Info").AddComponent<UnityEngine.UI.Text>());
-				Set(service, "m_LoadingProgress", new GameObject("Progress").AddComponent<UnityEngine.UI.Image>());
-				loader.SetActive(true);
-			}
-		};
-
-		// The boot scene's object: built inactive so that its scene value is set before Awake. The
-		// release boot scene routes to the first level (m_isTest off).
-		var boot = new GameObject("Launcher");
-		boot.SetActive(false);
-		Launcher launcher = boot.AddComponent<Launcher>();
-		Set(launcher, "m_isTest", false);
-		boot.SetActive(true);
+		Boot(dataPath);
 		EngineHost.RunSeconds(seconds);
 		if (!EngineHost.QuitRequested)
 			EngineHost.ApplicationPause(true);
@@ -56,6 +30,43 @@ public static class Program
 		// The game's network ticker runs on a foreground thread that never ends.
 		Environment.Exit(EngineHost.Exceptions.Count == 0 ? 0 : 1);
 		return 0;
+	}
+
+	/// <summary>
+	/// Loads the boot scene: the engine starts afresh with its data in dataPath, and the Launcher
+	/// wakes on the next frame.
+	/// </summary>
+	public static void Boot(string dataPath)
+	{
+		Directory.CreateDirectory(dataPath);
+		// The servers are the stand-in on this machine unless the setting names others.
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_ADDRESS")))
+			Environment.SetEnvironmentVariable("GAME_SERVER_ADDRESS", "127.0.0.1:8080");
+
+		EngineHost.Reset(dataPath, SceneNames.DogSplashLoader.ToString());
+		SceneManager.sceneLoaded += OnSceneLoaded;
+
+		// The boot scene's object: built inactive so that its scene value is set before Awake. The
+		// release boot scene routes to the first level (m_isTest off).
+		var boot = new GameObject("Launcher");
+		boot.SetActive(false);
+		Set(boot.AddComponent<Launcher>(), "m_isTest", false);
+		boot.SetActive(true);
+	}
+
+	static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+	{
+		Console.WriteLine("Scene loaded: " + scene.name);
+		// The loader scenes' one object: the loading screen with its tip label and progress bar.
+		if (scene.name == SceneNames.SceneLoader.ToString() || scene.name == SceneNames.EmptyLoader.ToString())
+		{
+			var loader = new GameObject("LoadService");
+			loader.SetActive(false);
+			LoadService service = loader.AddComponent<LoadService>();
+			Set(service, "m_InfoLabel", new GameObject("Info").AddComponent<UnityEngine.UI.Text>());
+			Set(service, "m_LoadingProgress", new GameObject("Progress").AddComponent<UnityEngine.UI.Image>());
+			loader.SetActive(true);
+		}
 	}
 
 	/// <summary>

@@ -25,24 +25,29 @@ namespace Game.Tests
 			}
 		}
 
-		// The command scan starts from the entry assembly, as in a game or server program.
+		// The command scan starts from the entry assembly, as in a game or server program; the game's
+		// servers are the stand-in on this machine.
 		[ModuleInitializer]
 		internal static void SetEntry()
 		{
 			Assembly.SetEntryAssembly(typeof(Libraries).Assembly);
+			Environment.SetEnvironmentVariable("GAME_SERVER_ADDRESS", "127.0.0.1:8080");
 		}
 
+		/// <summary>
+		/// The services of a server program: a ticker thread and a main thread pumped by the test.
+		/// </summary>
 		public static void Init()
 		{
 			if (WelmeTix.Logger.Instance == null)
 				WelmeTix.Logger.Instance = new ConsoleLogger();
-			if (Ticker.Instance == null)
+			if (!(Ticker.Instance is NetTicker))
 				Ticker.Instance = new NetTicker();
 			if (StaticSettings.Instance == null)
 				StaticSettings.Instance = new KeyStaticSettings();
 			if (PingResolver.Instance == null)
 				PingResolver.Instance = new NetPingResolver();
-			if (MainThread.Instance == null)
+			if (!(MainThread.Instance is TestMainThread))
 				MainThread.Instance = new TestMainThread();
 		}
 

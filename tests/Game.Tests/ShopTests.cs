@@ -27,6 +27,9 @@ namespace Game.Tests
 			throw new System.MissingFieldException(o.GetType().Name, field);
 		}
 
+		internal static void SetProperty(object o, string name, object value) =>
+			o.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+
 		static AccountInfo Account => MainManager.Instance.AccountInfo;
 		static AnimalInfo Animal => MainManager.Instance.AnimalInfo;
 
@@ -74,6 +77,136 @@ namespace Game.Tests
 			Assert.Equal("17", Get<Text>(panel, "m_tamabucksCount").text);
 			Close(panel);
 			Assert.Null(WindowController.runtime.CurrentWindow);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void BuyToysAndOneFreeByWatchingAnAd()
+		{
+			SetCoins(12);
+			Animal.MaxAnimalLevel = 5;
+			Profile.Instance.ApplicationSettings.FreeToysLeft = 1;
+			int balls = Animal[ToyType.Ball], frisbees = Animal[ToyType.Frisbee];
+			var panel = OpenShop(p => p.OpenToyShopOnStart());
+			var view = Get<ShopToyView>(panel, "m_toyView");
+			var items = Get<List<ToyShopItem>>(view, "m_buyItems");
+			var buy = Get<Button>(view, "m_buyButton");
+			Click(items.First(i => i.ItemType == ToyType.Ball));
+			buy.onClick.Invoke();
+			Click(items.First(i => i.ItemType == ToyType.Frisbee));
+			Assert.False(buy.interactable);
+
+			ToyType featured = Get<ToyType>(view, "m_advertiseToyType");
+			Click(items.First(i => i.ItemType == featured));
+			Get<Button>(view, "m_advertiseButton").onClick.Invoke();
+			EngineHost.Frame();
+
+			Assert.Equal(balls + 1 + (featured == ToyType.Ball ? 1 : 0), Animal[ToyType.Ball]);
+			Assert.Equal(frisbees + (featured == ToyType.Frisbee ? 1 : 0), Animal[ToyType.Frisbee]);
+			Assert.Equal((2, 0), (Account.TamabuksCount, Profile.Instance.ApplicationSettings.FreeToysLeft));
+			Assert.False(Get<Button>(view, "m_advertiseButton").gameObject.activeSelf);
+			Close(panel);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void BuyAndUsePotions()
+		{
+			SetCoins(25);
+			Animal.SetHappinessValue(HappinessType.Sleep, 0.2f);
+			var panel = OpenShop(p => p.OpenPotionShopOnStart());
+			var view = Get<ShopPotionView>(panel, "m_potionView");
+			var items = Get<List<PotionShopItem>>(view, "m_sellableItems");
+			var buy = Get<Button>(view, "m_buyButton");
+			var use = Get<Button>(view, "m_selectButton");
+			int heal = Animal[PotionType.HealDisease];
+
+			Click(items.First(i => i.PotionType == PotionType.HealDisease));
+			buy.onClick.Invoke();
+			Assert.False(use.interactable);
+			Click(items.First(i => i.PotionType == PotionType.HappinessHalf));
+			buy.onClick.Invoke();
+			Assert.True(use.interactable);
+			use.onClick.Invoke();
+
+			Assert.Equal(0.7f, Animal.GetHappinessValue(HappinessType.Sleep), 3);
+			Assert.Equal((heal + 1, 0, 0), (Animal[PotionType.HealDisease], Animal[PotionType.HappinessHalf], Account.TamabuksCount));
+			Close(panel);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void BuyBonesWithCoins()
+		{
+			SetCoins(40);
+			int bones = Animal.BonesCount;
+			var panel = OpenShop(p => p.OpenCoinShopOnStart());
+			var view = Get<ShopCoinView>(panel, "m_coinView");
+			var items = Get<List<TamabonesShopItem>>(view, "m_bonesList");
+			var buy = Get<Button>(view, "m_boneBuyButton");
+			Click(items[1]);
+			Assert.False(buy.interactable);
+			Click(items[0]);
+			buy.onClick.Invoke();
+			Assert.True(buy.interactable);
+			buy.onClick.Invoke();
+			Assert.Equal((bones + 100, 0), (Animal.BonesCount, Account.TamabuksCount));
+			Close(panel);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void BuyCoinsThroughTheStoreOnlyWhenPaidAndOncePerTransaction()
+		{
+			SetCoins(3);
+			int purchases = Profile.Instance.AnalyticsSettings.PurchaseNum;
+			var panel = OpenShop(p => p.OpenCoinShopOnStart());
+			var view = Get<ShopCoinView>(panel, "m_coinView");
+			var elbi = Get<ShopElbi>(view, "m_elbiView");
+			var item = Get<List<CoinsShopItem>>(view, "m_coinsList").First(i => i.PurchaseProductType == PurchaseProductType.Small1Package);
+			Click(item);
+			EngineHost.Frame();
+			Assert.True(elbi.gameObject.activeSelf);
+			var buy = Get<Button>(elbi, "m_buyButton");
+			Assert.True(buy.interactable);
+
+			buy.onClick.Invoke();
+			Assert.Equal((3, purchases), (Account.TamabuksCount, Profile.Instance.AnalyticsSettings.PurchaseNum));
+			Assert.False(SingletonGameObjectManual<PurchaseManager>.Instance.IsPurchaseInProgress);
+			Assert.False(Get<WaitView>(view, "m_waitView").gameObject.activeSelf);
+
+			StandInStore.PayNextPurchases = true;
+			try { buy.onClick.Invoke(); }
+			finally { StandInStore.PayNextPurchases = false; }
+			Assert.Equal(103, Account.TamabuksCount);
+			Assert.Equal(purchases + 1, Profile.Instance.AnalyticsSettings.PurchaseNum);
+
+			var manager = SingletonGameObjectManual<PurchaseManager>.Instance;
+			var product = Get<IStoreController>(manager, "m_controller").products.WithID("coins_small1");
+			var again = (PurchaseEventArgs)System.Activator.CreateInstance(typeof(PurchaseEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { product }, null);
+			manager.ProcessPurchase(again);
+			Assert.Equal(103, Account.TamabuksCount);
+			Close(panel);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void WatchAnAdForCoinsWhileTodaysAllowanceLasts()
+		{
+			SetCoins(0);
+			var settings = Profile.Instance.AnimalInfoSettings;
+			SetProperty(settings, "ShopWatchADS", 1);
+			SetProperty(settings, "LastShopAdsTime", System.DateTime.Now);
+			var panel = OpenShop(p => p.OpenCoinShopOnStart());
+			var tv = panel.GetComponentInChildren<TVWatchItem>();
+			var watch = Get<Button>(tv, "m_button");
+			watch.onClick.Invoke();
+			EngineHost.Frame();
+			watch.onClick.Invoke();
+			EngineHost.Frame();
+			Assert.Equal(2, Account.TamabuksCount);
+			Assert.True(Get<GameObject>(tv, "m_whiteNoise").activeSelf);
+			Close(panel);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}

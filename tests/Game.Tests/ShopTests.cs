@@ -209,5 +209,23 @@ namespace Game.Tests
 			Close(panel);
 			Assert.Empty(EngineHost.Exceptions);
 		}
+
+		[Fact]
+		public void NewItemBadgesAndLevelLocks()
+		{
+			SetCoins(50);
+			Animal.MaxAnimalLevel = 2;
+			Profile.Instance.TutorialSettings.UnlockedToyItems.Remove(ToyType.Frisbee);
+			var panel = OpenShop(p => p.OpenFoodShopOnStart());
+			Assert.True(Get<Animator>(panel, "m_toyExclaim").gameObject.activeSelf);
+			Assert.False(Get<Animator>(panel, "m_foodExclaim").gameObject.activeSelf);
+			var view = Get<ShopFoodView>(panel, "m_foodView");
+			var sushi = Get<List<FoodShopItem>>(view, "m_specialItems").Single(i => i.ItemType == FoodType.Sushi);
+			Assert.False(sushi.IsAvailable);
+			Click(sushi);
+			Assert.False(Get<Button>(view, "m_buyButton").gameObject.activeSelf);
+			Close(panel);
+			Assert.Empty(EngineHost.Exceptions);
+		}
 	}
 }

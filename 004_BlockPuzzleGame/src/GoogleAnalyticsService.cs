@@ -39,19 +39,19 @@ public class GoogleAnalyticsService : IAnalyticsService
     }
 
     /// <summary>
-    /// Only the first dictionary entry is placed on the builder, and the hit is never passed to
-    /// LogEvent.
+    /// Only the first dictionary entry is placed on the builder.
     /// </summary>
     public void CustomEvent(string customEventName, Dictionary<string, object> eventData)
     {
         EventHitBuilder gaEvent = new EventHitBuilder();
+        gaEvent.SetEventCategory(customEventName);
         foreach (var param in eventData)
         {
-            gaEvent.SetEventCategory(customEventName)
-                .SetEventLabel(param.Key)
+            gaEvent.SetEventLabel(param.Key)
                 .SetEventAction(param.Value.ToString());
             break;
         }
+        service.LogEvent(gaEvent);
     }
 
     public void CustomEvent(string customEventName, string paramName, object paramValue)

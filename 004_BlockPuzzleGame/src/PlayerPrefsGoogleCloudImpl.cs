@@ -75,9 +75,7 @@ public class PlayerPrefsGoogleCloudImpl : PlayerPrefsBinaryImpl
       m_controller.EventLogined -= OnSaveLogined;
       
       m_controller.EventDataSaved += OnDataSaved;
-      // Both handlers are attached to EventDataSaved, and each one removes both, so whichever runs
-      // first decides which event is raised.
-      m_controller.EventDataSaved += OnDataSaveFailed;
+      m_controller.EventDataSaveFailed += OnDataSaveFailed;
 
       byte[] savedGameData = m_memStream.ToArray();
       m_controller.SaveProgress(savedGameData);
@@ -113,7 +111,7 @@ public class PlayerPrefsGoogleCloudImpl : PlayerPrefsBinaryImpl
 
    private void OnDataSaved()
    {
-      m_controller.EventDataSaved -= OnDataSaveFailed;
+      m_controller.EventDataSaveFailed -= OnDataSaveFailed;
       m_controller.EventDataSaved -= OnDataSaved;
       
       EventDataSaved.SafeInvoke();
@@ -121,7 +119,7 @@ public class PlayerPrefsGoogleCloudImpl : PlayerPrefsBinaryImpl
 
    private void OnDataSaveFailed()
    {
-      m_controller.EventDataSaved -= OnDataSaveFailed;
+      m_controller.EventDataSaveFailed -= OnDataSaveFailed;
       m_controller.EventDataSaved -= OnDataSaved;
       
       EventDataSaveFailed.SafeInvoke();

@@ -1,6 +1,8 @@
 // Stand-in for Google Play Games (GooglePlayGames): a local account that authenticates, and saved games kept as
-// files under Application.persistentDataPath/SavedGames (<name>.bin data, <name>.meta description line).
+// files under Application.persistentDataPath/SavedGames (<name>.bin data, <name>.meta description line); saved-game
+// requests answer on the next frame, as the service answers later.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -67,19 +69,19 @@ namespace GooglePlayGames
 			List<ISavedGameMetadata> games = Directory.Exists(Folder)
 				? Directory.GetFiles(Folder, "*.bin").Select(f => (ISavedGameMetadata)Load(Path.GetFileNameWithoutExtension(f))).ToList()
 				: new List<ISavedGameMetadata>();
-			callback(SavedGameRequestStatus.Success, games);
+			Later(() => callback(SavedGameRequestStatus.Success, games));
 		}
 
 		public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy,
 			Action<SavedGameRequestStatus, ISavedGameMetadata> completedCallback)
 		{
-			completedCallback(SavedGameRequestStatus.Success, Load(filename));
+			Later(() => completedCallback(SavedGameRequestStatus.Success, Load(filename)));
 		}
 
 		public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
 		{
 			string path = DataPath(metadata.Filename);
-			completedCallback(SavedGameRequestStatus.Success, File.Exists(path) ? File.ReadAllBytes(path) : null);
+			Later(() => completedCallback(SavedGameRequestStatus.Success, File.Exists(path) ? File.ReadAllBytes(path) : null));
 		}
 
 		public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData,
@@ -91,7 +93,18 @@ namespace GooglePlayGames
 			{
 				File.WriteAllText(MetaPath(metadata.Filename), updateForMetadata.UpdatedDescription);
 			}
-			callback(SavedGameRequestStatus.Success, Load(metadata.Filename));
+			Later(() => callback(SavedGameRequestStatus.Success, Load(metadata.Filename)));
+		}
+
+		private static void Later(Action answer)
+		{
+			UnityMainThread.CallCoroutine(Answer(answer));
+		}
+
+		private static IEnumerator Answer(Action answer)
+		{
+			yield return null;
+			answer();
 		}
 	}
 

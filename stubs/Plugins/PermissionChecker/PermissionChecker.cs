@@ -1,7 +1,8 @@
 // Stand-in for the native OS-permission plugin: every permission is granted unless a test adds its name to
 // PermissionChecker.Denied ("Camera", "Micro", "Photo", "SpeechRecognition", "Notification", "GeoLocation",
-// "LocationSettings"); each Ask* raises its event at once with the answer.
+// "LocationSettings"); each Ask* raises its event with the answer on the next frame, as the OS dialog answers later.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 public class PermissionChecker : SingletonGameObject<PermissionChecker>
@@ -35,15 +36,21 @@ public class PermissionChecker : SingletonGameObject<PermissionChecker>
 	public bool IsGeoLocationPermissionUndefined { get { return false; } }
 	public bool IsNotificationPermission { get { return Granted("Notification"); } }
 
-	public void AskCameraPermission() { Raise(EventCameraPermissionGained, Granted("Camera")); }
-	public void AskMicroPermission() { Raise(EventMicroPermissionGained, Granted("Micro")); }
-	public void AskPhotoPermission() { Raise(EventPhotoPermissionGained, Granted("Photo")); }
-	public void AskSpeechRecognitionPermission() { Raise(EventSpeechRecognitionPermissionGained, Granted("SpeechRecognition")); }
-	public void AskNotificationPermissions() { Raise(EventNotificationPermissionGained, Granted("Notification")); }
-	public void AskGeoLocationPermission() { Raise(EventLocationPermissionGained, Granted("GeoLocation")); }
+	public void AskCameraPermission() { StartCoroutine(Answer(() => Raise(EventCameraPermissionGained, Granted("Camera")))); }
+	public void AskMicroPermission() { StartCoroutine(Answer(() => Raise(EventMicroPermissionGained, Granted("Micro")))); }
+	public void AskPhotoPermission() { StartCoroutine(Answer(() => Raise(EventPhotoPermissionGained, Granted("Photo")))); }
+	public void AskSpeechRecognitionPermission() { StartCoroutine(Answer(() => Raise(EventSpeechRecognitionPermissionGained, Granted("SpeechRecognition")))); }
+	public void AskNotificationPermissions() { StartCoroutine(Answer(() => Raise(EventNotificationPermissionGained, Granted("Notification")))); }
+	public void AskGeoLocationPermission() { StartCoroutine(Answer(() => Raise(EventLocationPermissionGained, Granted("GeoLocation")))); }
 	public void CheckLocationSettings() { Raise(EventLocationSettingsGained, Granted("LocationSettings")); }
 	public void IsNotificationPermissionUndefined() { Raise(EventNotificationPermissionUndefined, false); }
 	public void GoToSettings() { GoToSettingsCount++; }
+
+	private static IEnumerator Answer(Action answer)
+	{
+		yield return null;
+		answer();
+	}
 
 	private static void Raise(Action<bool> handler, bool value)
 	{

@@ -1,0 +1,327 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.UI;
+using WelmeTix;
+using Xunit;
+using Assert = Xunit.Assert;
+using UAnalytics = UnityEngine.Analytics.Analytics;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Issue 14: selfie, screenshot, video and share; AR; ads; analytics; Facebook; permissions; cloud save.
+	/// </summary>
+	public class ServiceTests
+	{
+		public ServiceTests()
+		{
+			GameWorld.Boot();
+		}
+
+		static FieldInfo FieldOf(Type type, string name)
+		{
+			for (; type != null; type = type.BaseType)
+			{
+				FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (field != null)
+					return field;
+			}
+			throw new MissingFieldException(name);
+		}
+
+		static object Get(object target, string field) => FieldOf(target.GetType(), field).GetValue(target);
+
+		static void Set(object target, string field, object value) => FieldOf(target.GetType(), field).SetValue(target, value);
+
+		static object Call(object target, string method, params object[] args) =>
+			target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+				.First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(target, args);
+
+		static void Tap(object view, string buttonField) => ((Button)Get(view, buttonField)).onClick.Invoke();
+
+		/// <summary>A component on a new object, built inactive so the test can set its serialized fields first.</summary>
+		static T Inactive<T>() where T : Component
+		{
+			var go = new GameObject(typeof(T).Name);
+			go.SetActive(false);
+			return go.AddComponent<T>();
+		}
+
+		static GameObject Child(string name = "Child") => new GameObject(name);
+
+		static T UI<T>(string name = null) where T : Component => GameWorld.Build<T>(name);
+
+		/// <summary>The board on screen: presses one of its buttons, as the player does.</summary>
+		static void PressBoard(string button = "m_okButton")
+		{
+			var go = (GameObject)Get(MessageBoardManager.Instance, "m_activeView");
+			Assert.NotNull(go);
+			Component view = (Component)go.GetComponent<MessageBoardView>() ?? go.GetComponent<MessageBoardCheckView>();
+			Tap(view, button);
+		}
+
+		static string BoardText()
+		{
+			var go = (GameObject)Get(MessageBoardManager.Instance, "m_activeView");
+			Component view = (Component)go.GetComponent<MessageBoardView>() ?? go.GetComponent<MessageBoardCheckView>();
+			return ((Text)Get(view, "m_messageText")).text;
+		}
+
+		// ---------------------------------------------------------------- Permissions (§27)
+
+		[Fact]
+		public void PermissionChecksExplainAskShowTheRefusalAndRememberTheAnswer()
+		{
+			TutorialSettings tutorial = Profile.Instance.TutorialSettings;
+			var saved = (tutorial.IsAudioPermissionAsked, tutorial.IsPhotoPermissionAsked, tutorial.IsCameraPermissionAsked, tutorial.IsNeedShowPhotoPermissionDenial);
+			tutorial.IsAudioPermissionAsked = tutorial.IsPhotoPermissionAsked = tutorial.IsCameraPermissionAsked = false;
+			tutorial.IsNeedShowPhotoPermissionDenial = true;
+			PermissionChecker.Denied.UnionWith(new[] { "Micro", "Photo" });
+			var answers = new List<string>();
+			try
+			{
+				// Microphone: explanation, the OS asks, the refusal board offers the settings.
+				PermissionManager.Instance.CheckAudio(granted => answers.Add("audio " + granted));
+				Assert.Equal(MessageBoardType.AcceptPermissionAudio, MessageBoardManager.Instance.CurrentMsgType);
+				PressBoard();
+				EngineHost.Frame();
+				Assert.Equal(MessageBoardType.PermissionAudioDenied, MessageBoardManager.Instance.CurrentMsgType);
+				int settings = PermissionChecker.GoToSettingsCount;
+				PressBoard("m_cancelButton");
+				Assert.Equal(settings + 1, PermissionChecker.GoToSettingsCount);
+				Assert.True(tutorial.IsAudioPermissionAsked);
+				// Asked before: the next check skips the explanation and answers no from the refusal board.
+				PermissionManager.Instance.CheckAudio(granted => answers.Add("audio " + granted));
+				Assert.Equal(MessageBoardType.PermissionAudioDenied, MessageBoardManager.Instance.CurrentMsgType);
+				PressBoard();
+
+				// Photo: the refusal board's "don't show again" is remembered.
+				PermissionManager.Instance.CheckPhoto(granted => answers.Add("photo " + granted));
+				Assert.Equal(MessageBoardType.AcceptPermissionPhoto, MessageBoardManager.Instance.CurrentMsgType);
+				PressBoard();
+				EngineHost.Frame();
+				Assert.Equal(MessageBoardType.PermissionPhotoDenied, MessageBoardManager.Instance.CurrentMsgType);
+				var check = ((GameObject)Get(MessageBoardManager.Instance, "m_activeView")).GetComponent<MessageBoardCheckView>();
+				check.IsCheckMarkChecked = true;
+				PressBoard();
+				PermissionManager.Instance.CheckPhoto(granted => answers.Add("photo " + granted));
+				Assert.False(MessageBoardManager.Instance.IsShowing);
+
+				// Camera refusals answer no without a board; a granted permission answers yes at once.
+				PermissionChecker.Denied.Add("Camera");
+				PermissionManager.Instance.CheckCamera(granted => answers.Add("camera " + granted));
+				Assert.Equal(MessageBoardType.AcceptPermissionCamera, MessageBoardManager.Instance.CurrentMsgType);
+				PressBoard();
+				EngineHost.Frame();
+				PermissionChecker.Denied.Clear();
+				PermissionManager.Instance.CheckNotification(granted => answers.Add("notification " + granted));
+				Assert.Equal(new[] { "audio False", "photo False", "photo False", "camera False", "notification True" }, answers);
+				Assert.False(MessageBoardManager.Instance.IsShowing);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				PermissionChecker.Denied.Clear();
+				MessageBoardManager.Instance.TryCloseMessage();
+				(tutorial.IsAudioPermissionAsked, tutorial.IsPhotoPermissionAsked, tutorial.IsCameraPermissionAsked, tutorial.IsNeedShowPhotoPermissionDenial) = saved;
+			}
+		}
+
+		// ---------------------------------------------------------------- Ads (§22)
+
+		[Fact]
+		public void RewardedVideoPaysOnlyAFinishedAdAndReportsEveryResult()
+		{
+			UAnalytics.Events.Clear();
+			var results = new List<string>();
+			try
+			{
+				Assert.True(UnityAdsController.ShowRewardedAd(() => results.Add("reward"), () => results.Add("no reward")));
+				Advertisement.NextResult = ShowResult.Skipped;
+				Assert.True(UnityAdsController.ShowRewardedAd(() => results.Add("reward"), () => results.Add("no reward")));
+			}
+			finally
+			{
+				Advertisement.NextResult = ShowResult.Finished;
+			}
+			Assert.Equal(new[] { "reward", "no reward" }, results);
+			Assert.Equal(new[] { "Finished", "Skipped" }, UAnalytics.Events.Where(e => e.Key == "ads_showed").Select(e => (string)e.Value["result"]));
+		}
+
+		// ---------------------------------------------------------------- Analytics (§23)
+
+		[Fact]
+		public void AnalyticsReachEveryRegisteredService()
+		{
+			UAnalytics.Events.Clear();
+			GoogleAnalyticsV4.Hits.Clear();
+			FB.AppEvents.Clear();
+			AppsFlyer.Events.Clear();
+			AnalyticsSettings settings = Profile.Instance.AnalyticsSettings;
+			float spent = settings.SpendMoney;
+			settings.SpendMoney = 0;
+
+			settings.FirstLaunch = true;
+			Call(MainManager.Instance, "CheckFirstLaunch");
+			Assert.False(settings.FirstLaunch);
+
+			SceneNames main = LoadManager.MainSceneName;
+			settings[SceneNames.BlockPuzzle] = false;
+			LoadManager.Load(SceneNames.BlockPuzzle);
+			LoadManager.Load(main);
+			LoadManager.Load(SceneNames.BlockPuzzle);
+			LoadManager.Load(main);
+			EngineHost.Frame();
+
+			var product = (UnityEngine.Purchasing.Product)Activator.CreateInstance(typeof(UnityEngine.Purchasing.Product), BindingFlags.Instance | BindingFlags.NonPublic, null,
+				new object[] { new UnityEngine.Purchasing.ProductDefinition("coins_100", UnityEngine.Purchasing.ProductType.Consumable) }, null);
+			var purchase = (UnityEngine.Purchasing.PurchaseEventArgs)Activator.CreateInstance(typeof(UnityEngine.Purchasing.PurchaseEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { product }, null);
+			AnalyticsManager.Instance.SendPurchase(purchase);
+			AnalyticsManager.Instance.Transaction("t1", "100coins", 4.99f, "USD", "receipt", "");
+			AnalyticsManager.Instance.SendLevelUp(10);
+			MainManager.Instance.AccountInfo.AddCoins(3, CoinSourceType.DailyReward);
+			Call(UnityEngine.Object.FindObjectOfType<Launcher>(), "OnApplicationQuit");
+
+			string[] expected = { "first_launch", "log_minigame", "log_scene", "log_minigame", "purchase_" + (settings.PurchaseNum), "total_sum_more1usd", "level_progress", "add_coins" };
+			Assert.Equal(expected, UAnalytics.Events.Select(e => e.Key));
+			Assert.Equal(expected, FB.AppEvents.Select(e => e.Key).Where(e => e != "fb_mobile_purchase"));
+			Assert.Contains(FB.AppEvents, e => e.Key == "fb_mobile_purchase" && (float)e.Value["price"] == 4.99f);
+			Assert.Equal(expected, GoogleAnalyticsV4.Hits.Where(h => h.StartsWith("event ")).Select(h => h.Substring(6, h.IndexOf('/') - 6)));
+			Assert.Contains("screen BlockPuzzle", GoogleAnalyticsV4.Hits);
+			Assert.Contains(GoogleAnalyticsV4.Hits, h => h.StartsWith("transaction t1 100coins 4.98"));
+			Assert.Equal("session stop", GoogleAnalyticsV4.Hits.Last());
+			Assert.Equal(new[] { "purchase_" + settings.PurchaseNum, "af_purchase", "level_10" }, AppsFlyer.Events.Select(e => e.Key));
+			settings.SpendMoney = spent;
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		// ---------------------------------------------------------------- Facebook (§24)
+
+		static FacebookNotification BuildFacebookNotification()
+		{
+			var notification = Inactive<FacebookNotification>();
+			Set(notification, "m_root", Child("Root"));
+			Set(notification, "m_button", UI<Button>());
+			Set(notification, "m_animator", UI<Animator>());
+			Set(notification, "m_facebookImage", UI<Image>());
+			Set(notification, "m_coinImage", UI<Image>());
+			Set(notification, "m_text", UI<Text>());
+			notification.gameObject.SetActive(true);
+			return notification;
+		}
+
+		[Fact]
+		public void FacebookButtonLogsInStartedSdkThenOpensTheCommunityPageOncePaid()
+		{
+			AccountSettings account = Profile.Instance.AccountSettings;
+			int state = account.FacebookNotifyState;
+			FacebookController facebook = MainManager.Instance.FacebookController;
+			account.FacebookNotifyState = 1;
+			var notification = BuildFacebookNotification();
+			int coins = MainManager.Instance.AccountInfo.TamabuksCount;
+			try
+			{
+				// Login cancelled: nothing paid, the button still asks to log in.
+				Tap(notification, "m_button");
+				Assert.Equal(MessageBoardType.FacebookLogin, MessageBoardManager.Instance.CurrentMsgType);
+				Tap(Get(MessageBoardManager.Instance, "m_mbFacebook"), "m_okButton");
+				Assert.False(facebook.IsLoggedIn);
+				Assert.Equal(2, account.FacebookNotifyState);
+
+				FB.TestUserId = "1001";
+				Tap(notification, "m_button");
+				Tap(Get(MessageBoardManager.Instance, "m_mbFacebook"), "m_okButton");
+				Assert.True(facebook.IsLoggedIn);
+				Assert.Equal("1001", facebook.FacebookId);
+				Assert.Equal(3, account.FacebookNotifyState);
+
+				Tap(notification, "m_button");
+				Assert.Equal(MessageBoardType.FacebookJoinComunity, MessageBoardManager.Instance.CurrentMsgType);
+				Tap(Get(MessageBoardManager.Instance, "m_mbFacebook"), "m_okButton");
+				Tap(notification, "m_button");
+				Assert.Equal(new[] { "https://facebook.com/ExamplePetCommunity", "https://facebook.com/ExamplePetCommunity" }, Application.OpenedUrls.TakeLast(2));
+				Assert.Equal(coins + 10, MainManager.Instance.AccountInfo.TamabuksCount);
+				Assert.False(MessageBoardManager.Instance.IsShowing);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				FB.TestUserId = null;
+				facebook.Logout();
+				account.FacebookNotifyState = state;
+				UnityEngine.Object.Destroy(notification.gameObject);
+			}
+		}
+
+		[Fact]
+		public void SharingPuppiesSendsAFacebookInvite()
+		{
+			var screen = Inactive<SharePuppiesScreen>();
+			Set(screen, "m_keepButton", UI<Button>());
+			Set(screen, "m_shareButton", UI<Button>());
+			screen.gameObject.SetActive(true);
+			int shared = 0;
+			screen.EventSharePuppies += () => shared++;
+			FB.Invites.Clear();
+			Tap(screen, "m_shareButton");
+			Assert.Equal(1, shared);
+			Assert.Single(FB.Invites);
+			UnityEngine.Object.Destroy(screen.gameObject);
+		}
+
+		// ---------------------------------------------------------------- Cloud save (§2.3, §2.4)
+
+		static SettingsPanel BuildSyncPanel()
+		{
+			var panel = Inactive<SettingsPanel>();
+			Set(panel, "m_waitView", Inactive<WaitView>());
+			Set(panel, "m_panels", Enumerable.Range(0, 5).Select(i => Child("Panel" + i)).ToArray());
+			Set(panel, "panelAnimator", UI<Animator>());
+			Set(panel, "MapCanvas", UI<CanvasGroup>());
+			panel.SetSyncPanel();
+			return panel;
+		}
+
+		[Fact]
+		public void ProfileBacksUpToTheCloudAndRestoresOnAnotherInstall()
+		{
+			AccountInfo account = MainManager.Instance.AccountInfo;
+			int coins = account.TamabuksCount;
+			string device = SystemInfo.deviceUniqueIdentifier;
+			SceneNames main = LoadManager.MainSceneName;
+			try
+			{
+				SettingsPanel panel = BuildSyncPanel();
+				Call(panel, "OnSyncToCloudButtonClicked");
+				Assert.Equal(MessageBoardType.CloudConfirmSyncTo, MessageBoardManager.Instance.CurrentMsgType);
+				PressBoard();
+				GameWorld.RunUntil(() => !((WaitView)Get(panel, "m_waitView")).gameObject.activeSelf, 1);
+
+				// Another install: another device, other progress.
+				SystemInfo.deviceUniqueIdentifier = "another-device";
+				account.AddCoins(40, CoinSourceType.DailyReward);
+				panel = BuildSyncPanel();
+				Call(panel, "OnSyncFromCloudButtonClicked");
+				Assert.Equal(MessageBoardType.CloudConfirmSyncFrom, MessageBoardManager.Instance.CurrentMsgType);
+				PressBoard();
+				GameWorld.RunUntil(() => MessageBoardManager.Instance.CurrentMsgType == MessageBoardType.CloudConfirmApply, 1);
+				Assert.Matches(@"^Restore the progress saved on .*" + DateTime.Now.Year, BoardText());
+				PressBoard();
+				GameWorld.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == SceneNames.SceneLoader.ToString(), 1);
+				Assert.Equal(coins, account.TamabuksCount);
+				GameWorld.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == main.ToString(), 30);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				SystemInfo.deviceUniqueIdentifier = device;
+				MessageBoardManager.Instance.TryCloseMessage();
+			}
+		}
+	}
+}

@@ -253,9 +253,11 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		public string className { get; }
+		/// <summary>Void Java calls made, as "className.methodName" (e.g. "currentActivity.startActivity").</summary>
+		public static readonly List<string> Calls = new List<string>();
 		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
 		static T Result<T>(string name) => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(name) : default;
-		public void Call(string methodName, params object[] args) { }
+		public void Call(string methodName, params object[] args) { Calls.Add(className + "." + methodName); }
 		public T Call<T>(string methodName, params object[] args) => Result<T>(methodName);
 		public T CallStatic<T>(string methodName, params object[] args) => Result<T>(methodName);
 		public T GetStatic<T>(string fieldName) => Result<T>(fieldName);

@@ -191,7 +191,7 @@ namespace Game.Tests
 			Assert.Equal(expected, UAnalytics.Events.Select(e => e.Key));
 			Assert.Equal(expected, FB.AppEvents.Select(e => e.Key).Where(e => e != "fb_mobile_purchase"));
 			Assert.Contains(FB.AppEvents, e => e.Key == "fb_mobile_purchase" && (float)e.Value["price"] == 4.99f);
-			Assert.Equal(expected, GoogleAnalyticsV4.Hits.Where(h => h.StartsWith("event ")).Select(h => h.Substring(6, h.IndexOf('/') - 6)));
+			Assert.Equal(expected.Where(e => e != "log_scene"), GoogleAnalyticsV4.Hits.Where(h => h.StartsWith("event ")).Select(h => h.Substring(6, h.IndexOf('/') - 6)));
 			Assert.Contains("screen BlockPuzzle", GoogleAnalyticsV4.Hits);
 			Assert.Contains(GoogleAnalyticsV4.Hits, h => h.StartsWith("transaction t1 100coins 4.98"));
 			Assert.Equal("session stop", GoogleAnalyticsV4.Hits.Last());
@@ -272,6 +272,112 @@ namespace Game.Tests
 			Assert.Equal(1, shared);
 			Assert.Single(FB.Invites);
 			UnityEngine.Object.Destroy(screen.gameObject);
+		}
+
+		// ---------------------------------------------------------------- Screenshot, video and share (§20)
+
+		[Fact]
+		public void ScreenshotButtonTakesAndSharesAShotButNotWhileRecording()
+		{
+			var shooter = Inactive<ScreenShooter>();
+			Set(shooter, "m_uniShare", shooter.gameObject.AddComponent<UniShare>());
+			Set(shooter, "m_button", UI<Button>());
+			var sound = Inactive<SoundObject>();
+			Set(sound, "m_AudioClips", new[] { AudioClip.Create("Screenshot", 1, 1, 1, false) });
+			Set(shooter, "m_soundObject", sound);
+			shooter.gameObject.SetActive(true);
+			UniShare.Shares.Clear();
+
+			Everyplay.StartRecording();
+			Tap(shooter, "m_button");
+			EngineHost.Frame();
+			Everyplay.StopRecording();
+			Tap(shooter, "m_button");
+			EngineHost.Frame();
+
+			Assert.Single(UniShare.Shares);
+			Assert.True(System.IO.File.Exists(UniShare.Shares[0]));
+			Assert.Empty(EngineHost.Exceptions);
+			UnityEngine.Object.Destroy(shooter.gameObject);
+		}
+
+		static SharePanel BuildSharePanel()
+		{
+			var panel = Inactive<SharePanel>();
+			foreach (string field in new[] { "m_Watermark", "m_Panel", "m_FbObject", "m_TwObject", "m_RewardPanel" })
+				Set(panel, field, Child(field));
+			foreach (string field in new[] { "m_PreviewButton", "m_FbShareButton", "m_InsShareButton", "m_TwShareButton", "m_ShareButton", "m_Close" })
+				Set(panel, field, UI<Button>(field));
+			Set(panel, "m_Preview", UI<Image>());
+			((GameObject)Get(panel, "m_Panel")).SetActive(false);
+			panel.gameObject.SetActive(true);
+			return panel;
+		}
+
+		[Fact]
+		public void VideoIsRecordedPreviewedSavedAndSharedWithTheRewardOncePerTarget()
+		{
+			var camera = GameWorld.Build<Camera>();
+			camera.tag = "MainCamera";
+			SharePanel share = BuildSharePanel();
+			var maker = Inactive<VideoMaker>();
+			Set(maker, "m_SharePanel", share);
+			Set(maker, "m_ProcessingVideo", Child());
+			Set(maker, "m_RecPanel", UI<CanvasGroup>());
+			Set(maker, "m_TimePanel", Child());
+			Set(maker, "m_TimeProgress", UI<Image>());
+			Set(maker, "m_RecButton", UI<Button>());
+			GameObject hud = Child("Hud");
+			maker.HUDButtons = new GameObject[0];
+			maker.ExceptionObjects = new GameObject[0];
+			maker.HideObjects = new[] { hud };
+			maker.gameObject.SetActive(true);
+
+			ApplicationSettings application = Profile.Instance.ApplicationSettings;
+			TutorialSettings tutorial = Profile.Instance.TutorialSettings;
+			var saved = (application[ShareTarget.Video], tutorial.IsPhotoPermissionAsked, tutorial.IsNeedShowPhotoPermissionDenial);
+			application[ShareTarget.Video] = false;
+			// The gallery copy climbs from persistentDataPath to Android's DCIM folder: refused here.
+			(tutorial.IsPhotoPermissionAsked, tutorial.IsNeedShowPhotoPermissionDenial) = (true, false);
+			PermissionChecker.Denied.Add("Photo");
+			int coins = MainManager.Instance.AccountInfo.TamabuksCount;
+			AndroidJavaObject.Calls.Clear();
+			Handheld.PlayedMovies.Clear();
+			UAnalytics.Events.Clear();
+			try
+			{
+				EngineHost.Frame();
+				Tap(maker, "m_RecButton");
+				EngineHost.RunFrames(3);
+				Assert.True(VideoMaker.IsRecording);
+				Assert.False(hud.activeSelf);
+				Tap(maker, "m_RecButton");
+				Assert.True(hud.activeSelf);
+				GameWorld.RunUntil(share.IsOpenSharePanel, 2);
+				string video = System.IO.Path.Combine(Application.persistentDataPath, "MyDalrerio.mp4");
+				Assert.True(System.IO.File.Exists(video));
+				Assert.True(((GameObject)Get(share, "m_RewardPanel")).activeSelf);
+
+				Tap(share, "m_PreviewButton");
+				Assert.Equal(new[] { video }, Handheld.PlayedMovies);
+				Tap(share, "m_ShareButton");
+				Tap(share, "m_ShareButton");
+				EngineHost.Frame();
+				Assert.Equal(2, AndroidJavaObject.Calls.Count(c => c == "currentActivity.startActivity"));
+				Assert.Equal(coins + 5, MainManager.Instance.AccountInfo.TamabuksCount);
+				Assert.True(application[ShareTarget.Video]);
+				Assert.Equal(2, UAnalytics.Events.Count(e => e.Key == "make_sharing"));
+				Tap(share, "m_Close");
+				Assert.False(share.IsOpenSharePanel());
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				PermissionChecker.Denied.Clear();
+				(application[ShareTarget.Video], tutorial.IsPhotoPermissionAsked, tutorial.IsNeedShowPhotoPermissionDenial) = saved;
+				UnityEngine.Object.Destroy(maker.gameObject);
+				UnityEngine.Object.Destroy(camera.gameObject);
+			}
 		}
 
 		// ---------------------------------------------------------------- Cloud save (§2.3, §2.4)

@@ -301,6 +301,129 @@ namespace Game.Tests
 			UnityEngine.Object.Destroy(shooter.gameObject);
 		}
 
+		static T Part<T>(GameObject parent, string name) where T : Component
+		{
+			T part = GameWorld.Build<T>(name);
+			part.transform.SetParent(parent.transform, false);
+			return part;
+		}
+
+		/// <summary>The selfie prototype the loader instantiates, kept under an inactive holder as a prefab is.</summary>
+		static GameObject BuildSelfiePrototype()
+		{
+			var holder = new GameObject("Prefabs");
+			holder.SetActive(false);
+			var proto = new GameObject("NatCamSelfie");
+			proto.transform.SetParent(holder.transform, false);
+			var selfie = proto.AddComponent<SelfieController>();
+			Set(selfie, "Animal", new GameObject("Animal").transform);
+			((Transform)Get(selfie, "Animal")).SetParent(proto.transform, false);
+			Set(selfie, "m_natCamPreview", Part<NatCamU.Core.UI.NatCamPreview>(proto, "Preview"));
+			var focus = Part<Image>(proto, "Focus");
+			Set(selfie, "m_natCamFocuser", focus.gameObject.AddComponent<NatCamU.Core.UI.NatCamFocuser>());
+			var dog = Part<Image>(proto, "Dog");
+			dog.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+			Set(dog.gameObject.AddComponent<DogImageController>(), "CrossIco", Part<Image>(proto, "Cross").gameObject);
+			((RectTransform)dog.transform).sizeDelta = new Vector2(400, 400);
+			Set(selfie, "m_DogTransform", dog.transform);
+			Set(selfie, "m_DogMaskImage", Part<Image>(proto, "Mask"));
+			Set(selfie, "m_CrossIcon", Get(dog.GetComponent<DogImageController>(), "CrossIco"));
+			Set(selfie, "m_UniShare", proto.AddComponent<UniShare>());
+			var portrait = new Orientation();
+			Set(portrait, "m_DeviceOrientation", DeviceOrientation.Portrait);
+			Set(portrait, "m_Elements", new[] { Part<Button>(proto, "ShotButton").gameObject });
+			Set(portrait, "m_Watermark", Part<Image>(proto, "Watermark").gameObject);
+			Set(selfie, "m_Orientations", new[] { portrait });
+			return proto;
+		}
+
+		static void Drag(UnityEngine.EventSystems.EventTrigger trigger, Vector2 from, Vector2 to)
+		{
+			var data = new UnityEngine.EventSystems.PointerEventData(null) { position = from };
+			trigger.OnBeginDrag(data);
+			data.position = to;
+			trigger.OnDrag(data);
+			trigger.OnEndDrag(data);
+		}
+
+		static Touch Finger(int id, float x, float y, TouchPhase phase, float dx = 0, float dy = 0) =>
+			new Touch { fingerId = id, position = new Vector2(x, y), deltaPosition = new Vector2(dx, dy), phase = phase };
+
+		[Fact]
+		public void SelfieStartsTheCameraMovesTurnsAndScalesThePetAndSharesAWatermarkedPhoto()
+		{
+			TutorialSettings tutorial = Profile.Instance.TutorialSettings;
+			var selfieSteps = new[] { TutorialStateType.T_17_1, TutorialStateType.T_17_2, TutorialStateType.T_17_3 };
+			bool[] steps = selfieSteps.Select(t => tutorial[t]).ToArray();
+			bool asked = tutorial.IsCameraPermissionAsked;
+			SceneNames main = LoadManager.MainSceneName;
+			try
+			{
+				foreach (var step in selfieSteps) tutorial[step] = true;
+				tutorial.IsCameraPermissionAsked = false;
+				PermissionChecker.Undecided.Add("Camera");
+				Inactive<GameMenuUI>().OpenSelfieSceneClicked();
+				EngineHost.Frame();
+				Assert.Equal(SceneNames.Selfie.ToString(), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+				var loader = Inactive<NatCamLoader>();
+				Set(loader, "m_prototype", BuildSelfiePrototype());
+				loader.gameObject.SetActive(true);
+				EngineHost.Frame();
+				Assert.Equal(MessageBoardType.AcceptPermissionCamera, MessageBoardManager.Instance.CurrentMsgType);
+				PressBoard();
+				EngineHost.RunFrames(3);
+				var selfie = UnityEngine.Object.FindObjectOfType<SelfieController>();
+				Assert.NotNull(selfie);
+				Assert.Same(NatCamU.Core.NatCam.Preview, ((NatCamU.Core.UI.NatCamPreview)Get(selfie, "m_natCamPreview")).Texture);
+				Assert.True(((NatCamU.Core.UI.NatCamFocuser)Get(selfie, "m_natCamFocuser")).IsTracking);
+
+				var dog = (RectTransform)Get(selfie, "m_DogTransform");
+				var image = dog.GetComponent<DogImageController>();
+				var changes = new List<string>();
+				image.OnPositionChanged += () => changes.Add("moved");
+				image.OnRotateChanged += () => changes.Add("turned");
+				image.OnScaleChanged += () => changes.Add("scaled");
+				Vector3 start = dog.localPosition;
+				Drag(dog.GetComponent<UnityEngine.EventSystems.EventTrigger>(), new Vector2(500, 900), new Vector2(600, 700));
+				Assert.Equal(start + new Vector3(100, -200, 0), dog.localPosition);
+
+				Input.TouchList.AddRange(new[] { Finger(0, 400, 800, TouchPhase.Began), Finger(1, 600, 800, TouchPhase.Began) });
+				EngineHost.Frame();
+				Input.TouchList.Clear();
+				Input.TouchList.AddRange(new[] { Finger(0, 350, 700, TouchPhase.Moved, -50, -100), Finger(1, 650, 900, TouchPhase.Moved, 50, 100) });
+				EngineHost.Frame();
+				Input.TouchList.Clear();
+				EngineHost.Frame();
+				Assert.Equal(new[] { "moved", "turned", "scaled" }, changes);
+				Assert.InRange(dog.rotation.eulerAngles.z, 30f, 40f);
+				Assert.True(dog.sizeDelta.x > 400);
+
+				UniShare.Shares.Clear();
+				UniShare.Watermarked.Clear();
+				selfie.GetComponent<UniShare>().TakeScreenshot();
+				Assert.Single(UniShare.Shares);
+				Assert.Equal(new[] { true }, UniShare.Watermarked);
+
+				selfie.OpenMainScene();
+				Assert.Null(NatCamU.Core.NatCam.Camera);
+				GameWorld.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == main.ToString(), 30);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				Input.TouchList.Clear();
+				PermissionChecker.Undecided.Clear();
+				tutorial.IsCameraPermissionAsked = asked;
+				for (int i = 0; i < steps.Length; i++) tutorial[selfieSteps[i]] = steps[i];
+				if (LoadManager.CurrentScene != main)
+				{
+					LoadManager.Load(main);
+					EngineHost.Frame();
+				}
+			}
+		}
+
 		static SharePanel BuildSharePanel()
 		{
 			var panel = Inactive<SharePanel>();

@@ -1,6 +1,7 @@
 // Stand-in for the native OS-permission plugin: every permission is granted unless a test adds its name to
 // PermissionChecker.Denied ("Camera", "Micro", "Photo", "SpeechRecognition", "Notification", "GeoLocation",
-// "LocationSettings"); each Ask* raises its event with the answer on the next frame, as the OS dialog answers later.
+// "LocationSettings") or to PermissionChecker.Undecided (not granted until asked); each Ask* raises its event with the
+// answer on the next frame, as the OS dialog answers later.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,6 +10,9 @@ public class PermissionChecker : SingletonGameObject<PermissionChecker>
 {
 	/// <summary>Test-facing: names of the permissions the user refuses.</summary>
 	public static readonly HashSet<string> Denied = new HashSet<string>();
+
+	/// <summary>Test-facing: names of the permissions the user has not been asked for yet (asking settles them).</summary>
+	public static readonly HashSet<string> Undecided = new HashSet<string>();
 
 	/// <summary>How many times the game sent the user to the OS settings.</summary>
 	public static int GoToSettingsCount;
@@ -22,7 +26,7 @@ public class PermissionChecker : SingletonGameObject<PermissionChecker>
 	public event Action<bool> EventLocationPermissionGained;
 	public event Action<bool> EventLocationSettingsGained;
 
-	private static bool Granted(string name) { return !Denied.Contains(name); }
+	private static bool Granted(string name) { return !Denied.Contains(name) && !Undecided.Contains(name); }
 
 	public bool IsCameraPermission { get { return Granted("Camera"); } }
 	public bool IsCameraReaskWork { get { return false; } }
@@ -36,15 +40,21 @@ public class PermissionChecker : SingletonGameObject<PermissionChecker>
 	public bool IsGeoLocationPermissionUndefined { get { return false; } }
 	public bool IsNotificationPermission { get { return Granted("Notification"); } }
 
-	public void AskCameraPermission() { StartCoroutine(Answer(() => Raise(EventCameraPermissionGained, Granted("Camera")))); }
-	public void AskMicroPermission() { StartCoroutine(Answer(() => Raise(EventMicroPermissionGained, Granted("Micro")))); }
-	public void AskPhotoPermission() { StartCoroutine(Answer(() => Raise(EventPhotoPermissionGained, Granted("Photo")))); }
-	public void AskSpeechRecognitionPermission() { StartCoroutine(Answer(() => Raise(EventSpeechRecognitionPermissionGained, Granted("SpeechRecognition")))); }
-	public void AskNotificationPermissions() { StartCoroutine(Answer(() => Raise(EventNotificationPermissionGained, Granted("Notification")))); }
-	public void AskGeoLocationPermission() { StartCoroutine(Answer(() => Raise(EventLocationPermissionGained, Granted("GeoLocation")))); }
+	public void AskCameraPermission() { Ask("Camera", () => EventCameraPermissionGained); }
+	public void AskMicroPermission() { Ask("Micro", () => EventMicroPermissionGained); }
+	public void AskPhotoPermission() { Ask("Photo", () => EventPhotoPermissionGained); }
+	public void AskSpeechRecognitionPermission() { Ask("SpeechRecognition", () => EventSpeechRecognitionPermissionGained); }
+	public void AskNotificationPermissions() { Ask("Notification", () => EventNotificationPermissionGained); }
+	public void AskGeoLocationPermission() { Ask("GeoLocation", () => EventLocationPermissionGained); }
 	public void CheckLocationSettings() { Raise(EventLocationSettingsGained, Granted("LocationSettings")); }
-	public void IsNotificationPermissionUndefined() { Raise(EventNotificationPermissionUndefined, false); }
+	public void IsNotificationPermissionUndefined() { Raise(EventNotificationPermissionUndefined, Undecided.Contains("Notification")); }
 	public void GoToSettings() { GoToSettingsCount++; }
+
+	private void Ask(string name, Func<Action<bool>> handler)
+	{
+		Undecided.Remove(name);
+		StartCoroutine(Answer(() => Raise(handler(), Granted(name))));
+	}
 
 	private static IEnumerator Answer(Action answer)
 	{

@@ -503,6 +503,143 @@ namespace Game.Tests
 			}
 		}
 
+		// ---------------------------------------------------------------- AR (§21)
+
+		static KudanController BuildKudanPrototype()
+		{
+			var holder = new GameObject("Prefabs");
+			holder.SetActive(false);
+			var root = new GameObject("Kudan");
+			root.transform.SetParent(holder.transform, false);
+			var kudan = root.AddComponent<KudanController>();
+			Set(kudan, "m_kudanRoot", Part<Transform>(root, "KudanRoot").gameObject);
+			var tracker = Part<Kudan.AR.KudanTracker>(root, "Tracker");
+			Set(kudan, "m_kudanTracker", tracker);
+			tracker._renderingCamera = Part<Camera>(root, "KudanCamera");
+			Set(kudan, "m_kudanCamera", tracker._renderingCamera);
+			var cameraController = Part<GameCameraController>(root, "CameraController");
+			var area = Part<Image>(root, "RotateArea");
+			area.transform.position = new Vector3(540, 960, 0);
+			((RectTransform)area.transform).sizeDelta = new Vector2(1080, 1920);
+			Set(cameraController, "m_rotateRect", area.transform);
+			Set(kudan, "m_cameraController", cameraController);
+			Set(kudan, "m_markerRoot", Part<Transform>(root, "Marker"));
+			Set(kudan, "m_markerlessRoot", Part<Transform>(root, "Markerless"));
+			Set(kudan, "m_backRenderer", Part<Transform>(root, "BackRenderer").gameObject);
+			return kudan;
+		}
+
+		[Fact]
+		public void ArSessionStartsOnKudanAfterTheCameraIsAllowedAndPlacesTheDogWhenThePhoneLooksDown()
+		{
+			bool asked = Profile.Instance.TutorialSettings.IsCameraPermissionAsked;
+			Profile.Instance.TutorialSettings.IsCameraPermissionAsked = false;
+			PermissionChecker.Undecided.Add("Camera");
+			var loader = Inactive<ARControllerLoader>();
+			Set(loader, "m_kudanController", BuildKudanPrototype());
+			Set(loader, "m_intermediateCamera", GameWorld.Build<Camera>("Intermediate").gameObject);
+			GameObject game = Child("GameObjects");
+			Set(loader, "m_sceneObjects", new[] { game });
+			KudanController kudan = null;
+			try
+			{
+				loader.gameObject.SetActive(true);
+				Assert.False(game.activeSelf);
+				EngineHost.Frame();
+				Assert.Equal(MessageBoardType.AcceptPermissionCamera, MessageBoardManager.Instance.CurrentMsgType);
+				PressBoard();
+				GameWorld.RunUntil(() => game.activeSelf, 2);
+				kudan = UnityEngine.Object.FindObjectOfType<KudanController>();
+				Assert.Same(kudan, MainManager.Instance.ARController);
+				Assert.True(loader == null);
+				Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
+
+				var cameraController = (GameCameraController)kudan.CameraController;
+				EngineHost.Frame();
+				Assert.True(kudan.IsTrackingNow);
+				Assert.True((bool)Get(cameraController, "m_isTrackingObjectPlaced"));
+				Assert.True(cameraController.IsScreenClickEnabled);
+
+				// Phone held upright: the tap does not place the dog; looking down, it does.
+				var tracker = (Kudan.AR.KudanTracker)Get(kudan, "m_kudanTracker");
+				Call(cameraController, "OnScreenClicked", new Vector2(540, 960));
+				Assert.False(tracker.ArbiTrackIsTracking());
+				Input.gyro.gravity = new Vector3(0, 0, -1);
+				Call(cameraController, "OnScreenClicked", new Vector2(540, 960));
+				Assert.True(tracker.ArbiTrackIsTracking());
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				Input.gyro.gravity = new Vector3(0, -1, 0);
+				PermissionChecker.Undecided.Clear();
+				Profile.Instance.TutorialSettings.IsCameraPermissionAsked = asked;
+				MessageBoardManager.Instance.TryCloseMessage();
+				if (kudan != null)
+					UnityEngine.Object.Destroy(kudan.gameObject);
+				EngineHost.Frame();
+			}
+		}
+
+		[Fact]
+		public void SwitchingBetweenArAndTheVirtualRoomSavesTheModeAndReloads()
+		{
+			TutorialSettings tutorial = Profile.Instance.TutorialSettings;
+			bool seen = tutorial[TutorialStateType.T_22];
+			var menu = Inactive<GameMenuUI>();
+			Func<string> scene = () => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+			try
+			{
+				Assert.Equal(SceneNames.ARRoom, LoadManager.CurrentScene);
+				Call(menu, "OnSwitchARClicked");
+				Assert.Equal(MessageBoardType.GyroNotPresent, MessageBoardManager.Instance.CurrentMsgType);
+				PressBoard();
+				Assert.True(Profile.Instance.AccountSettings.IsARRoom);
+
+				SystemInfo.supportsGyroscope = true;
+				Call(menu, "OnSwitchARClicked");
+				Assert.False(Profile.Instance.AccountSettings.IsARRoom);
+				Assert.True(tutorial[TutorialStateType.T_22]);
+				GameWorld.RunUntil(() => scene() == SceneNames.MainGame.ToString(), 30);
+
+				Call(menu, "OnSwitchARClicked");
+				Assert.True(Profile.Instance.AccountSettings.IsARRoom);
+				GameWorld.RunUntil(() => scene() == SceneNames.ARRoom.ToString(), 30);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				SystemInfo.supportsGyroscope = false;
+				tutorial[TutorialStateType.T_22] = seen;
+				Profile.Instance.AccountSettings.IsARRoom = true;
+				if (scene() != SceneNames.ARRoom.ToString())
+				{
+					LoadManager.Load(SceneNames.ARRoom);
+					EngineHost.Frame();
+				}
+			}
+		}
+
+		[Fact]
+		public void FakeArControllerPlacesAtOnceAndShowsOrHidesItsRoom()
+		{
+			var fake = Inactive<FakeKudanController>();
+			GameObject cameraRoot = Child("CameraRoot"), room = Child("Room");
+			Set(fake, "m_cameraRoot", cameraRoot);
+			Set(fake, "m_roomRoot", room);
+			fake.gameObject.SetActive(true);
+			int placed = 0;
+			fake.EventTrackingObjectPlaced += () => placed++;
+			Assert.Same(fake, MainManager.Instance.ARController);
+			fake.StartTracking();
+			fake.IsAREnabled = false;
+			Assert.Equal(1, placed);
+			Assert.False(fake.IsTrackingNow || cameraRoot.activeSelf || room.activeSelf);
+			UnityEngine.Object.Destroy(fake.gameObject);
+			EngineHost.Frame();
+			Assert.Null(MainManager.Instance.ARController);
+		}
+
 		// ---------------------------------------------------------------- Cloud save (§2.3, §2.4)
 
 		static SettingsPanel BuildSyncPanel()

@@ -146,36 +146,61 @@ namespace UnityEngine
 	}
 	public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
 
+	// One state of the simulated state machine: entered when the int or bool parameter `param` is set to `value` (bool true = 1);
+	// a state that does not loop goes on to `next` (or the first state) once its normalized time reaches 1.
+	[Serializable]
+	public class AnimatorSimState { public string name, tag, param, next; public int value; public bool loop; }
+
 	// Animator: parameters are stored and read back; Play records the state, whose normalizedTime then runs with game time (1 s per loop).
+	// With `states` set, setting a parameter moves layer 0 to the first state conditioned on it, and the first state is the default.
 	public class Animator : Behaviour
 	{
+		public AnimatorSimState[] states = new AnimatorSimState[0];
 		readonly Dictionary<int, object> values = new Dictionary<int, object>();
-		readonly Dictionary<int, AnimatorStateInfo> states = new Dictionary<int, AnimatorStateInfo>();
+		readonly Dictionary<int, AnimatorStateInfo> current = new Dictionary<int, AnimatorStateInfo>();
 		public static int StringToHash(string name) { unchecked { int h = (int)2166136261; foreach (char c in name ?? "") h = (h ^ c) * 16777619; return h; } }
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1;
 		public AnimatorCullingMode cullingMode { get; set; }
 		T Get<T>(int id) => values.TryGetValue(id, out var v) && v is T t ? t : default;
-		public void SetBool(string name, bool v) => values[StringToHash(name)] = v;
-		public void SetBool(int id, bool v) => values[id] = v;
+		void Set(int id, object v, int match)
+		{
+			values[id] = v;
+			var s = states.FirstOrDefault(x => x.param != null && StringToHash(x.param) == id && x.value == match);
+			if (s != null && GetCurrentAnimatorStateInfo(0).m_Name != StringToHash(s.name)) Enter(s);
+		}
+		void Enter(AnimatorSimState s) => current[0] = new AnimatorStateInfo { m_Name = StringToHash(s.name), m_Tag = StringToHash(s.tag), m_Start = Time.time };
+		public void SetBool(string name, bool v) => SetBool(StringToHash(name), v);
+		public void SetBool(int id, bool v) => Set(id, v, v ? 1 : 0);
 		public bool GetBool(string name) => Get<bool>(StringToHash(name));
 		public bool GetBool(int id) => Get<bool>(id);
-		public void SetInteger(string name, int v) => values[StringToHash(name)] = v;
-		public void SetInteger(int id, int v) => values[id] = v;
+		public void SetInteger(string name, int v) => SetInteger(StringToHash(name), v);
+		public void SetInteger(int id, int v) => Set(id, v, v);
 		public int GetInteger(string name) => Get<int>(StringToHash(name));
 		public int GetInteger(int id) => Get<int>(id);
 		public void SetFloat(string name, float v) => values[StringToHash(name)] = v;
 		public void SetFloat(int id, float v) => values[id] = v;
 		public float GetFloat(string name) => Get<float>(StringToHash(name));
 		public float GetFloat(int id) => Get<float>(id);
-		public void SetTrigger(string name) => values[StringToHash(name)] = true;
-		public void SetTrigger(int id) => values[id] = true;
+		public void SetTrigger(string name) => SetBool(name, true);
+		public void SetTrigger(int id) => SetBool(id, true);
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0) => Play(StringToHash(stateName), layer, normalizedTime);
-		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0) => states[Math.Max(0, layer)] = new AnimatorStateInfo { m_Name = stateNameHash, m_Time = float.IsNegativeInfinity(normalizedTime) ? 0 : normalizedTime, m_Start = Time.time };
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0) => current[Math.Max(0, layer)] = new AnimatorStateInfo { m_Name = stateNameHash, m_Time = float.IsNegativeInfinity(normalizedTime) ? 0 : normalizedTime, m_Start = Time.time };
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			if (!states.TryGetValue(layerIndex, out var s)) return default;
+			if (!current.TryGetValue(layerIndex, out var s))
+			{
+				if (layerIndex != 0 || states.Length == 0) return default;
+				Enter(states[0]);
+				s = current[0];
+			}
 			s.m_Time += (Time.time - s.m_Start) * speed;
+			var sim = layerIndex == 0 ? states.FirstOrDefault(x => StringToHash(x.name) == s.m_Name) : null;
+			if (sim != null && !sim.loop && s.m_Time >= 1)
+			{
+				Enter(states.FirstOrDefault(x => x.name == sim.next) ?? states[0]);
+				return GetCurrentAnimatorStateInfo(0);
+			}
 			return s;
 		}
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;

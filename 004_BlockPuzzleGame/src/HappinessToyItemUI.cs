@@ -99,10 +99,10 @@ public class HappinessToyItemUI : MonoBehaviour
         var play = SingletonManual<MainManager>.Instance.PlayerAnimal.GetBehaviour<AnimalBehaviourPlay>(AnimalBehaviourType.HappinesPlay);
 
         var success = play.RunPlayAnimation(ToyShopItemType);
-        if (success)
+        if (!success)
         {
-            // Subscribed only when the animation started, and removed again on the first end
-            // event, so each play listens for one ending.
+            // A refused play starts Denied in its place; the first end event after that is the
+            // refusal's, and the subscription is removed then.
             SingletonManual<MainManager>.Instance.PlayerAnimal.EventBehaviourEnded += OnBehaviourEnded;
         }
     }

@@ -41,7 +41,7 @@ public class SkinedMeshToolInterface : MonoBehaviour
             // The renderer copies are made with no materials, so the source materials are read
             // first and assigned by index.
             materials = skinObj.GetComponent<SkinnedMeshRenderer>().sharedMaterials;
-            skinObjectsInst = SkinnedMeshTools.AddSkinnedMeshTo(skinObj, rootBone);
+            skinObjectsInst = SkinnedMeshTools.AddSkinnedMeshTo(skinObj, rootBone, false);
             for (int i = 0; i < skinObjectsInst.Count; ++i)
             {
                 // This assumes each child renderer lines up with one material by index. If the
@@ -54,7 +54,7 @@ public class SkinedMeshToolInterface : MonoBehaviour
         // The new body takes the materials of the animal's current body, so a skin already applied
         // carries over.
         materials = ruleSkin.BodyMesh.GetComponent<SkinnedMeshRenderer>().sharedMaterials;
-        skinObjectsInst = SkinnedMeshTools.AddSkinnedMeshTo(m_BodyMesh, rootBone);
+        skinObjectsInst = SkinnedMeshTools.AddSkinnedMeshTo(m_BodyMesh, rootBone, false);
         for (int i = 0; i < skinObjectsInst.Count; ++i)
         {
             skinObjectsInst[i].GetComponent<SkinnedMeshRenderer>().material = materials[i];

@@ -29,9 +29,6 @@ public static class SkinnedMeshTools
         // then hide the original object.
         if (hideFromObj)
         {
-            // A deactivated prefab stays deactivated here, so the next copy from it still finds
-            // its inactive renderers? No: GetComponentsInChildren skips inactive objects by
-            // default, so a second call on the same object returns an empty list.
             obj.SetActive(false);
         }
 

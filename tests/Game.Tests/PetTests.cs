@@ -22,6 +22,7 @@ namespace Game.Tests
 			GameWorld.Boot();
 			EngineHost.Exceptions.Clear();
 			Info.AnimalLevel = 2;
+			Info.AnimalExperience = 0;
 			foreach (HappinessType t in Enum.GetValues(typeof(HappinessType)))
 				Info.SetHappinessValue(t, 0.5f);
 		}
@@ -65,9 +66,45 @@ namespace Game.Tests
 			EngineHost.Frame();
 			EngineHost.Frame();
 			pet = (AnimalController)loaded;
-			foreach (var e in EngineHost.Exceptions) Console.WriteLine("EXC " + e);
 			return pet;
 		}
+
+		GameObject Inactive(string name)
+		{
+			var go = new GameObject(name);
+			go.SetActive(false);
+			built.Add(go);
+			return go;
+		}
+
+		static T Add<T>(GameObject go, params object[] fields) where T : Component
+		{
+			var c = go.AddComponent<T>();
+			for (int i = 0; i < fields.Length; i += 2) Set(c, (string)fields[i], fields[i + 1]);
+			return c;
+		}
+
+		/// <summary>A need button of the main menu with its bar.</summary>
+		HappinessUI NeedButton(AnimalBehaviourType need, out Indicator bar)
+		{
+			var go = Inactive(need + "Button");
+			bar = Add<Indicator>(go, "Progress", go.AddComponent<UnityEngine.UI.Image>(), "ProgressImages", new Sprite[3]);
+			var ui = Add<HappinessUI>(go, "m_HappinessName", need, "m_SliderImage", bar);
+			go.SetActive(true);
+			return ui;
+		}
+
+		static void RunUntilIdle(AnimalController pet)
+			=> GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle, 10);
+
+		static void StampAgo(HappinessType need, double minutes)
+		{
+			var settings = Profile.Instance.AnimalInfoSettings.AnimalBehaviourSettings;
+			var dates = (Dictionary<HappinessType, DateTime>)typeof(AnimalBehaviourSettings).GetField("LastHappinessDateTime", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(settings);
+			dates[need] = DateTime.Now.AddMinutes(-minutes);
+		}
+
+		static float Need(HappinessType need) => Info.GetHappinessValue(need);
 
 		[Fact]
 		public void BehavioursStartFinishQueueAndAreDeniedOrForced()
@@ -94,6 +131,235 @@ namespace Game.Tests
 			Assert.Equal(AnimalBehaviourType.ClothPosing, pet.CurrentBehaviour.BehaviourType);
 			GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle, 5);
 			Assert.Equal(new[] { "-Idle", "+Denied", "-Denied", "+ClothPosing", "-ClothPosing", "+Idle" }, log);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void NeedsFallWhileAwayButAreFrozenBeforeLevelOne()
+		{
+			SpawnPet();
+			Info.SetHappinessValue(HappinessType.Play, 0.6f);
+			StampAgo(HappinessType.Play, 120);
+			EngineHost.ApplicationPause(true);
+			Assert.Equal(0.35f, Need(HappinessType.Play), 2);
+
+			Info.AnimalLevel = 0;
+			StampAgo(HappinessType.Play, 120);
+			EngineHost.ApplicationPause(false);
+			Assert.Equal(0.35f, Need(HappinessType.Play), 2);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void DogFoodFillsFeedAndGivesExperienceUnlessTheDogIsFull()
+		{
+			var pet = SpawnPet();
+			var feed = NeedButton(AnimalBehaviourType.HappinesFeed, out var bar);
+			feed.StartHappines();
+			RunUntilIdle(pet);
+			EngineHost.RunSeconds(1.1f);
+			Assert.Equal(0.75f, Need(HappinessType.Feed), 3);
+			Assert.Equal(10, Info.AnimalExperience);
+			Assert.Equal(0.75f, bar.GetCurrent(), 2);
+
+			Info.SetHappinessValue(HappinessType.Feed, 1f);
+			feed.StartHappines(); // full: the dog turns the bowl down
+			RunUntilIdle(pet);
+			Assert.Equal(1f, Need(HappinessType.Feed));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void HumanFoodFromASlotIsEatenAndAnEmptySlotOpensTheFoodShop()
+		{
+			var pet = SpawnPet();
+			Info[FoodType.Burger] = 2;
+			Info[FoodType.Pizza] = 1;
+			Info.ClearSelectedFood();
+			Info.AddSelectedFood(FoodType.Burger);
+			Info.AddSelectedFood(FoodType.Pizza);
+			var panelGo = Inactive("HumanFoodPanel");
+			int shopOpened = 0;
+			var slots = new HumanFoodItemUI[3];
+			for (int i = 0; i < 3; i++)
+			{
+				var slot = new GameObject("Slot" + i);
+				slot.transform.SetParent(panelGo.transform);
+				var badge = new GameObject("Badge");
+				badge.transform.SetParent(slot.transform);
+				var count = new GameObject("Count").AddComponent<UnityEngine.UI.Text>();
+				count.transform.SetParent(badge.transform);
+				slots[i] = Add<HumanFoodItemUI>(slot, "m_plusIcon", new GameObject("Plus"), "m_humanFood", new GameObject("Icon").AddComponent<UnityEngine.UI.Image>(), "m_humanFoodCount", count);
+				slots[i].OnNeedOpenShop = new UnityEngine.Events.UnityEvent();
+				slots[i].OnNeedOpenShop.AddListener(() => shopOpened++);
+			}
+			Add<HumanFoodPanelUI>(panelGo, "m_humanFoodItems", slots);
+			panelGo.SetActive(true);
+			Assert.Equal((FoodType.Burger, FoodType.Pizza), (slots[0].FoodShopItemType, slots[1].FoodShopItemType));
+
+			slots[2].SetFood();
+			Assert.Equal(1, shopOpened);
+			slots[0].SetFood();
+			Assert.Equal(AnimalBehaviourType.Food, pet.CurrentBehaviour.BehaviourType);
+			RunUntilIdle(pet);
+			Assert.Equal(1, Info[FoodType.Burger]);
+			Assert.Equal(1f, Need(HappinessType.Feed), 3);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void SleepShowsTheWakeTimerAndAnotherActionWakesTheDog()
+		{
+			var pet = SpawnPet();
+			var timer = Build<SleepTimerController>();
+			string shown = null;
+			timer.OnTimerChanged = t => shown = t;
+			var sleep = NeedButton(AnimalBehaviourType.HappinesSleep, out _);
+			EngineHost.Frame();
+			sleep.StartHappines();
+			EngineHost.RunSeconds(1.5f);
+			Assert.True(Info.IsSleep());
+			Assert.True(timer.isShowTimer);
+			Assert.StartsWith("01:59", shown); // half rested: 2 h to wake
+
+			pet.StartNewBehaviour(AnimalBehaviourType.HappinesToilet);
+			RunUntilIdle(pet);
+			Assert.False(Info.IsSleep());
+			Assert.False(timer.isShowTimer);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		SleepAddController SleepPotionButton()
+		{
+			var go = Inactive("SleepAdd");
+			var button = go.AddComponent<UnityEngine.UI.Button>();
+			return Add<SleepAddController>(go, "m_Icons", new Sprite[2], "m_PotionIcon", go.AddComponent<UnityEngine.UI.Image>(), "m_PricePanel", new GameObject("Price"),
+				"m_Price", new GameObject("PriceText").AddComponent<UnityEngine.UI.Text>(), "m_CountPanel", new GameObject("Count"),
+				"m_Count", new GameObject("CountText").AddComponent<UnityEngine.UI.Text>(), "m_Action", button);
+		}
+
+		[Fact]
+		public void SleepPotionIsUsedWhenOwnedOrBoughtWithCoins()
+		{
+			var pet = SpawnPet();
+			Info[PotionType.HappinessHalf] = 1;
+			Info[PotionType.HappinessFull] = 0;
+			var potion = SleepPotionButton();
+			var account = MainManager.Instance.AccountInfo;
+			account.AddCoins(25 - account.TamabuksCount, CoinSourceType.DailyReward);
+			potion.gameObject.SetActive(true);
+			var button = potion.GetComponent<UnityEngine.UI.Button>();
+
+			button.onClick.Invoke(); // the owned half potion
+			Assert.Equal(1f, Need(HappinessType.Sleep), 3);
+			Assert.Equal(0, Info[PotionType.HappinessHalf]);
+
+			Info.SetHappinessValue(HappinessType.Sleep, 0.2f);
+			potion.gameObject.SetActive(false);
+			potion.gameObject.SetActive(true);
+			pet.StartNewBehaviour(AnimalBehaviourType.HappinesSleep);
+			EngineHost.RunSeconds(1.5f);
+			button.onClick.Invoke(); // none owned: a full potion bought for 20 coins wakes the dog
+			Assert.Equal(5, account.TamabuksCount);
+			Assert.Equal(1f, Need(HappinessType.Sleep), 3);
+			Assert.False(Info.IsSleep());
+			Assert.Equal(AnimalBehaviourType.Idle, pet.CurrentBehaviour.BehaviourType);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void ARewardedAdAddsAQuarterOfSleep()
+		{
+			SpawnPet();
+			var window = Build<SleepAdsRestore>();
+			Profile.Instance.AnimalInfoSettings.IsSleepRestoreAdsUsed = false;
+			window.WatchVideo();
+			GameWorld.RunUntil(() => Profile.Instance.AnimalInfoSettings.IsSleepRestoreAdsUsed, 5);
+			Assert.Equal(0.75f, Need(HappinessType.Sleep), 3);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		HappinessToyItemUI ToySlot(out int[] shopOpened)
+		{
+			var go = Inactive("ToySlot");
+			var badge = new GameObject("Badge");
+			badge.transform.SetParent(go.transform);
+			var count = new GameObject("Count").AddComponent<UnityEngine.UI.Text>();
+			count.transform.SetParent(badge.transform);
+			var opened = shopOpened = new int[1];
+			var onShop = new UnityEngine.Events.UnityEvent();
+			onShop.AddListener(() => opened[0]++);
+			var slot = Add<HappinessToyItemUI>(go, "m_plusIcon", new GameObject("Plus"), "m_button", go.AddComponent<UnityEngine.UI.Button>(),
+				"m_toyIcon", new GameObject("Icon").AddComponent<UnityEngine.UI.Image>(), "m_toysCount", count, "OnNeedOpenShop", onShop);
+			go.SetActive(true);
+			EngineHost.Frame();
+			return slot;
+		}
+
+		[Fact]
+		public void PlayingUsesAToyAndATiredDogRefusesWithANotice()
+		{
+			var pet = SpawnPet();
+			Info[ToyType.Ball] = 2;
+			Info.AddSelectedToy(ToyType.Ball);
+			var slot = ToySlot(out var shopOpened);
+			var button = slot.GetComponent<UnityEngine.UI.Button>();
+			button.onClick.Invoke(); // no toy set in the slot yet
+			Assert.Equal(1, shopOpened[0]);
+
+			slot.SetToy(BalanceManager.Instance.ShopBalance.LoadToyShopInfo(ToyType.Ball), 2);
+			button.onClick.Invoke();
+			Assert.Equal(AnimalBehaviourType.HappinesPlay, pet.CurrentBehaviour.BehaviourType);
+			RunUntilIdle(pet);
+			Assert.Equal(1, Info[ToyType.Ball]);
+			Assert.Equal(0.75f, Need(HappinessType.Play), 3);
+			Assert.Equal(0.45f, Need(HappinessType.Sleep), 3);
+
+			Info.SetHappinessValue(HappinessType.Sleep, 0.01f);
+			Profile.Instance.TutorialSettings.IsNeedShowPlayDenial = true;
+			button.onClick.Invoke();
+			Assert.Equal(AnimalBehaviourType.Denied, pet.CurrentBehaviour.BehaviourType);
+			Assert.Empty(EngineHost.Exceptions);
+			// At the refusal's end the PlayDenial check board is asked for (its views are the message
+			// board's data); its "don't show again" box, ticked, turns the notice off.
+			var board = typeof(MessageBoardManager).GetField("m_confirmBool", BindingFlags.Instance | BindingFlags.NonPublic);
+			board.SetValue(MessageBoardManager.Instance, null);
+			GameWorld.RunUntil(() => board.GetValue(MessageBoardManager.Instance) != null, 5);
+			Assert.Equal(1, Info[ToyType.Ball]);
+			((Action<bool>)board.GetValue(MessageBoardManager.Instance))(true);
+			Assert.False(Profile.Instance.TutorialSettings.IsNeedShowPlayDenial);
+		}
+
+		[Fact]
+		public void ABoneTreatIsEatenOnlyWhenThereAreBones()
+		{
+			var pet = SpawnPet();
+			var menu = Inactive("MainGameUI").AddComponent<GameMenuUI>();
+			Info.BonesCount = 0;
+			Call(menu, "OnThrowBones");
+			Assert.Equal(AnimalBehaviourType.Idle, pet.CurrentBehaviour.BehaviourType);
+
+			Info.BonesCount = 2;
+			Call(menu, "OnThrowBones");
+			Assert.Equal(AnimalBehaviourType.Stimulation, pet.CurrentBehaviour.BehaviourType);
+			RunUntilIdle(pet);
+			Assert.Equal((1, 1), (Info.BonesCount, Info.AnimalExperience));
+			Assert.Equal(0.55f, Need(HappinessType.Feed), 3);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void OvereatingMakesTheDogIllFromItsDiseaseLevel()
+		{
+			var pet = SpawnPet();
+			Info.AnimalLevel = 3;
+			Info.DiseaseValue = DiseaseState.Normal;
+			Info[FoodType.Burger] = 1;
+			Info.SetHappinessValue(HappinessType.Feed, 1.9f);
+			pet.GetBehaviour<AnimalBehaviourFood>(AnimalBehaviourType.Food).SetAnimalFood(FoodType.Burger);
+			GameWorld.RunUntil(() => Info.DiseaseValue == DiseaseState.Overeating, 10);
+			Assert.Equal(2f, Need(HappinessType.Feed));
+			Info.DiseaseValue = DiseaseState.Normal;
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}

@@ -362,5 +362,51 @@ namespace Game.Tests
 			Info.DiseaseValue = DiseaseState.Normal;
 			Assert.Empty(EngineHost.Exceptions);
 		}
+
+		DailyQuestUI DailyQuestWindow()
+		{
+			var go = Inactive("DailyQuestPanel");
+			var rewards = new DailyQuestRewardUi[3];
+			for (int i = 0; i < 3; i++)
+				rewards[i] = Add<DailyQuestRewardUi>(new GameObject("Reward" + i), "m_Icon", new GameObject("Icon").AddComponent<UnityEngine.UI.Image>(),
+					"m_CountView", new GameObject("CountView"), "m_Count", new GameObject("Count").AddComponent<UnityEngine.UI.Text>());
+			Text(out var timer); Text(out var task); Text(out var collect);
+			var sound = Add<SoundObject>(new GameObject("Sound"), "m_AudioClips", new[] { new AudioClip() });
+			var ui = Add<DailyQuestUI>(go, "m_Sound", sound, "m_TimerView", timer, "m_TaskText", task, "m_CollectText", collect,
+				"m_GetRewardView", new GameObject("Reward"), "m_GetTastView", new GameObject("Task"), "m_Rewards", rewards, "m_RewardSprites", new Sprite[2]);
+			return ui;
+		}
+
+		static void Text(out UnityEngine.UI.Text text) => text = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
+
+		[Fact]
+		public void TheToiletQuestOfTheDayIsCompletedByTheToiletAndCollectedOnce()
+		{
+			var pet = SpawnPet();
+			var daily = Profile.Instance.DailyRewardSettings;
+			daily.QuestUseDay = DateTime.Now;
+			daily.CurrentQuest = QuestType.EatMeToday; // yesterday's quest: today's is the next one
+			daily[QuestType.ToiletToday] = false;
+			Singleton<DailyQuestManager>.Instance.SetDaylyQuestStatus(DailyQuestStatus.NeedActivate);
+			var window = DailyQuestWindow();
+			window.gameObject.SetActive(true); // the quest panel opened: today's quest is given
+			Assert.Equal((DailyQuestStatus.Activate, QuestType.ToiletToday), (daily.GetDaylyQuestStatus(), daily.CurrentQuest));
+			var task = (UnityEngine.UI.Text)typeof(DailyQuestUI).GetField("m_TaskText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
+			Assert.False(string.IsNullOrEmpty(task.text));
+			EngineHost.Frame();
+			Assert.Matches(@"^\d\d:\d\d:\d\d$", Singleton<DailyQuestManager>.Instance.GetLeftQuestTime());
+
+			Singleton<DailyQuestManager>.Instance.ApplyQuestAction(QuestType.RubMyBelly); // another quest's action counts for nothing
+			Assert.Equal(DailyQuestStatus.Activate, daily.GetDaylyQuestStatus());
+			NeedButton(AnimalBehaviourType.HappinesToilet, out _).StartHappines();
+			RunUntilIdle(pet);
+			Assert.Equal(DailyQuestStatus.NeedRewarded, daily.GetDaylyQuestStatus());
+
+			int coins = MainManager.Instance.AccountInfo.TamabuksCount, bones = Info.BonesCount, frisbees = Info[ToyType.Frisbee];
+			DailyQuestWindow().gameObject.SetActive(true); // reopened: the reward is collected
+			Assert.Equal((coins + 3, bones + 5, frisbees + 1), (MainManager.Instance.AccountInfo.TamabuksCount, Info.BonesCount, Info[ToyType.Frisbee]));
+			Assert.Equal(DailyQuestStatus.Complete, daily.GetDaylyQuestStatus());
+			Assert.Empty(EngineHost.Exceptions);
+		}
 	}
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Passes each trigger entry on to a RedPoint, if the object has one.
+/// Passes each trigger entry on to a RedPoint or a mud Wound, if the object has one.
 /// </summary>
 public class WaddingInstrument : Instrument2D {
 
@@ -12,6 +12,12 @@ public class WaddingInstrument : Instrument2D {
         if (redPoint != null)
         {
             redPoint.WipeOff();
+        }
+
+        Wound wound = other.GetComponent<Wound>();
+        if (wound != null && wound.IsWound == Wound.Wounds.mud)
+        {
+            wound.WipeOff();
         }
     }
 

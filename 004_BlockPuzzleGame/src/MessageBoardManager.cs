@@ -880,6 +880,7 @@ public class MessageBoardManager : SingletonManual<MessageBoardManager>
             GameObject.Destroy(m_mbImage.gameObject);
             m_activeView = null;
             MessageCanvas.IsBlockEnable = false;
+            SingletonGameObject<AndroidBackButtonListener>.Instance.PopListener(OnAndroidBackButtonPressed);
         }
     }
 
@@ -891,6 +892,7 @@ public class MessageBoardManager : SingletonManual<MessageBoardManager>
             GameObject.Destroy(m_mbImage.gameObject);
             m_activeView = null;
             MessageCanvas.IsBlockEnable = false;
+            SingletonGameObject<AndroidBackButtonListener>.Instance.PopListener(OnAndroidBackButtonPressed);
         }
     }
 
@@ -902,6 +904,7 @@ public class MessageBoardManager : SingletonManual<MessageBoardManager>
             GameObject.Destroy(m_mbViewRate.gameObject);
             m_activeView = null;
             MessageCanvas.IsBlockEnable = false;
+            SingletonGameObject<AndroidBackButtonListener>.Instance.PopListener(OnAndroidBackButtonPressed);
         }
     }
 
@@ -913,6 +916,7 @@ public class MessageBoardManager : SingletonManual<MessageBoardManager>
             GameObject.Destroy(m_mbViewRate.gameObject);
             m_activeView = null;
             MessageCanvas.IsBlockEnable = false;
+            SingletonGameObject<AndroidBackButtonListener>.Instance.PopListener(OnAndroidBackButtonPressed);
         }
     }
 

@@ -230,8 +230,6 @@ namespace Game.Tests
 		public void RateUsPromptComesAfterItsCountersAndOpensTheStore()
 		{
 			Menu();
-			var rate = new StoreRateController();
-			rate.Init();
 			var pets = MainManager.Instance.AnimalManager;
 			Tutorial.IsNeedShowStoreRateMessage = true;
 			Tutorial.GivePawRateTriesCount = 2;
@@ -270,7 +268,6 @@ namespace Game.Tests
 			}
 			finally
 			{
-				rate.DeInit();
 				Tutorial.IsNeedShowStoreRateMessage = true;
 			}
 			Assert.Empty(EngineHost.Exceptions);

@@ -29,10 +29,10 @@ namespace Game.Tests
 			UnityDefaults(BalanceManager.Instance, 2);
 			if (Get<Array>(BalanceManager.Instance.FoodBalance, "m_foodItems").Length == 0)
 			{
-				// No balance file in this tree: every food, toy and cloth open from the start.
+				// No balance file in this tree: every food, toy and cloth open from the start; words cost 1 bone.
 				string Rows(Type e, string field) => string.Join(",", Enum.GetNames(e).Select(n => "{\"" + field + "\":\"" + n + "\"}"));
 				JsonUtility.FromJsonOverwrite("{\"m_foodBalance\":{\"m_foodItems\":[" + Rows(typeof(FoodType), "m_foodType") + "]},\"m_toyBalance\":{\"m_toyItems\":["
-					+ Rows(typeof(ToyType), "m_toyType") + "]},\"m_clothBalance\":{\"m_foodItems\":[" + Rows(typeof(AnimalDressType), "m_clothType") + "]}}", BalanceManager.Instance);
+					+ Rows(typeof(ToyType), "m_toyType") + "]},\"m_clothBalance\":{\"m_foodItems\":[" + Rows(typeof(AnimalDressType), "m_clothType") + "]},\"m_education\":{\"m_wordBalances\":[" + Rows(typeof(KeyWordType), "m_wordType") + "]}}", BalanceManager.Instance);
 			}
 		}
 
@@ -270,6 +270,195 @@ namespace Game.Tests
 			{
 				Tutorial.IsNeedShowStoreRateMessage = true;
 			}
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		// ---- navigation: windows (§1)
+
+		[Fact]
+		public void WindowControllerOpensTheQueuedWindowWhenTheCurrentOneCloses()
+		{
+			var windows = Windows();
+			int closed = 0;
+			windows.ShowWindow(WindowName.LevelMapPanel);
+			windows.SubscrideOnWindowClose(WindowName.LevelMapPanel, () => closed++);
+			windows.ShowNextWindow(WindowName.DailyQuestPanel);
+			var map = windows.CurrentWindow;
+			map.HideWindow();
+			Assert.Equal((1, WindowName.DailyQuestPanel), (closed, windows.CurrentWindow.WindowName));
+			EngineHost.Frame();
+			Assert.False(map);
+
+			// The close list is emptied by a close; a direct ShowWindow drops a queued one.
+			windows.ShowNextWindow(WindowName.LevelMapPanel);
+			windows.ShowWindow(WindowName.DailyQuestPanel);
+			windows.CloseCurrentWindow();
+			windows.CloseCurrentWindow();
+			Assert.Equal(1, closed);
+			Assert.Null(windows.CurrentWindow);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		// ---- tutorial (§18)
+
+		static TutorialManager ShownTutorial => Object.FindObjectOfType<TutorialManager>();
+
+		[Fact]
+		public void OnboardingShowsTheDailyRewardBeforeTheFirstUnfinishedTutorialWhichATapCompletes()
+		{
+			var windows = Windows();
+			Tutorial[TutorialStateType.T_23] = true;
+			GameMenuUI menu;
+			try
+			{
+				menu = Menu();
+				Assert.Equal(WindowName.DailyRewardPanel, windows.CurrentWindow.WindowName);
+				Assert.False(TutorialManager.IsTutorialShowNow);
+			}
+			finally
+			{
+				Tutorial[TutorialStateType.T_23] = false;
+			}
+			windows.CloseCurrentWindow();
+			menu.gameObject.SetActive(false);
+			menu.gameObject.SetActive(true);
+			EngineHost.Frame();
+			Assert.True(TutorialManager.IsTutorialShowNow);
+			var tutorial = ShownTutorial;
+			Assert.Equal("Tap here to see what your pet needs", Get<Text>(tutorial, "m_TutorialText").text);
+			var happiness = GameObject.Find("/MainGameUI/DownPanel/MainHappines");
+			Assert.Null(happiness);
+
+			Tap(tutorial.GetComponentsInChildren<Button>().First(b => b.name == "MainHappines"));
+			EngineHost.Frame();
+			Assert.True(Tutorial[TutorialStateType.T_3]);
+			Assert.False(TutorialManager.IsTutorialShowNow);
+			Assert.NotNull(GameObject.Find("/MainGameUI/DownPanel/MainHappines"));
+			Assert.False(menu.GetComponent<GraphicRaycaster>().enabled);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void SkippingTheMainButtonsTutorialCompletesItsGroupAndSetsTheNeeds()
+		{
+			var info = MainManager.Instance.AnimalInfo;
+			var saved = (info.AnimalLevel, info.AnimalExperience, ExperienceManager.Instance.LevelChangedFlag);
+			Windows();
+			var menu = Menu();
+			try
+			{
+				var tutorial = ShownTutorial;
+				var skip = Get<Button>(tutorial, "m_SkipButton");
+				Assert.False(skip.gameObject.activeSelf);
+				EngineHost.RunSeconds(5.1f);
+				Tap(skip);
+				EngineHost.Frame();
+				Assert.False(TutorialManager.IsTutorialShowNow);
+				Assert.Equal(TutorialStateType.None, TutorialManager.GetFirstStateNotComplete(TutorialGroupType.MainButtons));
+				Assert.Equal((1f, 0.5f, 0.25f, 0.25f), (info.GetHappinessValue(HappinessType.Sleep), info.GetHappinessValue(HappinessType.Toilet),
+					info.GetHappinessValue(HappinessType.Play), info.GetHappinessValue(HappinessType.Feed)));
+				Assert.True(ExperienceManager.Instance.LevelChangedFlag);
+				Assert.True(menu.GetComponent<GraphicRaycaster>().enabled);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				TutorialManager.SetTutorialUnComplete(TutorialGroupType.MainButtons);
+				Tutorial[TutorialStateType.T_3] = false;
+				(info.AnimalLevel, info.AnimalExperience, ExperienceManager.Instance.LevelChangedFlag) = saved;
+			}
+		}
+
+		// ---- settings panel (§17)
+
+		SettingsPanel Settings()
+		{
+			Menu();
+			var panel = Scene<SettingsPanel>("SettingsPanel", p =>
+				Set(p, "m_panels", Enumerable.Range(0, 5).Select(i => Child<RectTransform>(p, "Panel" + i).gameObject).ToArray()));
+			EngineHost.Frame();
+			return panel;
+		}
+
+		[Fact]
+		public void SettingsPanelSwitchesPanelsSoundMusicAndLanguage()
+		{
+			var panel = Settings();
+			var panels = Get<GameObject[]>(panel, "m_panels");
+			var app = Profile.Instance.ApplicationSettings;
+			panel.SetSettingPanel();
+			Assert.Equal(new[] { false, false, true, false, false }, panels.Select(p => p.activeSelf));
+			Assert.Equal(0.5f, Get<CanvasGroup>(panel, "MapCanvas").alpha);
+			panel.SetProfilePanel();
+			Assert.True(panels[0].activeSelf && !panels[2].activeSelf);
+			Assert.Equal("Puppy", Get<Text>(panel, "Age").text);
+			panel.SetProfilePanel();
+			Assert.True(panels.All(p => !p.activeSelf));
+			Assert.Equal(1f, Get<CanvasGroup>(panel, "MapCanvas").alpha);
+
+			Assert.True(Get<Toggle>(panel, "SoundToggle").isOn && Get<Toggle>(panel, "MusicToggle").isOn);
+			Get<Toggle>(panel, "SoundToggle").isOn = false;
+			Get<Toggle>(panel, "MusicToggle").isOn = false;
+			Assert.Equal((0f, 0f), (app.SoundVolume, app.MusicVolume));
+			Get<Toggle>(panel, "SoundToggle").isOn = true;
+			Get<Toggle>(panel, "MusicToggle").isOn = true;
+			Assert.Equal((1f, 1f), (app.SoundVolume, app.MusicVolume));
+
+			Assert.True(Get<Toggle>(panel, "EnglishToggle").isOn);
+			try
+			{
+				Get<Toggle>(panel, "RussianToggle").isOn = true;
+				Assert.Equal(("Russian", "Да", "Collect"), (Profile.Instance.AccountSettings.Localization, "Yes".Translate(), "Collect".Translate()));
+				Get<Toggle>(panel, "GermanToggle").isOn = true;
+				Assert.Equal("Yes", "Yes".Translate());
+			}
+			finally
+			{
+				// The language toggles' group would turn English off when another went on.
+				Get<Toggle>(panel, "EnglishToggle").isOn = false;
+				Get<Toggle>(panel, "EnglishToggle").isOn = true;
+			}
+			Assert.Equal("English", Profile.Instance.AccountSettings.Localization);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void SettingsPanelLogsInRenamesAndOpensSupportPages()
+		{
+			var panel = Settings();
+			var facebook = Get<Toggle>(panel, "FacebookToggle");
+			Assert.False(facebook.isOn);
+			Facebook.Unity.FB.TestUserId = "1001";
+			try
+			{
+				facebook.isOn = true;
+				Assert.True(MainManager.Instance.FacebookController.IsLoggedIn);
+				facebook.isOn = false;
+				Assert.False(MainManager.Instance.FacebookController.IsLoggedIn);
+			}
+			finally
+			{
+				Facebook.Unity.FB.TestUserId = null;
+			}
+
+			var name = MainManager.Instance.AnimalInfo.KeyWords.First(k => k.WordType == KeyWordType.Name);
+			string old = name.UserWord;
+			Assert.Equal(old, Get<InputField>(panel, "AnimalName").text);
+			var pet = MainManager.Instance.AnimalInfo;
+			int bones = pet.BonesCount;
+			Get<InputField>(panel, "AnimalName").text = "Rex";
+			Object.Destroy(panel.gameObject);
+			EngineHost.Frame();
+			Assert.Equal(("Rex", "Rex", bones - 1), (name.UserWord, Profile.Instance.AnimalInfoSettings.UserKeyWordName, pet.BonesCount));
+			name.UserWord = old;
+			pet.BonesCount = bones;
+
+			Application.OpenedUrls.Clear();
+			panel = Settings();
+			panel.SendSupportMail();
+			panel.OpenSitePage();
+			Assert.StartsWith("mailto:support@game-support.example?subject=Question%20to%20Dalrerio%20Team&body=", Application.OpenedUrls[0]);
+			Assert.Equal("https://facebook.com/DalrerioGame", Application.OpenedUrls[1]);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}

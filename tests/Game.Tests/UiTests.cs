@@ -130,6 +130,15 @@ namespace Game.Tests
 			return at.GetComponent<T>() ?? at.gameObject.AddComponent<T>();
 		}
 
+		static void Append(object owner, string field, string json)
+		{
+			var rows = Get<Array>(owner, field);
+			var more = Array.CreateInstance(rows.GetType().GetElementType(), rows.Length + 1);
+			rows.CopyTo(more, 0);
+			more.SetValue(JsonUtility.FromJson(json, more.GetType().GetElementType()), rows.Length);
+			Set(owner, field, more);
+		}
+
 		static void Tap(Button button) => button.OnPointerClick(null);
 
 		static GameObject Board => (GameObject)FieldOf(typeof(MessageBoardManager), "m_activeView").GetValue(Boards);
@@ -460,6 +469,80 @@ namespace Game.Tests
 			Assert.StartsWith("mailto:support@game-support.example?subject=Question%20to%20Dalrerio%20Team&body=", Application.OpenedUrls[0]);
 			Assert.Equal("https://facebook.com/DalrerioGame", Application.OpenedUrls[1]);
 			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		// ---- shares (§14)
+
+		[Fact]
+		public void HolidayOfferBoardKeepsAReminderAndIsBoughtOnlyWhenPaid()
+		{
+			var now = DateTime.Now;
+			var offers = JsonUtility.FromJson<SharesInfoBalance>("{\"m_infos\":[{\"m_sharesType\":\"Holiday\",\"m_sharesName\":\"Haloween\",\"m_originalPrice\":\"HaloweenPackage\","
+				+ "\"m_startDate\":{\"m_day\":" + (now.Day - 1) + ",\"m_month\":" + (now.Month - 1) + "},\"m_duration\":{\"m_seconds\":259200},\"m_bonus\":{\"m_coinCount\":50,\"m_boneCount\":10}}]}");
+			var balance = BalanceManager.Instance;
+			var store = SingletonGameObjectManual<PurchaseManager>.Instance;
+			var inapps = Get<ShopInAppItemsBalance>(balance, "m_inappsItems");
+			var shop = typeof(BalanceManager).GetProperty("ShopBalance");
+			var (savedOffers, savedProducts, savedPrices, savedShop) = (balance.SharesBalance, Get<Array>(store, "m_profuctInfos"), Get<Array>(inapps, "m_itemInfos"), balance.ShopBalance);
+			Set(balance, "m_sharesContainer", offers);
+			Append(store, "m_profuctInfos", "{\"m_purchaseProductType\":\"HaloweenPackage\",\"m_productId\":\"halloween_pack\"}");
+			Append(inapps, "m_itemInfos", "{\"m_productType\":\"HaloweenPackage\",\"m_count\":1,\"m_price\":2.99}");
+			shop.SetValue(balance, new ShopItemsBalance(inapps));
+			Call(store, "Init");
+			EngineHost.Frame();
+			int coins = MainManager.Instance.AccountInfo.TamabuksCount;
+			try
+			{
+				var loader = Scene<SharesBoardLoader>("SharesLoader");
+				var badge = Get<SharesNotification>(loader, "m_notification");
+				EngineHost.Frame();
+				Assert.False(badge.gameObject.activeSelf);
+				loader.OnMainHUDShowed();
+				EngineHost.RunFrames(3);
+				var board = loader.GetComponentInChildren<SharesBoard>();
+				Assert.Equal("Halloween treats for your pet!", Get<Text>(board, "m_headline").text);
+				Assert.StartsWith("02d:", Get<Text>(board, "m_timer").text);
+				Assert.True(Tutorial.SharesShownTime.ContainsKey("Haloween"));
+
+				Tap(Get<Button>(board, "m_buyButton"));
+				EngineHost.Frame();
+				Assert.True(board && !Tutorial.SharesAcceptTime.ContainsKey("Haloween"));
+				Tap(Get<Button>(board, "m_closeButton"));
+				EngineHost.Frame();
+				Assert.False(board);
+				Assert.True(badge.gameObject.activeSelf);
+
+				// A restart within two days keeps the reminder; tapping it reopens the board.
+				Object.Destroy(loader.gameObject);
+				EngineHost.Frame();
+				loader = Scene<SharesBoardLoader>("SharesLoader");
+				badge = Get<SharesNotification>(loader, "m_notification");
+				EngineHost.Frame();
+				Assert.True(badge.gameObject.activeSelf);
+				Tap(Get<Button>(badge, "m_button"));
+				EngineHost.RunFrames(3);
+				board = loader.GetComponentInChildren<SharesBoard>();
+
+				UnityEngine.Purchasing.StandInStore.PayNextPurchases = true;
+				Tap(Get<Button>(board, "m_buyButton"));
+				GameWorld.RunUntil(() => !board, 2);
+				Assert.True(Tutorial.SharesAcceptTime.ContainsKey("Haloween"));
+				Assert.Equal(coins + 50, MainManager.Instance.AccountInfo.TamabuksCount);
+				Assert.False(badge.gameObject.activeSelf);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				UnityEngine.Purchasing.StandInStore.PayNextPurchases = false;
+				Set(balance, "m_sharesContainer", savedOffers);
+				Set(store, "m_profuctInfos", savedProducts);
+				Set(inapps, "m_itemInfos", savedPrices);
+				shop.SetValue(balance, savedShop);
+				Call(store, "Init");
+				EngineHost.Frame();
+				Tutorial.SharesShownTime.Remove("Haloween");
+				Tutorial.SharesAcceptTime.Remove("Haloween");
+			}
 		}
 	}
 }

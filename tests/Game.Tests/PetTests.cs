@@ -320,13 +320,15 @@ namespace Game.Tests
 			button.onClick.Invoke();
 			Assert.Equal(AnimalBehaviourType.Denied, pet.CurrentBehaviour.BehaviourType);
 			Assert.Empty(EngineHost.Exceptions);
-			// At the refusal's end the PlayDenial check board is asked for (its views are the message
-			// board's data); its "don't show again" box, ticked, turns the notice off.
-			var board = typeof(MessageBoardManager).GetField("m_confirmBool", BindingFlags.Instance | BindingFlags.NonPublic);
-			board.SetValue(MessageBoardManager.Instance, null);
-			GameWorld.RunUntil(() => board.GetValue(MessageBoardManager.Instance) != null, 5);
+			// At the refusal's end the PlayDenial check board shows; its "don't show again" box,
+			// ticked, turns the notice off.
+			GameWorld.RunUntil(() => MessageBoardManager.Instance.IsShowing, 5);
+			Assert.Equal(MessageBoardType.PlayDenial, MessageBoardManager.Instance.CurrentMsgType);
 			Assert.Equal(1, Info[ToyType.Ball]);
-			((Action<bool>)board.GetValue(MessageBoardManager.Instance))(true);
+			var board = (GameObject)typeof(MessageBoardManager).GetField("m_activeView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MessageBoardManager.Instance);
+			board.transform.Find("CheckMark").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+			board.transform.Find("Ok").GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+			Assert.False(MessageBoardManager.Instance.IsShowing);
 			Assert.False(Profile.Instance.TutorialSettings.IsNeedShowPlayDenial);
 		}
 

@@ -26,6 +26,9 @@ namespace Game.Tests
 		{
 			GameWorld.Boot();
 			EngineHost.Exceptions.Clear();
+			// A board another test's menu raised (the returning player's nanny message) is closed.
+			if (Boards.IsShowing)
+				Call(Boards, "OnAndroidBackButtonPressed");
 			UnityDefaults(BalanceManager.Instance, 2);
 			if (Get<Array>(BalanceManager.Instance.FoodBalance, "m_foodItems").Length == 0)
 			{

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using WelmeTix;
+using Xunit;
+using Assert = Xunit.Assert;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+	/// <summary>The room designer, education and voice-command jobs, through the objects their scenes hold.</summary>
+	public class RoomEducationTests
+	{
+		public RoomEducationTests()
+		{
+			GameWorld.Boot();
+		}
+
+		static AccountInfo Account => MainManager.Instance.AccountInfo;
+		static AnimalInfo Animal => MainManager.Instance.AnimalInfo;
+		static RoomSettings Room => Profile.Instance.RoomSettings;
+		static string ActiveScene => SceneManager.GetActiveScene().name;
+
+		static T Get<T>(object o, string field) => ShopTests.Get<T>(o, field);
+
+		static void Set(object o, string field, object value)
+		{
+			for (var t = o.GetType(); t != null; t = t.BaseType)
+			{
+				var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+				if (f != null) { f.SetValue(o, value); return; }
+			}
+			throw new MissingFieldException(o.GetType().Name, field);
+		}
+
+		static object Call(object o, string method, params object[] args) =>
+			o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
+
+		static void Tap(Button button) => button.OnPointerClick(null);
+
+		static void SetCoins(int coins) => Account.AddCoins(coins - Account.TamabuksCount, CoinSourceType.DailyReward);
+
+		/// <summary>
+		/// A scene object as the scene holds it: built inactive, its serialized references filled with child
+		/// objects (UI objects, so rect transforms), then <paramref name="fill"/> sets the ones the scene links.
+		/// </summary>
+		static T Scene<T>(string name, Action<T> fill = null) where T : Component
+		{
+			var go = new GameObject(name);
+			go.SetActive(false);
+			go.AddComponent<RectTransform>();
+			var c = go.AddComponent<T>();
+			AutoFill(c, 3);
+			fill?.Invoke(c);
+			return c;
+		}
+
+		static void AutoFill(Component c, int depth)
+		{
+			for (var t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					var ft = f.FieldType;
+					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(c) is Object o && o || depth == 0 || ft.IsAbstract
+						|| !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)))
+						continue;
+					var child = new GameObject(f.Name.StartsWith("m_") ? f.Name.Substring(2) : f.Name);
+					child.AddComponent<RectTransform>();
+					child.transform.SetParent(c.transform, false);
+					if (ft == typeof(GameObject)) { f.SetValue(c, child); continue; }
+					if (typeof(Selectable).IsAssignableFrom(ft)) child.AddComponent<Image>();
+					var sub = child.AddComponent(ft);
+					if (sub is Selectable selectable) selectable.targetGraphic = child.GetComponent<Image>();
+					f.SetValue(c, sub);
+					AutoFill(sub, depth - 1);
+				}
+		}
+
+		#region Room designer
+
+		sealed class Designer
+		{
+			public RoomDesignerPanel Panel;
+			public RoomDesignerView View;
+			public RoomDesignApplyer Applyer;
+			public GameObject Room;
+			public List<RoomPropPreview> Previews => Get<List<RoomPropPreview>>(View, "m_propsPreviews");
+			public Button Buy => Get<Button>(View, "m_buyButton");
+			public Button Apply => Get<Button>(View, "m_applyButton");
+			public void Tab(string tab) { Tap(Get<TabButton>(View, tab)); EngineHost.Frame(); }
+			public void Pick(int index) => Tap(Get<Button>(Previews[index], "m_button"));
+		}
+
+		/// <summary>Opens the designer from the AR room's menu button and builds what its scene holds.</summary>
+		static Designer OpenDesigner()
+		{
+			var menu = new GameObject("MainGameUI");
+			menu.SetActive(false);
+			Call(menu.AddComponent<GameMenuUI>(), "OnDesignerButtonClicked");
+			EngineHost.Frame();
+			Assert.Equal(SceneNames.ARRoomDesigner.ToString(), ActiveScene);
+
+			var d = new Designer { Room = new GameObject("Room") };
+			d.Applyer = Scene<RoomDesignApplyer>("Applyer", a => Set(a, "m_roomRoot", d.Room));
+			d.View = Scene<RoomDesignerView>("DesignerView", v => Set(v, "m_applyer", d.Applyer));
+			Get<RoomPropPreview>(d.View, "m_propPreviewPrototype").gameObject.SetActive(false);
+			d.Panel = Scene<RoomDesignerPanel>("DesignerPanel", p =>
+			{
+				Set(p, "m_room", d.Room);
+				Set(p, "m_applyer", d.Applyer);
+				Set(p, "m_designerView", d.View);
+			});
+			d.View.gameObject.SetActive(true);
+			d.Applyer.gameObject.SetActive(true);
+			d.Panel.gameObject.SetActive(true);
+			EngineHost.RunFrames(2);
+			return d;
+		}
+
+		static void RestoreRoom(Dictionary<RoomPropCategory, int> selected)
+		{
+			foreach (var kv in selected) Room.SelectedRoomProps[kv.Key] = kv.Value;
+			foreach (var bought in Room.BoughtRoomProps.Values) bought.RemoveAll(i => i != RoomSettings.DefaultSelectedRoomProp);
+		}
+
+		[Fact]
+		public void DesignTheRoomAndSeeItInTheARRoom()
+		{
+			var selected = new Dictionary<RoomPropCategory, int>(Room.SelectedRoomProps);
+			SetCoins(120);
+			try
+			{
+				var d = OpenDesigner();
+				Assert.True(d.View.gameObject.activeSelf && d.Room.activeSelf);
+				Assert.Equal("Wall00", Get<MeshRenderer>(d.Applyer, "m_walls").material.name);
+
+				d.Tab("m_wallButton");
+				Assert.True(d.Apply.gameObject.activeSelf);
+				Assert.False(d.Apply.interactable);
+				d.Pick(1);
+				Assert.Equal("Wall01", Get<MeshRenderer>(d.Applyer, "m_walls").material.name);
+				Tap(d.Buy);
+				d.Tab("m_windowButton");
+				d.Pick(1);
+				Assert.Equal("60", Get<Text>(d.View, "m_priceText").text);
+				Tap(d.Buy);
+				Assert.Equal((10, "10"), (Account.TamabuksCount, Get<Text>(d.View, "m_coinText").text));
+
+				// Too dear now: the buy button stays off and a tap buys nothing.
+				d.Tab("m_leftGroupButton");
+				d.Pick(1);
+				Assert.False(d.Buy.interactable);
+				Tap(d.Buy);
+				Assert.Equal(10, Account.TamabuksCount);
+				Assert.Equal(new[] { 0, 1 }, Room.BoughtRoomProps[RoomPropCategory.Wall]);
+				Assert.Equal((1, 1, 0), (Room.SelectedRoomProps[RoomPropCategory.Wall], Room.SelectedRoomProps[RoomPropCategory.Window], Room.SelectedRoomProps[RoomPropCategory.GroupLeft]));
+
+				Tap(Get<Button>(d.View, "m_backButton"));
+				GameWorld.RunUntil(() => ActiveScene == SceneNames.ARRoom.ToString());
+
+				// The AR room dresses itself with the saved design.
+				var applyer = Scene<RoomDesignApplyer>("Applyer");
+				applyer.gameObject.SetActive(true);
+				EngineHost.Frame();
+				Assert.Equal("Wall01", Get<MeshRenderer>(applyer, "m_walls").material.name);
+				Assert.Equal("Window01", Get<MeshFilter>(applyer, "m_windowFilter").mesh.name);
+				Assert.Equal("Board", Get<MeshFilter>(applyer, "m_groupLeftFilter").mesh.name);
+				Assert.True(Get<GameObject>(applyer, "m_roomRoot").activeSelf);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				RestoreRoom(selected);
+			}
+		}
+
+		#endregion
+	}
+}

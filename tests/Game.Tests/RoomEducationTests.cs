@@ -37,8 +37,14 @@ namespace Game.Tests
 			throw new MissingFieldException(o.GetType().Name, field);
 		}
 
-		static object Call(object o, string method, params object[] args) =>
-			o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
+		static object Call(object o, string method, params object[] args)
+		{
+			for (var t = o.GetType(); ; t = t.BaseType)
+			{
+				var m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+				if (m != null) return m.Invoke(o, args);
+			}
+		}
 
 		static void Tap(Button button) => button.OnPointerClick(null);
 
@@ -175,6 +181,149 @@ namespace Game.Tests
 			finally
 			{
 				RestoreRoom(selected);
+			}
+		}
+
+		[Fact]
+		public void ShopFromInsideTheDesignerAndComeBack()
+		{
+			var d = OpenDesigner();
+			var windows = GameWorld.Build<WindowController>();
+			Tap(Get<Button>(d.Panel, "m_shopButton"));
+			EngineHost.RunFrames(3);
+			var shop = (ShopPanel)windows.CurrentWindow;
+			Assert.Equal(WindowName.ShopPanel, shop.WindowName);
+			Assert.False(d.View.gameObject.activeSelf || d.Room.activeSelf);
+
+			Tap(Get<Button>(shop, "m_backButton"));
+			EngineHost.Frame();
+			Assert.Null(windows.CurrentWindow);
+			Assert.True(d.View.gameObject.activeSelf && d.Room.activeSelf);
+
+			Call(d.View, "OnEscapeButtonPressed");
+			GameWorld.RunUntil(() => ActiveScene == SceneNames.ARRoom.ToString());
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		#endregion
+
+		#region Education
+
+		sealed class Education
+		{
+			public EducationPanel Panel;
+			public AnimalSpeechRecognizer Mic;
+			public EducationInstitutionView[] Views;
+			public EducationThing Thing(int view, KeyWordType word) =>
+				Get<EducationThing[]>(Views[view], "m_stickers").Single(t => Get<KeyWordType>(t, "m_keyWord") == word);
+
+			/// <summary>Taps a word card; its opening animation's end event follows.</summary>
+			public void Open(EducationThing thing)
+			{
+				Tap(Get<Button>(thing, "m_button"));
+				Call(thing, "OnSelectFinished");
+			}
+
+			/// <summary>The player says <paramref name="word"/> after a tap on the microphone.</summary>
+			public void Say(string word)
+			{
+				KKSpeech.SpeechRecognizer.FeedText(word);
+				Tap(Mic.Button);
+				EngineHost.Frame();
+			}
+
+			/// <summary>The view's back button closes the open card; its closing animation's end event follows.</summary>
+			public void Close(int view, EducationThing thing)
+			{
+				Tap(Get<Button>(Views[view], "m_backButton"));
+				Call(thing, "OnDeselectFinished");
+			}
+		}
+
+		static T Institution<T>(AnimalSpeechRecognizer mic, int level, params KeyWordType[] words) where T : EducationInstitutionView
+		{
+			return Scene<T>(typeof(T).Name, v =>
+			{
+				Set(v, "m_recognizer", mic);
+				Set(v, "m_requiredLevel", level);
+				Set(v, "m_stickers", words.Select(w =>
+				{
+					var thing = Scene<EducationSticker>(w.ToString(), t => Set(t, "m_keyWord", w));
+					thing.transform.SetParent(v.transform, false);
+					thing.gameObject.SetActive(true);
+					return (EducationThing)thing;
+				}).ToArray());
+			});
+		}
+
+		/// <summary>Loads the education scene as the menu's button does and builds what the scene holds.</summary>
+		static Education OpenEducation()
+		{
+			LoadManager.LoadLevelFromLoader(SceneNames.Education, 15f);
+			GameWorld.RunUntil(() => ActiveScene == SceneNames.Education.ToString());
+			var e = new Education { Mic = Scene<AnimalSpeechRecognizer>("Micro") };
+			var college = Institution<EducationCollegeView>(e.Mic, 5, KeyWordType.Dance1, KeyWordType.DanceFull);
+			Set(college, "m_comboThing", Get<EducationThing[]>(college, "m_stickers")[1]);
+			e.Views = new EducationInstitutionView[]
+			{
+				Institution<EducationNurseryView>(e.Mic, 0, KeyWordType.Eat, KeyWordType.Night),
+				Institution<EducationSchoolView>(e.Mic, 3, KeyWordType.Bark, KeyWordType.SitDown),
+				college,
+			};
+			e.Panel = Scene<EducationPanel>("Education", p =>
+			{
+				Set(p, "m_recognizer", e.Mic);
+				Set(p, "m_views", e.Views);
+			});
+			e.Mic.gameObject.SetActive(true);
+			foreach (var view in e.Views) view.gameObject.SetActive(true);
+			e.Panel.gameObject.SetActive(true);
+			EngineHost.Frame();
+			return e;
+		}
+
+		static void Forget(params KeyWordType[] words)
+		{
+			int bones = Animal.BonesCount;
+			foreach (var word in words) Animal.GetKeyWord(word).UserWord = string.Empty;
+			Animal.BonesCount = bones;
+		}
+
+		[Fact]
+		public void TeachTheDogWordsThroughTheMicrophone()
+		{
+			Animal.BonesCount = 5;
+			try
+			{
+				var e = OpenEducation();
+				Assert.Equal("5", Get<Text>(e.Panel, "m_bonesCount").text);
+				var eat = e.Thing(0, KeyWordType.Eat);
+				e.Open(eat);
+				Assert.True(e.Mic.IsInteractable);
+				e.Say("Food");
+				Assert.True(Get<Image>(e.Views[0], "m_checkMark").gameObject.activeSelf);
+				e.Close(0, eat);
+
+				// A word another card already has is refused; a new one is taken.
+				var night = e.Thing(0, KeyWordType.Night);
+				e.Open(night);
+				e.Say("food");
+				Assert.False(Get<Image>(e.Views[0], "m_checkMark").gameObject.activeSelf);
+				e.Say("Sleep");
+				e.Close(0, night);
+
+				Assert.Equal(("food", "sleep"), (Animal.GetKeyWord(KeyWordType.Eat).UserWord, Animal.GetKeyWord(KeyWordType.Night).UserWord));
+				Assert.Equal(("food", "sleep"), (Profile.Instance.AnimalInfoSettings.UserKeyWordEat, Profile.Instance.AnimalInfoSettings.UserKeyWordNight));
+				Assert.Equal((5 - 1 - 2, "2"), (Animal.BonesCount, Get<Text>(e.Panel, "m_bonesCount").text));
+				Assert.Equal("food", Get<Text>(eat, "m_userWord").text);
+
+				Tap(Get<Button>(e.Views[0], "m_backButton"));
+				GameWorld.RunUntil(() => ActiveScene == LoadManager.MainSceneName.ToString());
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				Forget(KeyWordType.Eat, KeyWordType.Night);
 			}
 		}
 

@@ -51,8 +51,8 @@ namespace Game.Tests
 		static void SetCoins(int coins) => Account.AddCoins(coins - Account.TamabuksCount, CoinSourceType.DailyReward);
 
 		/// <summary>
-		/// A scene object as the scene holds it: built inactive, its serialized references filled with child
-		/// objects (UI objects, so rect transforms), then <paramref name="fill"/> sets the ones the scene links.
+		/// A scene object as the scene holds it: built inactive, <paramref name="fill"/> sets the references the
+		/// scene links, and the other serialized references get child objects (UI objects, so rect transforms).
 		/// </summary>
 		static T Scene<T>(string name, Action<T> fill = null) where T : Component
 		{
@@ -60,8 +60,8 @@ namespace Game.Tests
 			go.SetActive(false);
 			go.AddComponent<RectTransform>();
 			var c = go.AddComponent<T>();
-			AutoFill(c, 3);
 			fill?.Invoke(c);
+			AutoFill(c, 3);
 			return c;
 		}
 
@@ -246,13 +246,15 @@ namespace Game.Tests
 			{
 				Set(v, "m_recognizer", mic);
 				Set(v, "m_requiredLevel", level);
-				Set(v, "m_stickers", words.Select(w =>
+				var things = words.Select(w =>
 				{
 					var thing = Scene<EducationSticker>(w.ToString(), t => Set(t, "m_keyWord", w));
 					thing.transform.SetParent(v.transform, false);
 					thing.gameObject.SetActive(true);
 					return (EducationThing)thing;
-				}).ToArray());
+				}).ToArray();
+				Set(v, "m_stickers", things);
+				if (v is EducationCollegeView) Set(v, "m_comboThing", things.Last());
 			});
 		}
 
@@ -263,7 +265,6 @@ namespace Game.Tests
 			GameWorld.RunUntil(() => ActiveScene == SceneNames.Education.ToString());
 			var e = new Education { Mic = Scene<AnimalSpeechRecognizer>("Micro") };
 			var college = Institution<EducationCollegeView>(e.Mic, 5, KeyWordType.Dance1, KeyWordType.DanceFull);
-			Set(college, "m_comboThing", Get<EducationThing[]>(college, "m_stickers")[1]);
 			e.Views = new EducationInstitutionView[]
 			{
 				Institution<EducationNurseryView>(e.Mic, 0, KeyWordType.Eat, KeyWordType.Night),
@@ -324,6 +325,108 @@ namespace Game.Tests
 			finally
 			{
 				Forget(KeyWordType.Eat, KeyWordType.Night);
+			}
+		}
+
+		static void PressBoardOk()
+		{
+			var board = Get<GameObject>(MessageBoardManager.Instance, "m_activeView");
+			Tap(Get<Button>(board.GetComponent<MessageBoardView>(), "m_okButton"));
+		}
+
+		[Fact]
+		public void SchoolAndCollegeOpenAtTheirLevels()
+		{
+			int level = Animal.AnimalLevel;
+			Animal.BonesCount = 10;
+			try
+			{
+				Animal.AnimalLevel = 2;
+				var e = OpenEducation();
+				var left = Get<Button>(e.Panel, "m_leftButton");
+				var right = Get<Button>(e.Panel, "m_rightButton");
+				Assert.False(left.interactable);
+				Tap(right);
+				Call(e.Views[0], "OnDisapearenceFinished");
+				EngineHost.Frame();
+				Assert.True(e.Views[1].gameObject.activeSelf && !e.Views[0].gameObject.activeSelf);
+
+				var bark = e.Thing(1, KeyWordType.Bark);
+				Tap(Get<Button>(bark, "m_button"));
+				Assert.Equal(MessageBoardType.EducationNotEnoughLevelSchool, MessageBoardManager.Instance.CurrentMsgType);
+				Assert.Null(Get<EducationThing>(e.Views[1], "m_selectedSticker"));
+				PressBoardOk();
+				Animal.AnimalLevel = 5;
+				e.Open(bark);
+				Assert.Same(bark, Get<EducationThing>(e.Views[1], "m_selectedSticker"));
+				e.Close(1, bark);
+
+				Tap(right);
+				Call(e.Views[1], "OnDisapearenceFinished");
+				EngineHost.Frame();
+				Assert.False(right.interactable);
+				// The whole dance needs its parts first.
+				Tap(Get<Button>(e.Thing(2, KeyWordType.DanceFull), "m_button"));
+				Assert.Equal(MessageBoardType.EducationNeedLearnPrevious, MessageBoardManager.Instance.CurrentMsgType);
+				PressBoardOk();
+				Tap(Get<Button>(e.Thing(2, KeyWordType.Dance1), "m_button"));
+				Assert.Equal(KeyWordType.Dance1, Get<EducationThing>(e.Views[2], "m_selectedSticker").KeyWordType);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				Animal.AnimalLevel = level;
+				LoadManager.LoadLevelFromLoader(LoadManager.MainSceneName);
+				GameWorld.RunUntil(() => ActiveScene == LoadManager.MainSceneName.ToString());
+			}
+		}
+
+		[Fact]
+		public void TheNurseryTutorialTeachesTheFirstWord()
+		{
+			var tutorial = MainManager.Instance.TutorialStateInfo;
+			Profile.Instance.TutorialSettings.IsNurseryEducationCompleted = false;
+			Animal.BonesCount = 3;
+			try
+			{
+				var e = OpenEducation();
+				var nursery = e.Views[0];
+				var tutor = Scene<EducationNurseryTutorial>("NurseryTutorial", t =>
+				{
+					Set(t, "m_educPanel", e.Panel);
+					Set(t, "m_nursery", nursery);
+					Set(t, "m_backButton", Get<Button>(nursery, "m_backButton"));
+					Set(t, "m_micro", (RectTransform)e.Mic.transform);
+				});
+				tutor.gameObject.SetActive(true);
+				EngineHost.Frame();
+				var sticker = Get<TutorialSticker>(tutor, "m_sticker");
+				Func<string> says = () => Get<Text>(sticker, "m_stickerText").text;
+				Func<string, string> phrase = key => LocalizationService.Instance.GetTextByKey(key);
+				Assert.True(tutor.IsActive && sticker.gameObject.activeSelf);
+				Assert.False(e.Panel.IsSwipeAvailable);
+				Assert.Equal(phrase("educTutor_5"), says());
+
+				e.Open(e.Thing(0, KeyWordType.Eat));
+				Assert.Equal(phrase("educTutor_4"), says());
+				Assert.Same(Get<RectTransform>(sticker, "m_activeObjectRoot"), e.Mic.transform.parent);
+				// Silence: the microphone's spin runs out and the tutorial asks again.
+				Tap(e.Mic.Button);
+				GameWorld.RunUntil(() => says() == phrase("educTutor_6"), 15);
+				e.Say("Food");
+				Assert.Equal(phrase("educTutor_3"), says());
+
+				Tap(Get<Button>(sticker, "m_clickBackground"));
+				GameWorld.RunUntil(() => ActiveScene == LoadManager.MainSceneName.ToString());
+				Assert.Equal("food", Profile.Instance.AnimalInfoSettings.UserKeyWordEat);
+				Assert.Equal((KeyWordType.Eat, false, 2), (tutorial.LearntEducationWordType, tutorial.IsNurseryEducationSkipped, Animal.BonesCount));
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				Forget(KeyWordType.Eat);
+				tutorial.LearntEducationWordType = KeyWordType.None;
+				Profile.Instance.TutorialSettings.IsNurseryEducationCompleted = true;
 			}
 		}
 

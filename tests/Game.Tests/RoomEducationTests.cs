@@ -431,5 +431,34 @@ namespace Game.Tests
 		}
 
 		#endregion
+
+		#region Dressing
+
+		[Fact]
+		public void GrowingOldCarriesTheAdultClothesOver()
+		{
+			var (level, max, age, sex, exp) = (Animal.AnimalLevel, Animal.MaxAnimalLevel, Animal.AnimalAge, Animal.AnimalSex, Animal.AnimalExperience);
+			var owned = new[] { AnimalDressType.BlueShirt, AnimalDressType.Leather, AnimalDressType.Heart };
+			var carried = new[] { AnimalDressType.BlueShirtOld, AnimalDressType.LeatherOld, AnimalDressType.Heart + 100 };
+			try
+			{
+				(Animal.AnimalLevel, Animal.AnimalAge, Animal.AnimalSex) = (29, AnimalAge.Adult, AnimalSex.Male);
+				foreach (var dress in owned) Animal[dress] = true;
+				for (int i = 0; i < 1000 && Animal.AnimalLevel < 30; i++)
+					ExperienceManager.Instance.AddExperience(ExperienceType.Action);
+
+				Assert.Equal(AnimalAge.Old, Animal.AnimalAge);
+				// A female dress a male dog happens to own is not carried over.
+				Assert.Equal(new[] { true, true, false }, carried.Select(d => Animal[d]));
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				foreach (var dress in owned.Concat(carried)) Animal[dress] = false;
+				(Animal.AnimalLevel, Animal.MaxAnimalLevel, Animal.AnimalAge, Animal.AnimalSex, Animal.AnimalExperience) = (level, max, age, sex, exp);
+			}
+		}
+
+		#endregion
 	}
 }

@@ -26,9 +26,11 @@ namespace Game.Tests
 		{
 			GameWorld.Boot();
 			EngineHost.Exceptions.Clear();
-			// A board another test's menu raised (the returning player's nanny message) is closed.
-			if (Boards.IsShowing)
-				Call(Boards, "OnAndroidBackButtonPressed");
+			// A board another test left is closed; the returning player's nanny message counts as seen
+			// and no level-up reward waits, so the menus built here show what the test is about.
+			Boards.TryCloseMessage();
+			Profile.Instance.AnimalInfoSettings.IsDogNannyActive = true;
+			ExperienceManager.Instance.LevelChangedFlag = false;
 			UnityDefaults(BalanceManager.Instance, 2);
 			if (Get<Array>(BalanceManager.Instance.FoodBalance, "m_foodItems").Length == 0)
 			{
@@ -251,7 +253,7 @@ namespace Game.Tests
 			{
 				Call(pets, "OnAnimalBehaviourEnded", AnimalBehaviourType.GivePaw);
 				Call(pets, "OnAnimalBehaviourEnded", AnimalBehaviourType.Somersault);
-				Assert.False(Boards.IsShowing);
+				Assert.Equal(MessageBoardType.Unknown, Boards.CurrentMsgType);
 				Call(pets, "OnAnimalBehaviourEnded", AnimalBehaviourType.GivePaw);
 				Assert.Equal(MessageBoardType.RateOnStore, Boards.CurrentMsgType);
 				Assert.Equal(5, Tutorial.GivePawRateTriesCount);

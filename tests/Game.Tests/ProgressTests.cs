@@ -35,6 +35,69 @@ namespace Game.Tests
 		static AnimalInfo Info => MainManager.Instance.AnimalInfo;
 		static AccountInfo Account => MainManager.Instance.AccountInfo;
 
+		T Build<T>(string name = null) where T : Component
+		{
+			var c = GameWorld.Build<T>(name);
+			built.Add(c.gameObject);
+			return c;
+		}
+
+		// ---- experience and levels (§11)
+
+		[Fact]
+		public void LevelUpOpensTheMapThenTheRewardPopupThatGrantsTheLevelsReward()
+		{
+			var settings = Profile.Instance.AnimalInfoSettings;
+			var saved = (Info.AnimalLevel, Info.MaxAnimalLevel, Info.AnimalAge, Info.AnimalExperience, settings.IsAgePermanent, Profile.Instance.TutorialSettings[TutorialStateType.T_21]);
+			var windows = Build<WindowController>();
+			var menu = Build<UnityEngine.UI.GraphicRaycaster>("MainGameUI");
+			try
+			{
+				(Info.AnimalLevel, Info.AnimalAge, Info.AnimalExperience, settings.IsAgePermanent) = (4, AnimalAge.Puppy, 100, false);
+				Profile.Instance.TutorialSettings[TutorialStateType.T_21] = false;
+				int coins = Account.TamabuksCount, bones = Info.BonesCount, potions = Info[(PotionType)2];
+				ExperienceManager.Instance.AddExperience(ExperienceType.Action); // 110 of 105
+				Assert.Equal((5, 5, true), (Info.AnimalLevel, Info.AnimalExperience, ExperienceManager.Instance.LevelChangedFlag));
+
+				GameWorld.RunUntil(() => windows.CurrentWindow != null, 1);
+				var map = Assert.IsType<ExperienceLevelUI>(windows.CurrentWindow);
+				Assert.False(map.transform.Find("Profile").GetComponent<UnityEngine.UI.Button>().enabled);
+				map.OpenLegalPanel();
+				var legal = map.GetComponentInChildren<LegalPanelView>();
+				Assert.Equal("Privacy policy and terms of use", legal.LegalText.text);
+				legal.Close();
+				EngineHost.Frame();
+				Assert.Null(map.GetComponentInChildren<LegalPanelView>());
+
+				// The map closes itself after 3 s and the reward popup grants level 5's reward.
+				GameWorld.RunUntil(() => windows.CurrentWindow is LevelRewardPopup, 4);
+				var popup = windows.CurrentWindow;
+				Assert.Equal((coins + 10, bones + 5, potions + 1), (Account.TamabuksCount, Info.BonesCount, Info[(PotionType)2]));
+				Assert.False(ExperienceManager.Instance.LevelChangedFlag);
+				Assert.Equal("5", popup.transform.Find("Level").GetComponent<UnityEngine.UI.Text>().text);
+				Assert.Equal("+10", popup.transform.Find("Rewards/Coins/Count").GetComponent<UnityEngine.UI.Text>().text);
+				popup.HideWindow();
+				Assert.Null(windows.CurrentWindow);
+				Assert.False(menu.enabled); // before the tutorial's step 21 the menu waits
+
+				// A permanent age stops experience at the last level of the age; else the dog grows up.
+				settings.IsAgePermanent = true;
+				(Info.AnimalLevel, Info.AnimalExperience) = (9, 295);
+				ExperienceManager.Instance.AddExperience(ExperienceType.Action);
+				Assert.Equal((9, 300, AnimalAge.Puppy), (Info.AnimalLevel, Info.AnimalExperience, Info.AnimalAge));
+				settings.IsAgePermanent = false;
+				ExperienceManager.Instance.AddExperience(ExperienceType.Action);
+				Assert.Equal((10, 10, AnimalAge.Teenager), (Info.AnimalLevel, Info.AnimalExperience, Info.AnimalAge));
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				(Info.AnimalLevel, Info.MaxAnimalLevel, Info.AnimalAge, Info.AnimalExperience, settings.IsAgePermanent, Profile.Instance.TutorialSettings[TutorialStateType.T_21]) = saved;
+				ExperienceManager.Instance.LevelChangedFlag = false;
+				windows.CloseCurrentWindow();
+			}
+		}
+
 		// ---- profile (§2)
 
 		[Fact]

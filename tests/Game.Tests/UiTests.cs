@@ -294,8 +294,8 @@ namespace Game.Tests
 		{
 			var windows = Windows();
 			int closed = 0;
-			windows.ShowWindow(WindowName.LevelMapPanel);
-			windows.SubscrideOnWindowClose(WindowName.LevelMapPanel, () => closed++);
+			windows.ShowWindow(WindowName.UnpackingPanel);
+			windows.SubscrideOnWindowClose(WindowName.UnpackingPanel, () => closed++);
 			windows.ShowNextWindow(WindowName.DailyQuestPanel);
 			var map = windows.CurrentWindow;
 			map.HideWindow();
@@ -304,7 +304,7 @@ namespace Game.Tests
 			Assert.False(map);
 
 			// The close list is emptied by a close; a direct ShowWindow drops a queued one.
-			windows.ShowNextWindow(WindowName.LevelMapPanel);
+			windows.ShowNextWindow(WindowName.UnpackingPanel);
 			windows.ShowWindow(WindowName.DailyQuestPanel);
 			windows.CloseCurrentWindow();
 			windows.CloseCurrentWindow();

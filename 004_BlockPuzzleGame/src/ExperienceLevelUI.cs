@@ -121,6 +121,8 @@ public class ExperienceLevelUI : WindowBehavior
             group.EventGroupOpened -= OnGroupOpened;
         }
 
+        // A map destroyed without HideWindow (scene change, window closed by the controller) leaves no back listener.
+        AndroidBackButtonListener.Instance.PopListener(OnEscapeButtonPressed);
         m_avatarContainer.SaveCache();
         m_avatarContainer.DeInit();
         m_sound.StopMusic();

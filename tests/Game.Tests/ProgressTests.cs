@@ -98,6 +98,70 @@ namespace Game.Tests
 			}
 		}
 
+		// ---- daily reward (§12)
+
+		static void Tap(Component window, string path) => window.transform.Find(path).GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+
+		[Fact]
+		public void TheDailyRewardIsGivenOnceADayAndAMissedDayIsWonBackByAnAdOrLost()
+		{
+			var daily = Profile.Instance.DailyRewardSettings;
+			var saved = (daily.DayNum, daily.WeekNum, daily.FirstDayUse, daily.LastCompleteDay, daily.isWatchVideoUsed);
+			var windows = Build<WindowController>();
+			Component Open()
+			{
+				windows.ShowWindow(WindowName.DailyRewardPanel);
+				EngineHost.Frame();
+				return windows.CurrentWindow;
+			}
+			void DaysPass(int days) => (daily.FirstDayUse, daily.LastCompleteDay) = (daily.FirstDayUse.AddDays(-days), daily.LastCompleteDay.AddDays(-days));
+			try
+			{
+				(daily.DayNum, daily.WeekNum, daily.LastCompleteDay) = (0, 1, DateTime.Now.AddDays(-1));
+				int coins = Account.TamabuksCount;
+				var panel = Open();
+				Assert.Equal((coins + 2, 1), (Account.TamabuksCount, daily.DayNum));
+				Assert.Equal("Day 1", panel.transform.Find("Root/Days/Day1/Day").GetComponent<UnityEngine.UI.Text>().text);
+				Assert.True(panel.transform.Find("Root/Days/Day1/CheckOk").gameObject.activeSelf);
+				Assert.False(panel.transform.Find("Root/Days/Day2/CheckOk").gameObject.activeSelf);
+				Tap(panel, "Root/Collect");
+				Assert.Null(windows.CurrentWindow);
+				Tap(Open(), "Root/Collect"); // the same day: nothing more
+				Assert.Equal(coins + 2, Account.TamabuksCount);
+
+				DaysPass(1);
+				Tap(Open(), "Root/Collect");
+				Assert.Equal((coins + 7, 2), (Account.TamabuksCount, daily.DayNum));
+
+				// A day missed: the streak is won back by a watched ad, not by a skipped one.
+				DaysPass(2);
+				panel = Open();
+				Assert.True(panel.transform.Find("Root/Restore/WatchVideo").gameObject.activeInHierarchy);
+				Assert.Equal(coins + 7, Account.TamabuksCount);
+				UnityEngine.Advertisements.Advertisement.NextResult = UnityEngine.Advertisements.ShowResult.Skipped;
+				Tap(panel, "Root/Restore/WatchVideo");
+				EngineHost.RunFrames(2);
+				Assert.Equal((coins + 7, 2), (Account.TamabuksCount, daily.DayNum));
+				UnityEngine.Advertisements.Advertisement.NextResult = UnityEngine.Advertisements.ShowResult.Finished;
+				Tap(panel, "Root/Restore/WatchVideo");
+				EngineHost.RunFrames(2);
+				Assert.Equal((coins + 14, 3), (Account.TamabuksCount, daily.DayNum));
+				Tap(panel, "Root/Collect");
+
+				// Missed and given up: the week starts again from its first day.
+				DaysPass(2);
+				Tap(Open(), "Root/Restore/Lose");
+				Assert.Equal((coins + 16, 1), (Account.TamabuksCount, daily.DayNum));
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				UnityEngine.Advertisements.Advertisement.NextResult = UnityEngine.Advertisements.ShowResult.Finished;
+				windows.CloseCurrentWindow();
+				(daily.DayNum, daily.WeekNum, daily.FirstDayUse, daily.LastCompleteDay, daily.isWatchVideoUsed) = saved;
+			}
+		}
+
 		// ---- profile (§2)
 
 		[Fact]

@@ -162,6 +162,51 @@ namespace Game.Tests
 			}
 		}
 
+		// ---- notifications (§16)
+
+		[Fact]
+		public void PausingSchedulesRemindersFromTheNeedsAndAMissedDailyReward()
+		{
+			var field = typeof(MainManager).GetField("m_notificationManager", BindingFlags.Instance | BindingFlags.NonPublic);
+			var daily = Profile.Instance.DailyRewardSettings;
+			var needs = Enum.GetValues(typeof(HappinessType)).Cast<HappinessType>().ToDictionary(t => t, Info.GetHappinessValue);
+			var saved = (field.GetValue(MainManager.Instance), Info.IsSleep(), Profile.Instance.TutorialSettings[TutorialStateType.T_23], daily.DayNum, daily.FirstDayUse, daily.LastCompleteDay);
+			var scheduled = UTNotifications.Manager.Instance.Scheduled;
+			static DateTime InDaytime(DateTime t) => t > t.Date.AddHours(20) ? t.Date.AddDays(1).AddHours(9) : t.Hour < 9 ? t.Date.AddHours(9) : t;
+			try
+			{
+				MainManager.Instance.InitNotificationManager(); // what the AR loader calls once notifications are allowed
+				foreach (var need in needs.Keys) Info.SetHappinessValue(need, 0.5f);
+				Info.SetSleep(false);
+				EngineHost.ApplicationPause(true);
+				EngineHost.ApplicationPause(false);
+				var sleepy = scheduled.Single(n => n.Id == 2); // half rested: in 2 + 2 hours, within the day
+				Assert.Equal(InDaytime(DateTime.Now.AddHours(4)), sleepy.TriggerAt, TimeSpan.FromMinutes(1));
+				Assert.Equal(("Dalrerio", "Your dog is getting sleepy."), (sleepy.Title, sleepy.Text));
+				Assert.Single(scheduled, n => n.Id >= 5 && n.Id <= 7);
+				Assert.All(scheduled, n => Assert.InRange(n.TriggerAt.TimeOfDay, TimeSpan.FromHours(9), TimeSpan.FromHours(20)));
+
+				// Asleep, with yesterday's daily reward missed: a walk reminder and tomorrow's streak reminders only.
+				Info.SetSleep(true);
+				Info.SetHappinessValue(HappinessType.Toilet, 0f);
+				Profile.Instance.TutorialSettings[TutorialStateType.T_23] = true;
+				(daily.DayNum, daily.FirstDayUse, daily.LastCompleteDay) = (2, DateTime.Now.AddDays(-3), DateTime.Now.AddDays(-2));
+				EngineHost.ApplicationPause(true);
+				EngineHost.ApplicationPause(false);
+				Assert.Equal(InDaytime(DateTime.Now.AddHours(1)), scheduled.Single(n => n.Id == 3).TriggerAt, TimeSpan.FromMinutes(1));
+				Assert.All(scheduled, n => Assert.True(n.Id == 3 || n.Id >= 11 && n.Id <= 13));
+				Assert.Contains(scheduled, n => n.TriggerAt == DateTime.Today.AddDays(1).AddHours(18));
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				foreach (var need in needs) Info.SetHappinessValue(need.Key, need.Value);
+				(var manager, bool asleep, Profile.Instance.TutorialSettings[TutorialStateType.T_23], daily.DayNum, daily.FirstDayUse, daily.LastCompleteDay) = saved;
+				field.SetValue(MainManager.Instance, manager);
+				Info.SetSleep(asleep);
+			}
+		}
+
 		// ---- profile (§2)
 
 		[Fact]

@@ -147,9 +147,10 @@ namespace UnityEngine
 	public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
 
 	// One state of the simulated state machine: entered when the int or bool parameter `param` is set to `value` (bool true = 1);
-	// a state that does not loop goes on to `next` (or the first state) once its normalized time reaches 1.
+	// a state that does not loop goes on to `next` (or the first state) once its normalized time reaches 1; a state with `until`
+	// goes on the same way once that float parameter is 0 or less.
 	[Serializable]
-	public class AnimatorSimState { public string name, tag, param, next; public int value; public bool loop; }
+	public class AnimatorSimState { public string name, tag, param, next, until; public int value; public bool loop; }
 
 	// Animator: parameters are stored and read back; Play records the state, whose normalizedTime then runs with game time (1 s per loop).
 	// With `states` set, setting a parameter moves layer 0 to the first state conditioned on it, and the first state is the default.
@@ -196,7 +197,7 @@ namespace UnityEngine
 			}
 			s.m_Time += (Time.time - s.m_Start) * speed;
 			var sim = layerIndex == 0 ? states.FirstOrDefault(x => StringToHash(x.name) == s.m_Name) : null;
-			if (sim != null && !sim.loop && s.m_Time >= 1)
+			if (sim != null && (!sim.loop && s.m_Time >= 1 || sim.until != null && Get<float>(StringToHash(sim.until)) <= 0))
 			{
 				Enter(states.FirstOrDefault(x => x.name == sim.next) ?? states[0]);
 				return GetCurrentAnimatorStateInfo(0);

@@ -207,6 +207,60 @@ namespace Game.Tests
 			}
 		}
 
+		// ---- belly rub (§4) and its daily quest (§13)
+
+		/// <summary>
+		/// Drags over the dog for the given frames: GameInput raises this event for a drag whose ray hits
+		/// the dog (the engine stand-in has no physics hit test, so the event is raised here).
+		/// </summary>
+		static void Rub(Vector2 perFrame, int frames)
+		{
+			var touch = (Action<Vector2>)typeof(GameInput).GetField("EventCursorDeltaAnimalTouch", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			for (int i = 0; i < frames; i++)
+			{
+				touch(perFrame);
+				EngineHost.Frame();
+			}
+		}
+
+		[Fact]
+		public void RubbingTheBellyFillsUpAndCountsTowardTodaysRubQuest()
+		{
+			var pets = new PetTests();
+			var daily = Profile.Instance.DailyRewardSettings;
+			var saved = (daily.CurrentQuest, daily.GetDaylyQuestStatus(), daily.CountAction, daily[QuestType.RubMyBelly], daily.QuestUseDay);
+			try
+			{
+				var pet = pets.SpawnPet();
+				var rub = pet.GetBehaviour<AnimalBehaviourScratchTummy>(AnimalBehaviourType.ScratchTummy);
+				float fill = 0;
+				rub.EventFillValueChanged += v => fill = v;
+				(daily.CurrentQuest, daily.CountAction, daily[QuestType.RubMyBelly], daily.QuestUseDay) = (QuestType.RubMyBelly, 2, false, DateTime.Now);
+				Singleton<DailyQuestManager>.Instance.SetDaylyQuestStatus(DailyQuestStatus.Activate);
+
+				Rub(new Vector2(100, 0), 120); // too slow to count as rubbing
+				Assert.Equal(AnimalBehaviourType.Idle, pet.CurrentBehaviour.BehaviourType);
+				for (int time = 1; time <= 2; time++)
+				{
+					Rub(new Vector2(300, 0), 60);
+					Assert.Equal(AnimalBehaviourType.ScratchTummy, pet.CurrentBehaviour.BehaviourType);
+					Assert.InRange(fill, 0.1f, 0.2f);
+					Rub(new Vector2(0, 300), 320); // full after about 6 s of rubbing
+					Assert.Equal(2 - time, daily.CountAction);
+					GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle, 6); // it wears off
+					Assert.Equal(0f, fill);
+				}
+				Assert.Equal(DailyQuestStatus.NeedRewarded, daily.GetDaylyQuestStatus());
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				(daily.CurrentQuest, _, daily.CountAction, daily[QuestType.RubMyBelly], daily.QuestUseDay) = saved;
+				daily.SetDaylyQuestStatus(saved.Item2);
+				pets.Dispose();
+			}
+		}
+
 		// ---- profile (§2)
 
 		[Fact]

@@ -261,6 +261,59 @@ namespace Game.Tests
 			}
 		}
 
+		// ---- need tips (§4)
+
+		[Fact]
+		public void TheMostPressingLowNeedShowsItsTipUntilItIsSeenTo()
+		{
+			var pets = new PetTests(); // level 2, every need at half
+			try
+			{
+				var pet = pets.SpawnPet();
+				var go = new GameObject("HappinesTip");
+				go.SetActive(false);
+				built.Add(go);
+				var (shown, hidden) = (new UnityEngine.Events.UnityEvent(), new UnityEngine.Events.UnityEvent());
+				bool showing = false;
+				shown.AddListener(() => showing = true);
+				hidden.AddListener(() => showing = false);
+				var panel = go.AddComponent<PanelAnimationUI>();
+				PetTests.Set(panel, "UiAnimator", go.AddComponent<Animator>());
+				PetTests.Set(panel, "OnShowPanel", shown);
+				PetTests.Set(panel, "OnHidePanel", hidden);
+				var buttons = new Dictionary<string, UnityEngine.UI.Button>();
+				var tips = go.AddComponent<HappinesTipController>();
+				foreach (var need in new[] { "Toilet", "Feed", "Sleep", "Play" })
+				{
+					buttons[need] = new GameObject(need).AddComponent<UnityEngine.UI.Button>();
+					buttons[need].transform.SetParent(go.transform);
+					PetTests.Set(tips, "m_" + need + "Button", buttons[need]);
+				}
+				PetTests.Set(tips, "m_Animator", panel);
+				go.SetActive(true);
+				string Tip() => showing ? buttons.Single(b => b.Value.gameObject.activeSelf).Key : null;
+				EngineHost.RunSeconds(1.1f);
+				Assert.Null(Tip());
+
+				Info.ChangeHappiness(HappinessType.Play, 0.2f);
+				Assert.Equal("Play", Tip());
+				Info.ChangeHappiness(HappinessType.Toilet, 0.1f); // the walk comes first
+				Assert.Equal("Toilet", Tip());
+				buttons["Toilet"].OnPointerClick(null); // the tip is seen: it goes until the next check
+				Assert.Null(Tip());
+				pet.StartNewBehaviour(AnimalBehaviourType.HappinesToilet);
+				GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle, 10);
+				Assert.Equal("Play", Tip()); // walked: the next low need
+				Info.ChangeHappiness(HappinessType.Play, 1f);
+				Assert.Null(Tip());
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				pets.Dispose();
+			}
+		}
+
 		// ---- profile (§2)
 
 		[Fact]

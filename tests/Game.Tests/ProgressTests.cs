@@ -42,6 +42,28 @@ namespace Game.Tests
 			return c;
 		}
 
+		/// <summary>The virtual room's AR controller, whose room camera always has the dog placed.</summary>
+		FakeKudanController VirtualRoom()
+		{
+			var go = new GameObject("FakeKudan");
+			go.SetActive(false);
+			built.Add(go);
+			var fake = go.AddComponent<FakeKudanController>();
+			var cameraRoot = new GameObject("CameraRoot");
+			cameraRoot.SetActive(false);
+			cameraRoot.transform.SetParent(go.transform);
+			var roomCamera = cameraRoot.AddComponent<ARRoomCameraController>();
+			PetTests.Set(roomCamera, "m_animator", cameraRoot.AddComponent<Animator>());
+			var room = new GameObject("Room");
+			room.transform.SetParent(go.transform);
+			PetTests.Set(fake, "m_cameraRoot", cameraRoot);
+			PetTests.Set(fake, "m_roomRoot", room);
+			PetTests.Set(fake, "m_roomCameraController", roomCamera);
+			go.SetActive(true);
+			cameraRoot.SetActive(true);
+			return fake;
+		}
+
 		// ---- experience and levels (§11)
 
 		[Fact]
@@ -51,8 +73,11 @@ namespace Game.Tests
 			var saved = (Info.AnimalLevel, Info.MaxAnimalLevel, Info.AnimalAge, Info.AnimalExperience, settings.IsAgePermanent, Profile.Instance.TutorialSettings[TutorialStateType.T_21]);
 			var windows = Build<WindowController>();
 			var menu = Build<UnityEngine.UI.GraphicRaycaster>("MainGameUI");
+			var pets = new PetTests();
 			try
 			{
+				var pet = pets.SpawnPet();
+				VirtualRoom();
 				(Info.AnimalLevel, Info.AnimalAge, Info.AnimalExperience, settings.IsAgePermanent) = (4, AnimalAge.Puppy, 100, false);
 				Profile.Instance.TutorialSettings[TutorialStateType.T_21] = false;
 				int coins = Account.TamabuksCount, bones = Info.BonesCount, potions = Info[(PotionType)2];
@@ -78,6 +103,7 @@ namespace Game.Tests
 				Assert.Equal("+10", popup.transform.Find("Rewards/Coins/Count").GetComponent<UnityEngine.UI.Text>().text);
 				popup.HideWindow();
 				Assert.Null(windows.CurrentWindow);
+				Assert.Equal(AnimalBehaviourType.LevelUp, pet.CurrentBehaviour.BehaviourType); // the dog celebrates
 				Assert.False(menu.enabled); // before the tutorial's step 21 the menu waits
 
 				// A permanent age stops experience at the last level of the age; else the dog grows up.
@@ -95,6 +121,7 @@ namespace Game.Tests
 				(Info.AnimalLevel, Info.MaxAnimalLevel, Info.AnimalAge, Info.AnimalExperience, settings.IsAgePermanent, Profile.Instance.TutorialSettings[TutorialStateType.T_21]) = saved;
 				ExperienceManager.Instance.LevelChangedFlag = false;
 				windows.CloseCurrentWindow();
+				pets.Dispose();
 			}
 		}
 

@@ -505,7 +505,7 @@ namespace Game.Tests
 
 		// ---------------------------------------------------------------- AR (§21)
 
-		static KudanController BuildKudanPrototype()
+		internal static KudanController BuildKudanPrototype()
 		{
 			var holder = new GameObject("Prefabs");
 			holder.SetActive(false);

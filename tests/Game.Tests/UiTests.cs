@@ -77,16 +77,16 @@ namespace Game.Tests
 			}
 			throw new MissingFieldException(name);
 		}
-		static T Get<T>(object o, string field) => (T)FieldOf(o.GetType(), field).GetValue(o);
-		static void Set(object o, string field, object value) => FieldOf(o.GetType(), field).SetValue(o, value);
-		static object Call(object o, string method, params object[] args) =>
+		internal static T Get<T>(object o, string field) => (T)FieldOf(o.GetType(), field).GetValue(o);
+		internal static void Set(object o, string field, object value) => FieldOf(o.GetType(), field).SetValue(o, value);
+		internal static object Call(object o, string method, params object[] args) =>
 			o.GetType().GetMethods(Any).First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(o, args);
 
 		/// <summary>
 		/// An inactive object with T whose empty serialized references get child objects of their own
 		/// (filled the same way, three levels down); fill sets the rest, then it is activated.
 		/// </summary>
-		T Scene<T>(string name, Action<T> fill = null, Transform parent = null) where T : Component
+		internal T Scene<T>(string name, Action<T> fill = null, Transform parent = null) where T : Component
 		{
 			var go = new GameObject(name);
 			go.SetActive(false);
@@ -123,7 +123,7 @@ namespace Game.Tests
 				}
 		}
 
-		static T Child<T>(Component root, string path) where T : Component
+		internal static T Child<T>(Component root, string path) where T : Component
 		{
 			Transform at = root.transform;
 			foreach (var part in path.Split('/'))
@@ -135,7 +135,7 @@ namespace Game.Tests
 			return at.GetComponent<T>() ?? at.gameObject.AddComponent<T>();
 		}
 
-		static void Append(object owner, string field, string json)
+		internal static void Append(object owner, string field, string json)
 		{
 			var rows = Get<Array>(owner, field);
 			var more = Array.CreateInstance(rows.GetType().GetElementType(), rows.Length + 1);
@@ -144,14 +144,14 @@ namespace Game.Tests
 			Set(owner, field, more);
 		}
 
-		static void Tap(Button button) => button.OnPointerClick(null);
+		internal static void Tap(Button button) => button.OnPointerClick(null);
 
 		static GameObject Board => (GameObject)FieldOf(typeof(MessageBoardManager), "m_activeView").GetValue(Boards);
 		static string BoardText(string path) => Board.transform.Find(path).GetComponent<Text>().text;
 		static Button BoardButton(string path) => Board.transform.Find(path).GetComponent<Button>();
 
 		/// <summary>The main scene's menu, shown as OnAnimalSet shows it once the player animal is set.</summary>
-		GameMenuUI Menu(Action<GameMenuUI> fill = null)
+		internal GameMenuUI Menu(Action<GameMenuUI> fill = null)
 		{
 			var menu = Scene<GameMenuUI>("MainGameUI", m =>
 			{
@@ -164,7 +164,7 @@ namespace Game.Tests
 			return menu;
 		}
 
-		WindowController Windows() => Scene<WindowController>("WindowController");
+		internal WindowController Windows() => Scene<WindowController>("WindowController");
 
 		static void ResetQuit() => typeof(Application).GetField("quitRequested", Any).SetValue(null, false);
 
@@ -315,7 +315,7 @@ namespace Game.Tests
 
 		// ---- tutorial (§18)
 
-		static TutorialManager ShownTutorial => Object.FindObjectOfType<TutorialManager>();
+		internal static TutorialManager ShownTutorial => Object.FindObjectOfType<TutorialManager>();
 
 		[Fact]
 		public void OnboardingShowsTheDailyRewardBeforeTheFirstUnfinishedTutorialWhichATapCompletes()
@@ -482,22 +482,10 @@ namespace Game.Tests
 		public void HolidayOfferBoardKeepsAReminderAndIsBoughtOnlyWhenPaid()
 		{
 			var now = DateTime.Now;
-			var offers = JsonUtility.FromJson<SharesInfoBalance>("{\"m_infos\":[{\"m_sharesType\":\"Holiday\",\"m_sharesName\":\"Haloween\",\"m_originalPrice\":\"HaloweenPackage\","
-				+ "\"m_startDate\":{\"m_day\":" + (now.Day - 1) + ",\"m_month\":" + (now.Month - 1) + "},\"m_duration\":{\"m_seconds\":259200},\"m_bonus\":{\"m_coinCount\":50,\"m_boneCount\":10}}]}");
-			var balance = BalanceManager.Instance;
-			var store = SingletonGameObjectManual<PurchaseManager>.Instance;
-			var inapps = Get<ShopInAppItemsBalance>(balance, "m_inappsItems");
-			var shop = typeof(BalanceManager).GetProperty("ShopBalance");
-			var (savedOffers, savedProducts, savedPrices, savedShop) = (balance.SharesBalance, Get<Array>(store, "m_profuctInfos"), Get<Array>(inapps, "m_itemInfos"), balance.ShopBalance);
-			Set(balance, "m_sharesContainer", offers);
-			Append(store, "m_profuctInfos", "{\"m_purchaseProductType\":\"HaloweenPackage\",\"m_productId\":\"halloween_pack\"}");
-			Append(inapps, "m_itemInfos", "{\"m_productType\":\"HaloweenPackage\",\"m_count\":1,\"m_price\":2.99}");
-			shop.SetValue(balance, new ShopItemsBalance(inapps));
-			Call(store, "Init");
-			EngineHost.Frame();
-			int coins = MainManager.Instance.AccountInfo.TamabuksCount;
-			try
+			WithOffer("{\"m_sharesType\":\"Holiday\",\"m_sharesName\":\"Haloween\",\"m_originalPrice\":\"HaloweenPackage\",\"m_startDate\":{\"m_day\":" + (now.Day - 1)
+				+ ",\"m_month\":" + (now.Month - 1) + "},\"m_duration\":{\"m_seconds\":259200},\"m_bonus\":{\"m_coinCount\":50,\"m_boneCount\":10}}", "HaloweenPackage", () =>
 			{
+				int coins = MainManager.Instance.AccountInfo.TamabuksCount;
 				var loader = Scene<SharesBoardLoader>("SharesLoader");
 				var badge = Get<SharesNotification>(loader, "m_notification");
 				EngineHost.Frame();
@@ -535,6 +523,27 @@ namespace Game.Tests
 				Assert.Equal(coins + 50, MainManager.Instance.AccountInfo.TamabuksCount);
 				Assert.False(badge.gameObject.activeSelf);
 				Assert.Empty(EngineHost.Exceptions);
+			});
+		}
+
+		/// <summary>One offer in the balance, its product in the store (priced 2.99), while body runs.</summary>
+		internal static void WithOffer(string offer, string product, Action body)
+		{
+			var balance = BalanceManager.Instance;
+			var store = SingletonGameObjectManual<PurchaseManager>.Instance;
+			var inapps = Get<ShopInAppItemsBalance>(balance, "m_inappsItems");
+			var shop = typeof(BalanceManager).GetProperty("ShopBalance");
+			var (savedOffers, savedProducts, savedPrices, savedShop) = (balance.SharesBalance, Get<Array>(store, "m_profuctInfos"), Get<Array>(inapps, "m_itemInfos"), balance.ShopBalance);
+			var offers = JsonUtility.FromJson<SharesInfoBalance>("{\"m_infos\":[" + offer + "]}");
+			Set(balance, "m_sharesContainer", offers);
+			Append(store, "m_profuctInfos", "{\"m_purchaseProductType\":\"" + product + "\",\"m_productId\":\"" + product.ToLower() + "\"}");
+			Append(inapps, "m_itemInfos", "{\"m_productType\":\"" + product + "\",\"m_count\":1,\"m_price\":2.99}");
+			shop.SetValue(balance, new ShopItemsBalance(inapps));
+			Call(store, "Init");
+			EngineHost.Frame();
+			try
+			{
+				body();
 			}
 			finally
 			{
@@ -545,8 +554,10 @@ namespace Game.Tests
 				shop.SetValue(balance, savedShop);
 				Call(store, "Init");
 				EngineHost.Frame();
-				Tutorial.SharesShownTime.Remove("Haloween");
-				Tutorial.SharesAcceptTime.Remove("Haloween");
+				string name = offers.Infos[0].Name;
+				Tutorial.SharesShownTime.Remove(name);
+				Tutorial.SharesShownLevel.Remove(name);
+				Tutorial.SharesAcceptTime.Remove(name);
 			}
 		}
 	}

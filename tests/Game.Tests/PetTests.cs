@@ -57,7 +57,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The main scene's AnimalLoader, holding the pet prefab, spawns the pet on its Start.</summary>
-		AnimalController SpawnPet()
+		internal AnimalController SpawnPet()
 		{
 			var loader = Build<AnimalLoader>();
 			Set(loader, "m_animalPrototype", Resources.Load<AnimalController>("Animal/AnimalController"));

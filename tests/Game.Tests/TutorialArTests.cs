@@ -17,15 +17,72 @@ namespace Game.Tests
 
 		public void Dispose() => ui.Dispose();
 
-		[Fact]
-		public void Probe()
+		// ---- tutorial (§18)
+
+		/// <summary>Runs body with the care-button tutorial done at the given level; the tutorial flags set are put back.</summary>
+		static void AfterCareButtons(int level, Action body, params TutorialStateType[] touched)
 		{
-			Console.WriteLine("scene " + LoadManager.CurrentScene + " pet " + (MainManager.Instance.PlayerAnimal != null) + " ar " + (MainManager.Instance.ARController != null)
-				+ " level " + MainManager.Instance.AnimalInfo.AnimalLevel + " daily " + Profile.Instance.DailyRewardSettings.CheckDailyReward() + " payer " + Profile.Instance.AnalyticsSettings.PayerStatus
-				+ " maxlevel " + BalanceManager.Instance.MaxAnimalLevel + " choose " + Profile.Instance.AnimalInfoSettings.IsPlayerChooseDog + " gameinput " + (SingletonGameObjectManual<GameInput>.Instance != null));
+			var info = MainManager.Instance.AnimalInfo;
+			var saved = (info.AnimalLevel, Profile.Instance.AnimalInfoSettings.IsPlayerChooseDog, Profile.Instance.DailyRewardSettings.LastCompleteDay);
+			foreach (var step in new[] { TutorialStateType.T_4, TutorialStateType.T_5, TutorialStateType.T_6, TutorialStateType.T_7 })
+				Tutorial[step] = true;
+			info.AnimalLevel = level;
+			try
+			{
+				body();
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				TutorialManager.SetTutorialUnComplete(TutorialGroupType.MainButtons);
+				foreach (var step in touched.Append(TutorialStateType.T_3)) Tutorial[step] = false;
+				(info.AnimalLevel, Profile.Instance.AnimalInfoSettings.IsPlayerChooseDog, Profile.Instance.DailyRewardSettings.LastCompleteDay) = saved;
+			}
 		}
 
-		// ---- shares (§14)
+		static Button TutorialButton(string name) => ShownTutorial.GetComponentsInChildren<Button>().First(b => b.name == name);
+
+		[Fact]
+		public void AtLevelOneThePetIsCreatedThenTheArSwitchAndTheHappinessButtonLeadToTheDailyReward()
+		{
+			var pets = new PetTests();
+			var windows = ui.Windows();
+			AfterCareButtons(1, () =>
+			{
+				pets.SpawnPet();
+				var menu = ui.Menu(m => Child<Button>(m, "UpPanel/ARSwitcher"));
+				Assert.Equal("Choose your pet", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Tap(Get<Button>(ShownTutorial, "m_TutorialBack"));
+				EngineHost.Frame();
+				Assert.True(Tutorial[TutorialStateType.T_21]);
+				Assert.Equal(WindowName.UnpackingPanel, windows.CurrentWindow.WindowName);
+
+				// The pet made in the unpacking window; the menu shown again points at the AR switch.
+				Profile.Instance.AnimalInfoSettings.IsPlayerChooseDog = true;
+				windows.CloseCurrentWindow();
+				menu.gameObject.SetActive(false);
+				menu.gameObject.SetActive(true);
+				EngineHost.Frame();
+				Assert.Equal("Try your pet in the camera view here", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Assert.False(menu.GetComponent<GraphicRaycaster>().enabled);
+				Tap(TutorialButton("ARSwitcher"));
+				EngineHost.Frame();
+				Assert.True(Tutorial[TutorialStateType.T_22]);
+				Assert.True(menu.GetComponent<GraphicRaycaster>().enabled);
+				Assert.NotNull(GameObject.Find("/MainGameUI/UpPanel/ARSwitcher"));
+
+				Assert.Equal("Keep your pet happy every day!", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Assert.Equal(AnimalBehaviourType.Idle, MainManager.Instance.PlayerAnimal.CurrentBehaviour.BehaviourType);
+				Tap(TutorialButton("MainHappines"));
+				EngineHost.Frame();
+				Assert.True(Tutorial[TutorialStateType.T_23]);
+				Assert.False(TutorialManager.IsTutorialShowNow);
+				Assert.Equal(WindowName.DailyRewardPanel, windows.CurrentWindow.WindowName);
+			}, TutorialStateType.T_21, TutorialStateType.T_22, TutorialStateType.T_23);
+			pets.Dispose();
+		}
+
+				// ---- shares (§14)
 
 		[Fact]
 		public void FirstPurchaseOfferShowsOncePerLevelStepToPayersAndIsBoughtWhenPaid()

@@ -82,7 +82,51 @@ namespace Game.Tests
 			pets.Dispose();
 		}
 
-				// ---- shares (§14)
+				[Fact]
+		public void InTheCameraSceneATapThenASlidePlaceTheDogBeforeTheCareButtons()
+		{
+			KudanController kudan = null;
+			try
+			{
+				LoadManager.Load(SceneNames.MainGame);
+				EngineHost.Frame();
+				kudan = Object.Instantiate(ServiceTests.BuildKudanPrototype());
+				EngineHost.Frame();
+				ui.Windows();
+				var menu = ui.Menu();
+				Assert.Equal("T_1", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Assert.False(menu.GetComponent<GraphicRaycaster>().enabled);
+				Input.KeysDown.Add(KeyCode.Mouse0);
+				EngineHost.Frame();
+				Assert.True(Tutorial[TutorialStateType.T_1]);
+
+				// The slide step: a press, then 200 pixels sideways.
+				EngineHost.Frame();
+				Input.mousePosition = new Vector3(500, 800);
+				Input.KeysDown.Add(KeyCode.Mouse0);
+				EngineHost.Frame();
+				Input.mousePosition = new Vector3(650, 800);
+				EngineHost.Frame();
+				Assert.False(Tutorial[TutorialStateType.T_2]);
+				Input.mousePosition = new Vector3(710, 800);
+				EngineHost.Frame();
+				Assert.True(Tutorial[TutorialStateType.T_2]);
+				Assert.True(menu.GetComponent<GraphicRaycaster>().enabled);
+				EngineHost.Frame();
+				Assert.Equal("Tap here to see what your pet needs", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				Input.mousePosition = Vector3.zero;
+				Tutorial[TutorialStateType.T_1] = Tutorial[TutorialStateType.T_2] = Tutorial[TutorialStateType.T_3] = false;
+				if (kudan != null) Object.Destroy(kudan.gameObject);
+				LoadManager.Load(SceneNames.ARRoom);
+				EngineHost.Frame();
+			}
+		}
+
+		// ---- shares (§14)
 
 		[Fact]
 		public void FirstPurchaseOfferShowsOncePerLevelStepToPayersAndIsBoughtWhenPaid()
@@ -95,7 +139,7 @@ namespace Game.Tests
 			{
 				try
 				{
-					info.AnimalLevel = 3;
+					(info.AnimalLevel, analytics.PurchaseNum) = (3, 0);
 					var loader = ui.Scene<SharesBoardLoader>("SharesLoader");
 					analytics.PayerStatus = PlayerStatus.payed_once;
 					loader.OnMainHUDShowed();

@@ -19,14 +19,19 @@ namespace Game.Tests
 
 		// ---- tutorial (§18)
 
-		/// <summary>Runs body with the care-button tutorial done at the given level; the tutorial flags set are put back.</summary>
+		/// <summary>
+		/// Runs body with the care-button tutorial done at the given level, no food view pending and the nursery
+		/// not finished; the tutorial flags set are put back.
+		/// </summary>
 		static void AfterCareButtons(int level, Action body, params TutorialStateType[] touched)
 		{
 			var info = MainManager.Instance.AnimalInfo;
+			var state = MainManager.Instance.TutorialStateInfo;
 			var saved = (info.AnimalLevel, Profile.Instance.AnimalInfoSettings.IsPlayerChooseDog, Profile.Instance.DailyRewardSettings.LastCompleteDay);
+			var savedState = (state.NeedShowFoodView, Tutorial.IsNurseryEducationCompleted);
 			foreach (var step in new[] { TutorialStateType.T_4, TutorialStateType.T_5, TutorialStateType.T_6, TutorialStateType.T_7 })
 				Tutorial[step] = true;
-			info.AnimalLevel = level;
+			(info.AnimalLevel, state.NeedShowFoodView, Tutorial.IsNurseryEducationCompleted) = (level, false, false);
 			try
 			{
 				body();
@@ -37,6 +42,7 @@ namespace Game.Tests
 				TutorialManager.SetTutorialUnComplete(TutorialGroupType.MainButtons);
 				foreach (var step in touched.Append(TutorialStateType.T_3)) Tutorial[step] = false;
 				(info.AnimalLevel, Profile.Instance.AnimalInfoSettings.IsPlayerChooseDog, Profile.Instance.DailyRewardSettings.LastCompleteDay) = saved;
+				(state.NeedShowFoodView, Tutorial.IsNurseryEducationCompleted) = savedState;
 			}
 		}
 
@@ -124,6 +130,60 @@ namespace Game.Tests
 				LoadManager.Load(SceneNames.ARRoom);
 				EngineHost.Frame();
 			}
+		}
+
+		PanelAnimationUI Panel(GameMenuUI menu, string path, string button)
+		{
+			var parts = path.Split('/');
+			var panel = ui.Scene<PanelAnimationUI>(parts[1], p =>
+			{
+				p.gameObject.AddComponent<CanvasGroup>();
+				Set(p, "OnShowPanel", new UnityEngine.Events.UnityEvent());
+				Set(p, "OnHidePanel", new UnityEngine.Events.UnityEvent());
+				Child<Button>(p, button);
+			}, Child<RectTransform>(menu, parts[0]));
+			return panel;
+		}
+
+		static bool Shown(PanelAnimationUI panel) => Get<Animator>(panel, "UiAnimator").GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("Show");
+
+		[Fact]
+		public void AtLevelFiveTheMenuPointsAtTheSelfieThenAtEducation()
+		{
+			ui.Windows();
+			AfterCareButtons(5, () =>
+			{
+				// The pet made, the AR switch and daily reward shown, today's reward taken.
+				Tutorial[TutorialStateType.T_21] = Tutorial[TutorialStateType.T_22] = Tutorial[TutorialStateType.T_23] = true;
+				Profile.Instance.AnimalInfoSettings.IsPlayerChooseDog = true;
+				Profile.Instance.DailyRewardSettings.LastCompleteDay = DateTime.Now;
+				PanelAnimationUI photo = null, entertainment = null;
+				var menu = ui.Menu(m =>
+				{
+					photo = Panel(m, "RightPanel/PhotoPanel", "Selfie");
+					entertainment = Panel(m, "LeftPanel/EntertainmentPanel", "Agility");
+				});
+				Assert.True(Shown(photo));
+				Assert.False(TutorialManager.IsTutorialShowNow);
+				EngineHost.RunSeconds(1.6f);
+				Assert.Equal("T_17", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Assert.False(photo.GetComponent<CanvasGroup>().blocksRaycasts);
+				Tap(TutorialButton("Selfie"));
+				EngineHost.Frame();
+				Assert.True(Tutorial[TutorialStateType.T_17]);
+				Assert.False(Shown(photo));
+
+				menu.gameObject.SetActive(false);
+				menu.gameObject.SetActive(true);
+				EngineHost.RunSeconds(1.6f);
+				Assert.True(Shown(entertainment));
+				Assert.Equal("T_15", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Tap(TutorialButton("Agility"));
+				EngineHost.Frame();
+				Assert.True(Tutorial[TutorialStateType.T_15]);
+				Assert.False(Shown(entertainment));
+				Assert.NotNull(GameObject.Find("/MainGameUI/LeftPanel/EntertainmentPanel/Agility"));
+			}, TutorialStateType.T_21, TutorialStateType.T_22, TutorialStateType.T_23, TutorialStateType.T_17, TutorialStateType.T_15);
 		}
 
 		// ---- shares (§14)

@@ -279,6 +279,8 @@ namespace Game.Tests
 		public void ShowerWetsSoapsRinsesAndTowelsWithoutHealing()
 		{
 			Enter(SceneNames.HealingShower);
+			var tutorial = Profile.Instance.TutorialSettings;
+			tutorial[TutorialStateType.T_20_6] = false;
 			Pet.DiseaseValue = DiseaseState.Overeating;
 			var before = Profile.Instance.AnimalInfoSettings.AnimalBehaviourSettings.LastShowerDateTime;
 			var showerDog = MiniScene.Make<ShowerDog>("ShowerDog", "bubles", new AlphaAnimator[0]);
@@ -304,11 +306,17 @@ namespace Game.Tests
 				MiniScene.Send(shower, "OnMouseDown");
 			}
 			void Rub(Instrument2D tool) { for (int i = 0; i < 6 && ShowerGameController.currentStep < 4 && tools[ShowerGameController.currentStep] == tool; i++) MiniScene.Drop(tool, showerDog); }
+			// The first bath's hints (shower, soap, shower again) are completed by using their tools; no towel hint comes.
 			MiniScene.Drop(tools[3], showerDog);
 			Rinse(tools[0]);
 			Assert.Equal(1, ShowerGameController.currentStep);
+			Assert.True(tutorial[TutorialStateType.T_20_1]);
+			EngineHost.Frame();
 			Rub(tools[1]);
+			Assert.True(tutorial[TutorialStateType.T_20_3]);
+			EngineHost.RunSeconds(2);
 			Rinse(tools[2]);
+			Assert.True(tutorial[TutorialStateType.T_20_2]);
 			Rub(tools[3]);
 			Assert.Equal(4, ShowerGameController.currentStep);
 			Congratulated(LoadManager.MainSceneName);

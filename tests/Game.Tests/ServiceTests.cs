@@ -346,7 +346,7 @@ namespace Game.Tests
 			trigger.OnEndDrag(data);
 		}
 
-		static Touch Finger(int id, float x, float y, TouchPhase phase, float dx = 0, float dy = 0) =>
+		internal static Touch Finger(int id, float x, float y, TouchPhase phase, float dx = 0, float dy = 0) =>
 			new Touch { fingerId = id, position = new Vector2(x, y), deltaPosition = new Vector2(dx, dy), phase = phase };
 
 		[Fact]

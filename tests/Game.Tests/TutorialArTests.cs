@@ -240,5 +240,52 @@ namespace Game.Tests
 				}
 			});
 		}
+
+		// ---- AR (§21)
+
+		[Fact]
+		public void ADragOnTheRotateAreaTurnsThePlacedIdleDogWhichFollowsTheTrackRoot()
+		{
+			var pets = new PetTests();
+			KudanController kudan = null;
+			try
+			{
+				var pet = pets.SpawnPet();
+				kudan = Object.Instantiate(ServiceTests.BuildKudanPrototype());
+				GameWorld.RunUntil(() => pet.gameObject.activeSelf && pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle);
+				var root = kudan.TrackRoot;
+				// Kudan works at a hundredfold scale.
+				root.position = new Vector3(30, -100, 200);
+				EngineHost.Frame();
+				Assert.Equal(root.position / 100, pet.transform.position);
+
+				float Drag(float fromX, float toX)
+				{
+					float before = pet.transform.eulerAngles.y;
+					Input.mousePosition = new Vector3(fromX, 960);
+					Input.KeysDown.Add(KeyCode.Mouse0);
+					Input.KeysHeld.Add(KeyCode.Mouse0);
+					EngineHost.RunSeconds(0.35f);
+					Input.TouchList.Add(ServiceTests.Finger(0, toX, 960, TouchPhase.Moved));
+					EngineHost.Frame();
+					Input.TouchList.Clear();
+					Input.KeysHeld.Clear();
+					EngineHost.Frame();
+					return Mathf.DeltaAngle(before, pet.transform.eulerAngles.y);
+				}
+				Assert.InRange(Drag(540, 640), -6f, -3f);
+				Assert.InRange(Drag(640, 540), 3f, 6f);
+				Assert.Equal(0f, Drag(1200, 1300));
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				Input.TouchList.Clear();
+				Input.KeysHeld.Clear();
+				Input.mousePosition = Vector3.zero;
+				if (kudan != null) Object.Destroy(kudan.gameObject);
+				pets.Dispose();
+			}
+		}
 	}
 }

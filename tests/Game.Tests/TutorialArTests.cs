@@ -1,0 +1,291 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Assert = Xunit.Assert;
+using Object = UnityEngine.Object;
+using static Game.Tests.UiTests;
+
+namespace Game.Tests
+{
+	/// <summary>The tutorial groups after the care buttons, the first-purchase offer and moving the placed dog in AR.</summary>
+	public class TutorialArTests : IDisposable
+	{
+		readonly UiTests ui = new UiTests();
+		static TutorialSettings Tutorial => Profile.Instance.TutorialSettings;
+
+		public void Dispose() => ui.Dispose();
+
+		// ---- tutorial (§18)
+
+		/// <summary>
+		/// Runs body with the care-button tutorial done at the given level, no food view pending and the nursery
+		/// not finished; the tutorial flags set are put back.
+		/// </summary>
+		static void AfterCareButtons(int level, Action body, params TutorialStateType[] touched)
+		{
+			var info = MainManager.Instance.AnimalInfo;
+			var state = MainManager.Instance.TutorialStateInfo;
+			var saved = (info.AnimalLevel, Profile.Instance.AnimalInfoSettings.IsPlayerChooseDog, Profile.Instance.DailyRewardSettings.LastCompleteDay);
+			var savedState = (state.NeedShowFoodView, Tutorial.IsNurseryEducationCompleted);
+			foreach (var step in new[] { TutorialStateType.T_4, TutorialStateType.T_5, TutorialStateType.T_6, TutorialStateType.T_7 })
+				Tutorial[step] = true;
+			(info.AnimalLevel, state.NeedShowFoodView, Tutorial.IsNurseryEducationCompleted) = (level, false, false);
+			try
+			{
+				body();
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				TutorialManager.SetTutorialUnComplete(TutorialGroupType.MainButtons);
+				foreach (var step in touched.Append(TutorialStateType.T_3)) Tutorial[step] = false;
+				(info.AnimalLevel, Profile.Instance.AnimalInfoSettings.IsPlayerChooseDog, Profile.Instance.DailyRewardSettings.LastCompleteDay) = saved;
+				(state.NeedShowFoodView, Tutorial.IsNurseryEducationCompleted) = savedState;
+			}
+		}
+
+		static Button TutorialButton(string name) => ShownTutorial.GetComponentsInChildren<Button>().First(b => b.name == name);
+
+		[Fact]
+		public void AtLevelOneThePetIsCreatedThenTheArSwitchAndTheHappinessButtonLeadToTheDailyReward()
+		{
+			var pets = new PetTests();
+			var windows = ui.Windows();
+			AfterCareButtons(1, () =>
+			{
+				pets.SpawnPet();
+				var menu = ui.Menu(m => Child<Button>(m, "UpPanel/ARSwitcher"));
+				Assert.Equal("Choose your pet", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Tap(Get<Button>(ShownTutorial, "m_TutorialBack"));
+				EngineHost.Frame();
+				Assert.True(Tutorial[TutorialStateType.T_21]);
+				Assert.Equal(WindowName.UnpackingPanel, windows.CurrentWindow.WindowName);
+
+				// The pet made in the unpacking window; the menu shown again points at the AR switch.
+				Profile.Instance.AnimalInfoSettings.IsPlayerChooseDog = true;
+				windows.CloseCurrentWindow();
+				menu.gameObject.SetActive(false);
+				menu.gameObject.SetActive(true);
+				EngineHost.Frame();
+				Assert.Equal("Try your pet in the camera view here", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Assert.False(menu.GetComponent<GraphicRaycaster>().enabled);
+				Tap(TutorialButton("ARSwitcher"));
+				EngineHost.Frame();
+				Assert.True(Tutorial[TutorialStateType.T_22]);
+				Assert.True(menu.GetComponent<GraphicRaycaster>().enabled);
+				Assert.NotNull(GameObject.Find("/MainGameUI/UpPanel/ARSwitcher"));
+
+				Assert.Equal("Keep your pet happy every day!", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Assert.Equal(AnimalBehaviourType.Idle, MainManager.Instance.PlayerAnimal.CurrentBehaviour.BehaviourType);
+				Tap(TutorialButton("MainHappines"));
+				EngineHost.Frame();
+				Assert.True(Tutorial[TutorialStateType.T_23]);
+				Assert.False(TutorialManager.IsTutorialShowNow);
+				Assert.Equal(WindowName.DailyRewardPanel, windows.CurrentWindow.WindowName);
+			}, TutorialStateType.T_21, TutorialStateType.T_22, TutorialStateType.T_23);
+			pets.Dispose();
+		}
+
+				[Fact]
+		public void InTheCameraSceneATapThenASlidePlaceTheDogBeforeTheCareButtons()
+		{
+			KudanController kudan = null;
+			try
+			{
+				LoadManager.Load(SceneNames.MainGame);
+				EngineHost.Frame();
+				kudan = Object.Instantiate(ServiceTests.BuildKudanPrototype());
+				EngineHost.Frame();
+				ui.Windows();
+				var menu = ui.Menu();
+				Assert.Equal("T_1", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Assert.False(menu.GetComponent<GraphicRaycaster>().enabled);
+				Input.KeysDown.Add(KeyCode.Mouse0);
+				EngineHost.Frame();
+				Assert.True(Tutorial[TutorialStateType.T_1]);
+
+				// The slide step: a press, then 200 pixels sideways.
+				EngineHost.Frame();
+				Input.mousePosition = new Vector3(500, 800);
+				Input.KeysDown.Add(KeyCode.Mouse0);
+				EngineHost.Frame();
+				Input.mousePosition = new Vector3(650, 800);
+				EngineHost.Frame();
+				Assert.False(Tutorial[TutorialStateType.T_2]);
+				Input.mousePosition = new Vector3(710, 800);
+				EngineHost.Frame();
+				Assert.True(Tutorial[TutorialStateType.T_2]);
+				Assert.True(menu.GetComponent<GraphicRaycaster>().enabled);
+				EngineHost.Frame();
+				Assert.Equal("Tap here to see what your pet needs", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				Input.mousePosition = Vector3.zero;
+				Tutorial[TutorialStateType.T_1] = Tutorial[TutorialStateType.T_2] = Tutorial[TutorialStateType.T_3] = false;
+				if (kudan != null) Object.Destroy(kudan.gameObject);
+				LoadManager.Load(SceneNames.ARRoom);
+				EngineHost.Frame();
+			}
+		}
+
+		PanelAnimationUI Panel(GameMenuUI menu, string path, string button)
+		{
+			var parts = path.Split('/');
+			var panel = ui.Scene<PanelAnimationUI>(parts[1], p =>
+			{
+				p.gameObject.AddComponent<CanvasGroup>();
+				Set(p, "OnShowPanel", new UnityEngine.Events.UnityEvent());
+				Set(p, "OnHidePanel", new UnityEngine.Events.UnityEvent());
+				Child<Button>(p, button);
+			}, Child<RectTransform>(menu, parts[0]));
+			return panel;
+		}
+
+		static bool Shown(PanelAnimationUI panel) => Get<Animator>(panel, "UiAnimator").GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("Show");
+
+		[Fact]
+		public void AtLevelFiveTheMenuPointsAtTheSelfieThenAtEducation()
+		{
+			ui.Windows();
+			AfterCareButtons(5, () =>
+			{
+				// The pet made, the AR switch and daily reward shown, today's reward taken.
+				Tutorial[TutorialStateType.T_21] = Tutorial[TutorialStateType.T_22] = Tutorial[TutorialStateType.T_23] = true;
+				Profile.Instance.AnimalInfoSettings.IsPlayerChooseDog = true;
+				Profile.Instance.DailyRewardSettings.LastCompleteDay = DateTime.Now;
+				PanelAnimationUI photo = null, entertainment = null;
+				var menu = ui.Menu(m =>
+				{
+					photo = Panel(m, "RightPanel/PhotoPanel", "Selfie");
+					entertainment = Panel(m, "LeftPanel/EntertainmentPanel", "Agility");
+				});
+				Assert.True(Shown(photo));
+				Assert.False(TutorialManager.IsTutorialShowNow);
+				EngineHost.RunSeconds(1.6f);
+				Assert.Equal("T_17", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Assert.False(photo.GetComponent<CanvasGroup>().blocksRaycasts);
+				Tap(TutorialButton("Selfie"));
+				EngineHost.Frame();
+				Assert.True(Tutorial[TutorialStateType.T_17]);
+				Assert.False(Shown(photo));
+
+				menu.gameObject.SetActive(false);
+				menu.gameObject.SetActive(true);
+				EngineHost.RunSeconds(1.6f);
+				Assert.True(Shown(entertainment));
+				Assert.Equal("T_15", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Tap(TutorialButton("Agility"));
+				EngineHost.Frame();
+				Assert.True(Tutorial[TutorialStateType.T_15]);
+				Assert.False(Shown(entertainment));
+				Assert.NotNull(GameObject.Find("/MainGameUI/LeftPanel/EntertainmentPanel/Agility"));
+			}, TutorialStateType.T_21, TutorialStateType.T_22, TutorialStateType.T_23, TutorialStateType.T_17, TutorialStateType.T_15);
+		}
+
+		// ---- shares (§14)
+
+		[Fact]
+		public void FirstPurchaseOfferShowsOncePerLevelStepToPayersAndIsBoughtWhenPaid()
+		{
+			var info = MainManager.Instance.AnimalInfo;
+			var analytics = Profile.Instance.AnalyticsSettings;
+			var saved = (info.AnimalLevel, analytics.PayerStatus, analytics.PurchaseNum);
+			WithOffer("{\"m_sharesType\":\"FirstPurchase\",\"m_sharesName\":\"FirstPurchase\",\"m_newPrice\":\"FirstPurchase\",\"m_condition\":{\"m_minLevel\":2,\"m_maxLevel\":9,\"m_levelRepeat\":3},"
+				+ "\"m_bonus\":{\"m_coinCount\":40}}", "FirstPurchase", () =>
+			{
+				try
+				{
+					(info.AnimalLevel, analytics.PurchaseNum) = (3, 0);
+					var loader = ui.Scene<SharesBoardLoader>("SharesLoader");
+					analytics.PayerStatus = PlayerStatus.payed_once;
+					loader.OnMainHUDShowed();
+					EngineHost.RunFrames(3);
+					Assert.Null(loader.GetComponentInChildren<SharesBoard>());
+
+					analytics.PayerStatus = PlayerStatus.payer;
+					loader.OnMainHUDShowed();
+					EngineHost.RunFrames(3);
+					var board = loader.GetComponentInChildren<SharesBoard>();
+					Assert.Equal(("A welcome pack for your first purchase!", "$0.99"), (Get<Text>(board, "m_headline").text, Get<Text>(board, "m_ordinalPrice").text));
+					Assert.False(Get<Text>(board, "m_timer").gameObject.activeSelf);
+					Assert.Equal(3, Tutorial.SharesShownLevel["FirstPurchase"]);
+
+					int coins = MainManager.Instance.AccountInfo.TamabuksCount;
+					UnityEngine.Purchasing.StandInStore.PayNextPurchases = true;
+					Tap(Get<Button>(board, "m_buyButton"));
+					GameWorld.RunUntil(() => !board, 2);
+					Assert.Equal(coins + 40, MainManager.Instance.AccountInfo.TamabuksCount);
+					Assert.False(Get<SharesNotification>(loader, "m_notification").gameObject.activeSelf);
+
+					// Shown at level 3: not again before the next step (5); the purchase made the player a one-time payer.
+					Assert.Equal(PlayerStatus.payed_once, analytics.PayerStatus);
+					analytics.PayerStatus = PlayerStatus.payer;
+					info.AnimalLevel = 4;
+					loader.OnMainHUDShowed();
+					EngineHost.RunFrames(3);
+					Assert.Null(loader.GetComponentInChildren<SharesBoard>());
+					info.AnimalLevel = 5;
+					loader.OnMainHUDShowed();
+					EngineHost.RunFrames(3);
+					Assert.NotNull(loader.GetComponentInChildren<SharesBoard>());
+					Assert.Empty(EngineHost.Exceptions);
+				}
+				finally
+				{
+					(info.AnimalLevel, analytics.PayerStatus, analytics.PurchaseNum) = saved;
+				}
+			});
+		}
+
+		// ---- AR (§21)
+
+		[Fact]
+		public void ADragOnTheRotateAreaTurnsThePlacedIdleDogWhichFollowsTheTrackRoot()
+		{
+			var pets = new PetTests();
+			KudanController kudan = null;
+			try
+			{
+				var pet = pets.SpawnPet();
+				kudan = Object.Instantiate(ServiceTests.BuildKudanPrototype());
+				GameWorld.RunUntil(() => pet.gameObject.activeSelf && pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle);
+				var root = kudan.TrackRoot;
+				// Kudan works at a hundredfold scale.
+				root.position = new Vector3(30, -100, 200);
+				EngineHost.Frame();
+				Assert.Equal(root.position / 100, pet.transform.position);
+
+				float Drag(float fromX, float toX)
+				{
+					float before = pet.transform.eulerAngles.y;
+					Input.mousePosition = new Vector3(fromX, 960);
+					Input.KeysDown.Add(KeyCode.Mouse0);
+					Input.KeysHeld.Add(KeyCode.Mouse0);
+					EngineHost.RunSeconds(0.35f);
+					Input.TouchList.Add(ServiceTests.Finger(0, toX, 960, TouchPhase.Moved));
+					EngineHost.Frame();
+					Input.TouchList.Clear();
+					Input.KeysHeld.Clear();
+					EngineHost.Frame();
+					return Mathf.DeltaAngle(before, pet.transform.eulerAngles.y);
+				}
+				Assert.InRange(Drag(540, 640), -6f, -3f);
+				Assert.InRange(Drag(640, 540), 3f, 6f);
+				Assert.Equal(0f, Drag(1200, 1300));
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				Input.TouchList.Clear();
+				Input.KeysHeld.Clear();
+				Input.mousePosition = Vector3.zero;
+				if (kudan != null) Object.Destroy(kudan.gameObject);
+				pets.Dispose();
+			}
+		}
+	}
+}

@@ -57,16 +57,18 @@ namespace Game.Tests
 		}
 
 		/// <summary>The main scene's AnimalLoader, holding the pet prefab, spawns the pet on its Start.</summary>
-		AnimalController SpawnPet()
+		AnimalController SpawnPet() => pet = SpawnPet(built);
+
+		internal static AnimalController SpawnPet(List<GameObject> built)
 		{
-			var loader = Build<AnimalLoader>();
+			var loader = GameWorld.Build<AnimalLoader>();
+			built.Add(loader.gameObject);
 			Set(loader, "m_animalPrototype", Resources.Load<AnimalController>("Animal/AnimalController"));
 			BaseAnimalController loaded = null;
 			loader.EventAnimalLoaded += a => loaded = a;
 			EngineHost.Frame();
 			EngineHost.Frame();
-			pet = (AnimalController)loaded;
-			return pet;
+			return (AnimalController)loaded;
 		}
 
 		GameObject Inactive(string name)

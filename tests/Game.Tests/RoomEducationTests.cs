@@ -46,7 +46,7 @@ namespace Game.Tests
 			}
 		}
 
-		static void Tap(Button button) => button.OnPointerClick(null);
+		internal static void Tap(Button button) => button.OnPointerClick(null);
 
 		static void SetCoins(int coins) => Account.AddCoins(coins - Account.TamabuksCount, CoinSourceType.DailyReward);
 
@@ -54,7 +54,7 @@ namespace Game.Tests
 		/// A scene object as the scene holds it: built inactive, <paramref name="fill"/> sets the references the
 		/// scene links, and the other serialized references get child objects (UI objects, so rect transforms).
 		/// </summary>
-		static T Scene<T>(string name, Action<T> fill = null) where T : Component
+		internal static T Scene<T>(string name, Action<T> fill = null) where T : Component
 		{
 			var go = new GameObject(name);
 			go.SetActive(false);

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace Game.Tests
+{
+	/// <summary>Dressing and voice commands, with the main scene's menu and the pet its AnimalLoader spawns.</summary>
+	public class DressingVoiceTests : IDisposable
+	{
+		readonly List<GameObject> built = new List<GameObject>();
+
+		public DressingVoiceTests()
+		{
+			GameWorld.Boot();
+			EngineHost.Exceptions.Clear();
+			MessageBoardManager.Instance.TryCloseMessage();
+			Profile.Instance.AnimalInfoSettings.IsDogNannyActive = true;
+			ExperienceManager.Instance.LevelChangedFlag = false;
+		}
+
+		public void Dispose()
+		{
+			foreach (var go in built) UnityEngine.Object.Destroy(go);
+			EngineHost.Frame();
+		}
+
+		static AnimalInfo Animal => MainManager.Instance.AnimalInfo;
+		static T Get<T>(object o, string field) => ShopTests.Get<T>(o, field);
+		static void Tap(Button button) => RoomEducationTests.Tap(button);
+
+		/// <summary>The main scene's menu, then the pet; the menu shows itself once the pet is set.</summary>
+		AnimalController MenuAndPet(out GameMenuUI menu)
+		{
+			menu = RoomEducationTests.Scene<GameMenuUI>("MainGameUI", m => m.gameObject.AddComponent<GraphicRaycaster>());
+			built.Add(menu.gameObject);
+			var bonesInfo = Get<PanelAnimationUI>(menu, "m_bonesInfo");
+			foreach (var e in new[] { "OnShowPanel", "OnHidePanel" }) PetTests.Set(bonesInfo, e, new UnityEngine.Events.UnityEvent());
+			menu.gameObject.SetActive(true);
+			var pet = PetTests.SpawnPet(built);
+			built.Add(pet.gameObject);
+			Assert.True(menu.gameObject.activeSelf);
+			return pet;
+		}
+
+		static void RunUntilIdle(AnimalController pet)
+			=> GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle, 10);
+
+		[Fact]
+		public void ALearntWordSaidToTheMicrophoneStartsItsCommand()
+		{
+			var tutorial = MainManager.Instance.TutorialStateInfo;
+			var (learnt, warning, level, exp) = (tutorial.LearntEducationWordType, Profile.Instance.TutorialSettings.IsNeedShowEducationWarning, Animal.AnimalLevel, Animal.AnimalExperience);
+			Animal.AnimalLevel = 2;
+			tutorial.LearntEducationWordType = KeyWordType.None;
+			Profile.Instance.TutorialSettings.IsNeedShowEducationWarning = false;
+			Animal.GetKeyWord(KeyWordType.SitDown).UserWord = "sit";
+			Animal.GetKeyWord(KeyWordType.GivePaw).UserWord = "paw";
+			Animal.BonesCount = 3;
+			Animal.SetHappinessValue(HappinessType.Sleep, 0.5f);
+			try
+			{
+				var pet = MenuAndPet(out var menu);
+				var mic = Get<AnimalSpeechRecognizer>(menu, "m_recognizer");
+				void Say(string words)
+				{
+					KKSpeech.SpeechRecognizer.FeedText(words);
+					Tap(mic.Button);
+					EngineHost.Frame();
+				}
+
+				Say("Sit down please");
+				EngineHost.RunSeconds(1.1f); // the dog acts a second after the word
+				Assert.Equal(AnimalBehaviourType.SitDown, pet.CurrentBehaviour.BehaviourType);
+				Assert.Equal(2, Animal.BonesCount);
+				Assert.Equal(0.45f, Animal.GetHappinessValue(HappinessType.Sleep), 3);
+				RunUntilIdle(pet);
+				Say("paw");
+				EngineHost.RunSeconds(1.1f);
+				Assert.Equal(AnimalBehaviourType.GivePaw, pet.CurrentBehaviour.BehaviourType);
+				RunUntilIdle(pet);
+				Assert.Equal(1, Animal.BonesCount);
+
+				// A word the dog never learnt does nothing; a tired dog refuses and keeps its bones.
+				Say("bark now");
+				EngineHost.RunSeconds(1.1f);
+				Assert.Equal(AnimalBehaviourType.Idle, pet.CurrentBehaviour.BehaviourType);
+				Animal.SetHappinessValue(HappinessType.Sleep, 0.05f);
+				Say("sit");
+				Assert.Equal(AnimalBehaviourType.Denied, pet.CurrentBehaviour.BehaviourType);
+				Assert.Equal(1, Animal.BonesCount);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				int bones = Animal.BonesCount;
+				Animal.GetKeyWord(KeyWordType.SitDown).UserWord = Animal.GetKeyWord(KeyWordType.GivePaw).UserWord = string.Empty;
+				(Animal.BonesCount, Animal.AnimalLevel, Animal.AnimalExperience) = (bones, level, exp);
+				(tutorial.LearntEducationWordType, Profile.Instance.TutorialSettings.IsNeedShowEducationWarning) = (learnt, warning);
+			}
+		}
+	}
+}

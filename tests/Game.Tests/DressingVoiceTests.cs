@@ -49,6 +49,38 @@ namespace Game.Tests
 			=> GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle, 10);
 
 		[Fact]
+		public void EducationOpensFromTheMenuUnlessTheDogIsSad()
+		{
+			var tutorial = Profile.Instance.TutorialSettings;
+			tutorial.IsNeedShowEducationDenial = true;
+			foreach (HappinessType t in Enum.GetValues(typeof(HappinessType))) Animal.SetHappinessValue(t, 0.2f);
+			try
+			{
+				var pet = MenuAndPet(out var menu);
+				var education = Get<Button>(menu, "m_educationButton");
+				Tap(education);
+				Assert.Equal(AnimalBehaviourType.Denied, pet.CurrentBehaviour.BehaviourType);
+				RunUntilIdle(pet);
+				Assert.Equal(MessageBoardType.EducationDenial, MessageBoardManager.Instance.CurrentMsgType);
+				Assert.Equal(LoadManager.MainSceneName.ToString(), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+				MessageBoardManager.Instance.TryCloseMessage();
+
+				// Cheered up, the dog is woken and goes to school.
+				foreach (HappinessType t in Enum.GetValues(typeof(HappinessType))) Animal.SetHappinessValue(t, 0.5f);
+				Animal.SetSleep(true);
+				Tap(education);
+				Assert.False(Animal.IsSleep());
+				GameWorld.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == SceneNames.Education.ToString());
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				LoadManager.LoadLevelFromLoader(LoadManager.MainSceneName);
+				GameWorld.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == LoadManager.MainSceneName.ToString());
+			}
+		}
+
+		[Fact]
 		public void ALearntWordSaidToTheMicrophoneStartsItsCommand()
 		{
 			var tutorial = MainManager.Instance.TutorialStateInfo;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -34,6 +35,9 @@ namespace Game.Tests
 		/// <summary>The main scene's menu, then the pet; the menu shows itself once the pet is set.</summary>
 		AnimalController MenuAndPet(out GameMenuUI menu)
 		{
+			// No window controller another test left: the menu's tutorial chain, which needs one, stays off.
+			if (WindowController.runtime) UnityEngine.Object.Destroy(WindowController.runtime.gameObject);
+			EngineHost.Frame();
 			menu = RoomEducationTests.Scene<GameMenuUI>("MainGameUI", m => m.gameObject.AddComponent<GraphicRaycaster>());
 			built.Add(menu.gameObject);
 			var bonesInfo = Get<PanelAnimationUI>(menu, "m_bonesInfo");
@@ -47,6 +51,60 @@ namespace Game.Tests
 
 		static void RunUntilIdle(AnimalController pet)
 			=> GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle, 10);
+
+		/// <summary>The names of the cloth meshes the pet model wears.</summary>
+		static string[] Worn(AnimalController pet) => pet.Animal.SkinedMeshes.Select(m => m.name).ToArray();
+
+		[Fact]
+		public void BuyDressAndUndressClothesOnThePet()
+		{
+			var account = MainManager.Instance.AccountInfo;
+			var (level, max) = (Animal.AnimalLevel, Animal.MaxAnimalLevel);
+			(Animal.AnimalLevel, Animal.MaxAnimalLevel) = (2, 2);
+			account.AddCoins(50 - account.TamabuksCount, CoinSourceType.DailyReward);
+			Animal.AnimalDressType = AnimalDressType.Base;
+			try
+			{
+				var pet = PetTests.SpawnPet(built);
+				built.Add(pet.gameObject);
+				var panel = ShopTests.OpenShop(p => p.OpenClothShopOnStart());
+				var view = Get<ShopClothView>(panel, "m_clothView");
+				Assert.Equal(AnimalBehaviourType.MarketPose, pet.CurrentBehaviour.BehaviourType);
+				var items = Get<List<ClothShopItem>>(view, "m_buyItems").Concat(Get<List<ClothShopItem>>(view, "m_specialItems")).ToList();
+				var sailor = items.Single(i => i.ItemType == AnimalDressType.Sailor);
+				var ears = items.Single(i => i.ItemType == AnimalDressType.BlueEars);
+				Button buy = Get<Button>(view, "m_buyButton"), dress = Get<Button>(view, "m_dressButton"), undress = Get<Button>(view, "m_undressButton");
+
+				ShopTests.Click(sailor); // tried on
+				Assert.Equal(new[] { "Sailor" }, Worn(pet));
+				Tap(buy);
+				Assert.Equal((10, true, AnimalDressType.Sailor), (account.TamabuksCount, Animal[AnimalDressType.Sailor], Animal.AnimalDressType));
+
+				// Too dear now: tried on, but not bought.
+				ShopTests.Click(ears);
+				Assert.Equal(new[] { "BlueEars" }, Worn(pet));
+				Assert.False(buy.interactable);
+				Tap(buy);
+				Assert.Equal((10, false), (account.TamabuksCount, Animal[AnimalDressType.BlueEars]));
+
+				ShopTests.Click(sailor);
+				Assert.False(dress.interactable);
+				Tap(undress);
+				Assert.Equal((AnimalDressType.Base, 0), (Animal.AnimalDressType, Worn(pet).Length));
+				Assert.True(dress.interactable);
+				Tap(dress);
+				ShopTests.Close(panel);
+				Assert.Equal(AnimalDressType.Sailor, Animal.AnimalDressType);
+				Assert.Equal(new[] { "Sailor" }, Worn(pet));
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				Animal[AnimalDressType.Sailor] = false;
+				Animal.AnimalDressType = AnimalDressType.Base;
+				(Animal.AnimalLevel, Animal.MaxAnimalLevel) = (level, max);
+			}
+		}
 
 		[Fact]
 		public void EducationOpensFromTheMenuUnlessTheDogIsSad()

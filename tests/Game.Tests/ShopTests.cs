@@ -39,7 +39,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Opens the shop window the way GameMenuUI.OpenFoodShop & co. do, and runs its first frames.</summary>
-		static ShopPanel OpenShop(System.Action<ShopPanel> tab)
+		internal static ShopPanel OpenShop(System.Action<ShopPanel> tab)
 		{
 			var controller = WindowController.runtime ?? GameWorld.Build<WindowController>();
 			var panel = controller.ShowWindow(WindowName.ShopPanel).GetComponent<ShopPanel>();
@@ -48,13 +48,13 @@ namespace Game.Tests
 			return panel;
 		}
 
-		static void Close(ShopPanel panel)
+		internal static void Close(ShopPanel panel)
 		{
 			Get<Button>(panel, "m_backButton").onClick.Invoke();
 			EngineHost.Frame();
 		}
 
-		static void Click(ShopItem item) => Get<Button>(item, "m_button").onClick.Invoke();
+		internal static void Click(ShopItem item) => Get<Button>(item, "m_button").onClick.Invoke();
 
 		[Fact]
 		public void BuyFoodWithCoinsPutsItOnThePlates()

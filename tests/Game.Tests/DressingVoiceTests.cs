@@ -20,10 +20,14 @@ namespace Game.Tests
 			MessageBoardManager.Instance.TryCloseMessage();
 			Profile.Instance.AnimalInfoSettings.IsDogNannyActive = true;
 			ExperienceManager.Instance.LevelChangedFlag = false;
+			// No window controller another test left: the menu's tutorial chain, which needs one, stays off.
+			if (WindowController.runtime) UnityEngine.Object.Destroy(WindowController.runtime.gameObject);
+			EngineHost.Frame();
 		}
 
 		public void Dispose()
 		{
+			if (WindowController.runtime) built.Add(WindowController.runtime.gameObject); // the cloth shop's
 			foreach (var go in built) UnityEngine.Object.Destroy(go);
 			EngineHost.Frame();
 		}
@@ -35,9 +39,6 @@ namespace Game.Tests
 		/// <summary>The main scene's menu, then the pet; the menu shows itself once the pet is set.</summary>
 		AnimalController MenuAndPet(out GameMenuUI menu)
 		{
-			// No window controller another test left: the menu's tutorial chain, which needs one, stays off.
-			if (WindowController.runtime) UnityEngine.Object.Destroy(WindowController.runtime.gameObject);
-			EngineHost.Frame();
 			menu = RoomEducationTests.Scene<GameMenuUI>("MainGameUI", m => m.gameObject.AddComponent<GraphicRaycaster>());
 			built.Add(menu.gameObject);
 			var bonesInfo = Get<PanelAnimationUI>(menu, "m_bonesInfo");
@@ -147,7 +148,7 @@ namespace Game.Tests
 			tutorial.LearntEducationWordType = KeyWordType.None;
 			Profile.Instance.TutorialSettings.IsNeedShowEducationWarning = false;
 			Animal.GetKeyWord(KeyWordType.SitDown).UserWord = "sit";
-			Animal.GetKeyWord(KeyWordType.GivePaw).UserWord = "paw";
+			Animal.GetKeyWord(KeyWordType.Bark).UserWord = "voice";
 			Animal.BonesCount = 3;
 			Animal.SetHappinessValue(HappinessType.Sleep, 0.5f);
 			try
@@ -167,14 +168,14 @@ namespace Game.Tests
 				Assert.Equal(2, Animal.BonesCount);
 				Assert.Equal(0.45f, Animal.GetHappinessValue(HappinessType.Sleep), 3);
 				RunUntilIdle(pet);
-				Say("paw");
+				Say("voice");
 				EngineHost.RunSeconds(1.1f);
-				Assert.Equal(AnimalBehaviourType.GivePaw, pet.CurrentBehaviour.BehaviourType);
+				Assert.Equal(AnimalBehaviourType.Bark, pet.CurrentBehaviour.BehaviourType);
 				RunUntilIdle(pet);
 				Assert.Equal(1, Animal.BonesCount);
 
 				// A word the dog never learnt does nothing; a tired dog refuses and keeps its bones.
-				Say("bark now");
+				Say("give paw");
 				EngineHost.RunSeconds(1.1f);
 				Assert.Equal(AnimalBehaviourType.Idle, pet.CurrentBehaviour.BehaviourType);
 				Animal.SetHappinessValue(HappinessType.Sleep, 0.05f);
@@ -186,7 +187,7 @@ namespace Game.Tests
 			finally
 			{
 				int bones = Animal.BonesCount;
-				Animal.GetKeyWord(KeyWordType.SitDown).UserWord = Animal.GetKeyWord(KeyWordType.GivePaw).UserWord = string.Empty;
+				Animal.GetKeyWord(KeyWordType.SitDown).UserWord = Animal.GetKeyWord(KeyWordType.Bark).UserWord = string.Empty;
 				(Animal.BonesCount, Animal.AnimalLevel, Animal.AnimalExperience) = (bones, level, exp);
 				(tutorial.LearntEducationWordType, Profile.Instance.TutorialSettings.IsNeedShowEducationWarning) = (learnt, warning);
 			}

@@ -10,11 +10,18 @@ using Assert = Xunit.Assert;
 
 namespace Game.Tests
 {
-	public class ShopTests
+	public class ShopTests : System.IDisposable
 	{
 		public ShopTests()
 		{
 			GameWorld.Boot();
+		}
+
+		/// <summary>The window controller OpenShop uses goes: left in the scene, it would start the main menu's tutorials in later tests.</summary>
+		public void Dispose()
+		{
+			if (WindowController.runtime) Object.Destroy(WindowController.runtime.gameObject);
+			EngineHost.Frame();
 		}
 
 		internal static T Get<T>(object o, string field)

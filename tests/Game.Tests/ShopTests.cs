@@ -10,11 +10,18 @@ using Assert = Xunit.Assert;
 
 namespace Game.Tests
 {
-	public class ShopTests
+	public class ShopTests : System.IDisposable
 	{
 		public ShopTests()
 		{
 			GameWorld.Boot();
+		}
+
+		/// <summary>The window controller OpenShop uses goes: left in the scene, it would start the main menu's tutorials in later tests.</summary>
+		public void Dispose()
+		{
+			if (WindowController.runtime) Object.Destroy(WindowController.runtime.gameObject);
+			EngineHost.Frame();
 		}
 
 		internal static T Get<T>(object o, string field)
@@ -39,7 +46,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Opens the shop window the way GameMenuUI.OpenFoodShop & co. do, and runs its first frames.</summary>
-		static ShopPanel OpenShop(System.Action<ShopPanel> tab)
+		internal static ShopPanel OpenShop(System.Action<ShopPanel> tab)
 		{
 			var controller = WindowController.runtime ?? GameWorld.Build<WindowController>();
 			var panel = controller.ShowWindow(WindowName.ShopPanel).GetComponent<ShopPanel>();
@@ -48,13 +55,13 @@ namespace Game.Tests
 			return panel;
 		}
 
-		static void Close(ShopPanel panel)
+		internal static void Close(ShopPanel panel)
 		{
 			Get<Button>(panel, "m_backButton").onClick.Invoke();
 			EngineHost.Frame();
 		}
 
-		static void Click(ShopItem item) => Get<Button>(item, "m_button").onClick.Invoke();
+		internal static void Click(ShopItem item) => Get<Button>(item, "m_button").onClick.Invoke();
 
 		[Fact]
 		public void BuyFoodWithCoinsPutsItOnThePlates()

@@ -542,6 +542,8 @@ public class MessageBoardManager : SingletonManual<MessageBoardManager>
         mbViewCheck.Message = MessageTypeToText(msgType, args);
         mbViewCheck.OkButtonText = okText;
         mbViewCheck.CheckMarkText = checkText;
+        // The reused board starts unticked, not with the tick given to an earlier notice.
+        mbViewCheck.IsCheckMarkChecked = false;
 
         SetActiveView(mbViewCheck.gameObject);
     }
@@ -554,6 +556,7 @@ public class MessageBoardManager : SingletonManual<MessageBoardManager>
         mbViewCheck.OkButtonText = okText;
         mbViewCheck.AdditionalButtonText = additionalText;
         mbViewCheck.CheckMarkText = checkText;
+        mbViewCheck.IsCheckMarkChecked = false;
 
         SetActiveView(mbViewCheck.gameObject);
     }

@@ -50,8 +50,65 @@ namespace Game.Tests
 			return pet;
 		}
 
+		static MessageBoardCheckView CheckBoard() => Get<GameObject>(MessageBoardManager.Instance, "m_activeView").GetComponent<MessageBoardCheckView>();
+
 		static void RunUntilIdle(AnimalController pet)
 			=> GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle, 10);
+
+		[Fact]
+		public void CreateThePetInTheUnpackingWindow()
+		{
+			var (settings, tutorial) = (Profile.Instance.AnimalInfoSettings, Profile.Instance.TutorialSettings);
+			var nameWord = Animal.GetKeyWord(KeyWordType.Name);
+			var saved = (Animal.AnimalSex, Animal.AnimalSkinType, nameWord.UserWord, tutorial.IsAnimalCreated, settings.IsPlayerChooseDog, Animal.BonesCount);
+			(Animal.AnimalSex, Animal.AnimalSkinType) = (AnimalSex.Male, AnimalSkinType.Skin1);
+			try
+			{
+				var ar = RoomEducationTests.Scene<FakeKudanController>("ARController");
+				built.Add(ar.gameObject);
+				ar.gameObject.SetActive(true);
+				var pet = MenuAndPet(out var menu);
+				var windows = GameWorld.Build<WindowController>();
+				var panel = windows.ShowWindow(WindowName.UnpackingPanel).GetComponent<AnimalUnpackingPanel>();
+				EngineHost.Frame();
+				Assert.False(menu.gameObject.activeSelf || ar.IsAREnabled);
+				Assert.Equal(AnimalBehaviourType.MarketPose, pet.CurrentBehaviour.BehaviourType);
+				var view = Get<AnimalCustomisingSexSkinView>(panel, "m_skinView");
+				string Skin() => pet.Animal.BodyMesh.GetComponent<SkinnedMeshRenderer>().material.mainTexture?.name;
+				void PickSkin(int i) => Tap(Get<Button>(Get<SkinCustomizeItem>(view, "m_skin" + i), "m_button"));
+
+				Tap(Get<TabButton>(view, "m_femaleButton"));
+				PickSkin(3);
+				Assert.Equal("PuppySkin3", Skin());
+				PickSkin(4);
+				Assert.Equal("PuppySkin4", Skin());
+				// No name, no confirming.
+				var (name, confirm) = (Get<InputField>(view, "m_nameInput"), Get<Button>(view, "m_confirmButton"));
+				name.text = "R";
+				name.text = "";
+				Assert.False(confirm.interactable);
+				name.text = "Rex";
+				Tap(confirm);
+				EngineHost.Frame();
+
+				Assert.Equal((AnimalSex.Female, AnimalSkinType.Skin4, "Rex", true, true), (Animal.AnimalSex, Animal.AnimalSkinType, nameWord.UserWord, tutorial.IsAnimalCreated, settings.IsPlayerChooseDog));
+				Assert.Equal((AnimalSex.Female, "PuppySkin4"), (pet.Animal.AnimalSex, Skin()));
+				Assert.True(menu.gameObject.activeSelf && ar.IsAREnabled && pet.gameObject.activeSelf);
+				Assert.Null(windows.CurrentWindow);
+				EngineHost.ReloadPlayerPrefs();
+				var restarted = new Profile();
+				restarted.Reset();
+				restarted.LoadFrom(new PlayerPrefsUnityObfImpl());
+				Assert.Equal((AnimalSex.Female, AnimalSkinType.Skin4, "Rex"), (restarted.AnimalInfoSettings.AnimalBehaviourSettings.AnimalSex, restarted.AnimalInfoSettings.AnimalBehaviourSettings.AnimalSkinType, restarted.AnimalInfoSettings.UserKeyWordName));
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				(Animal.AnimalSex, Animal.AnimalSkinType, nameWord.UserWord, tutorial.IsAnimalCreated, settings.IsPlayerChooseDog) = (saved.Item1, saved.Item2, saved.Item3, saved.Item4, saved.Item5);
+				Animal.BonesCount = saved.Item6;
+				Profile.Instance.Save();
+			}
+		}
 
 		/// <summary>The names of the cloth meshes the pet model wears.</summary>
 		static string[] Worn(AnimalController pet) => pet.Animal.SkinedMeshes.Select(m => m.name).ToArray();
@@ -116,13 +173,19 @@ namespace Game.Tests
 			try
 			{
 				var pet = MenuAndPet(out var menu);
+				// Earlier, "don't show again" was ticked on another notice.
+				MessageBoardManager.Instance.Show(MessageBoardType.PlayDenial, (Action<bool>)null);
+				CheckBoard().IsCheckMarkChecked = true;
+				Tap(Get<Button>(CheckBoard(), "m_okButton"));
+
 				var education = Get<Button>(menu, "m_educationButton");
 				Tap(education);
 				Assert.Equal(AnimalBehaviourType.Denied, pet.CurrentBehaviour.BehaviourType);
 				RunUntilIdle(pet);
 				Assert.Equal(MessageBoardType.EducationDenial, MessageBoardManager.Instance.CurrentMsgType);
 				Assert.Equal(LoadManager.MainSceneName.ToString(), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-				MessageBoardManager.Instance.TryCloseMessage();
+				Tap(Get<Button>(CheckBoard(), "m_okButton"));
+				Assert.True(tutorial.IsNeedShowEducationDenial);
 
 				// Cheered up, the dog is woken and goes to school.
 				foreach (HappinessType t in Enum.GetValues(typeof(HappinessType))) Animal.SetHappinessValue(t, 0.5f);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using WelmeTix;
 using Xunit;
 using Assert = Xunit.Assert;
 
@@ -51,6 +52,14 @@ namespace Game.Tests
 		}
 
 		static MessageBoardCheckView CheckBoard() => Get<GameObject>(MessageBoardManager.Instance, "m_activeView").GetComponent<MessageBoardCheckView>();
+
+		/// <summary>The player taps the menu's microphone and says <paramref name="words"/>.</summary>
+		static void Say(AnimalSpeechRecognizer mic, string words)
+		{
+			KKSpeech.SpeechRecognizer.FeedText(words);
+			Tap(mic.Button);
+			EngineHost.Frame();
+		}
 
 		static void RunUntilIdle(AnimalController pet)
 			=> GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle, 10);
@@ -159,6 +168,7 @@ namespace Game.Tests
 			finally
 			{
 				Animal[AnimalDressType.Sailor] = false;
+				MainManager.Instance.TutorialStateInfo.NewClothes.Remove(AnimalDressType.Sailor);
 				Animal.AnimalDressType = AnimalDressType.Base;
 				(Animal.AnimalLevel, Animal.MaxAnimalLevel) = (level, max);
 			}
@@ -218,12 +228,7 @@ namespace Game.Tests
 			{
 				var pet = MenuAndPet(out var menu);
 				var mic = Get<AnimalSpeechRecognizer>(menu, "m_recognizer");
-				void Say(string words)
-				{
-					KKSpeech.SpeechRecognizer.FeedText(words);
-					Tap(mic.Button);
-					EngineHost.Frame();
-				}
+				void Say(string words) => DressingVoiceTests.Say(mic, words);
 
 				Say("Sit down please");
 				EngineHost.RunSeconds(1.1f); // the dog acts a second after the word
@@ -253,6 +258,59 @@ namespace Game.Tests
 				Animal.GetKeyWord(KeyWordType.SitDown).UserWord = Animal.GetKeyWord(KeyWordType.Bark).UserWord = string.Empty;
 				(Animal.BonesCount, Animal.AnimalLevel, Animal.AnimalExperience) = (bones, level, exp);
 				(tutorial.LearntEducationWordType, Profile.Instance.TutorialSettings.IsNeedShowEducationWarning) = (learnt, warning);
+			}
+		}
+
+		[Fact]
+		public void TheSpeechCommandTutorialWaitsForTheWordLearntInTheNursery()
+		{
+			var info = MainManager.Instance.TutorialStateInfo;
+			var tutorial = Profile.Instance.TutorialSettings;
+			var saved = (info.LearntEducationWordType, tutorial.IsNurseryEducationCompleted, tutorial.IsNeedShowEducationWarning, Animal.AnimalLevel, Animal.BonesCount);
+			(info.LearntEducationWordType, info.IsNurseryEducationSkipped, tutorial.IsNurseryEducationCompleted, tutorial.IsNeedShowEducationWarning) = (KeyWordType.Eat, false, false, false);
+			Animal.GetKeyWord(KeyWordType.Eat).UserWord = "food";
+			Animal.GetKeyWord(KeyWordType.SitDown).UserWord = "sit";
+			(Animal.AnimalLevel, Animal.BonesCount) = (2, 1);
+			Animal.SetHappinessValue(HappinessType.Feed, 0.5f);
+			Animal.SetHappinessValue(HappinessType.Sleep, 0.02f); // too tired for a command outside the tutorial
+			try
+			{
+				var pet = MenuAndPet(out var menu);
+				var mic = Get<AnimalSpeechRecognizer>(menu, "m_recognizer");
+				var tutor = RoomEducationTests.Scene<EducationGameTutorial>("EducationGameTutorial", t =>
+				{
+					PetTests.Set(t, "m_recognizer", mic);
+					PetTests.Set(t, "m_gameMenu", menu);
+					PetTests.Set(t, "m_micro", (RectTransform)mic.transform);
+				});
+				built.Add(tutor.gameObject);
+				tutor.gameObject.SetActive(true);
+				EngineHost.Frame();
+				var sticker = Get<TutorialSticker>(tutor, "m_sticker");
+				string Says() => Get<Text>(sticker, "m_stickerText").text;
+				string Phrase(string key) => string.Format(LocalizationService.Instance.GetTextByKey(key), "food");
+				Assert.Equal(Phrase("educTutor_1"), Says());
+
+				Say(mic, "sit"); // another word: asked again
+				Assert.Equal(Phrase("educTutor_2"), Says());
+				EngineHost.RunSeconds(1.1f);
+				RunUntilIdle(pet);
+				Say(mic, "food");
+				Assert.Equal(Phrase("educTutor_3"), Says());
+				EngineHost.RunSeconds(1.1f);
+				Assert.Equal(AnimalBehaviourType.HappinesFeed, pet.CurrentBehaviour.BehaviourType);
+				Assert.Equal(1, Animal.BonesCount); // free in the tutorial
+				Assert.Equal(0.02f, Animal.GetHappinessValue(HappinessType.Sleep), 3);
+
+				Tap(Get<Button>(sticker, "m_clickBackground"));
+				Assert.False(tutor.gameObject.activeSelf);
+				Assert.Equal((KeyWordType.None, true), (info.LearntEducationWordType, tutorial.IsNurseryEducationCompleted));
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				Animal.GetKeyWord(KeyWordType.Eat).UserWord = Animal.GetKeyWord(KeyWordType.SitDown).UserWord = string.Empty;
+				(info.LearntEducationWordType, tutorial.IsNurseryEducationCompleted, tutorial.IsNeedShowEducationWarning, Animal.AnimalLevel, Animal.BonesCount) = saved;
 			}
 		}
 	}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using WelmeTix;
 using Xunit;
 using Assert = Xunit.Assert;
 
@@ -50,8 +51,73 @@ namespace Game.Tests
 			return pet;
 		}
 
+		static MessageBoardCheckView CheckBoard() => Get<GameObject>(MessageBoardManager.Instance, "m_activeView").GetComponent<MessageBoardCheckView>();
+
+		/// <summary>The player taps the menu's microphone and says <paramref name="words"/>.</summary>
+		static void Say(AnimalSpeechRecognizer mic, string words)
+		{
+			KKSpeech.SpeechRecognizer.FeedText(words);
+			Tap(mic.Button);
+			EngineHost.Frame();
+		}
+
 		static void RunUntilIdle(AnimalController pet)
 			=> GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle, 10);
+
+		[Fact]
+		public void CreateThePetInTheUnpackingWindow()
+		{
+			var (settings, tutorial) = (Profile.Instance.AnimalInfoSettings, Profile.Instance.TutorialSettings);
+			var nameWord = Animal.GetKeyWord(KeyWordType.Name);
+			var saved = (Animal.AnimalSex, Animal.AnimalSkinType, nameWord.UserWord, tutorial.IsAnimalCreated, settings.IsPlayerChooseDog, Animal.BonesCount);
+			(Animal.AnimalSex, Animal.AnimalSkinType) = (AnimalSex.Male, AnimalSkinType.Skin1);
+			try
+			{
+				var ar = RoomEducationTests.Scene<FakeKudanController>("ARController");
+				built.Add(ar.gameObject);
+				ar.gameObject.SetActive(true);
+				var pet = MenuAndPet(out var menu);
+				var windows = GameWorld.Build<WindowController>();
+				var panel = windows.ShowWindow(WindowName.UnpackingPanel).GetComponent<AnimalUnpackingPanel>();
+				EngineHost.Frame();
+				Assert.False(menu.gameObject.activeSelf || ar.IsAREnabled);
+				Assert.Equal(AnimalBehaviourType.MarketPose, pet.CurrentBehaviour.BehaviourType);
+				var view = Get<AnimalCustomisingSexSkinView>(panel, "m_skinView");
+				string Skin() => pet.Animal.BodyMesh.GetComponent<SkinnedMeshRenderer>().material.mainTexture?.name;
+				void PickSkin(int i) => Tap(Get<Button>(Get<SkinCustomizeItem>(view, "m_skin" + i), "m_button"));
+
+				Tap(Get<TabButton>(view, "m_femaleButton"));
+				PickSkin(3);
+				Assert.Equal("PuppySkin3", Skin());
+				PickSkin(4);
+				Assert.Equal("PuppySkin4", Skin());
+				// No name, no confirming.
+				var (name, confirm) = (Get<InputField>(view, "m_nameInput"), Get<Button>(view, "m_confirmButton"));
+				name.text = "R";
+				name.text = "";
+				Assert.False(confirm.interactable);
+				name.text = "Rex";
+				Tap(confirm);
+				EngineHost.Frame();
+
+				Assert.Equal((AnimalSex.Female, AnimalSkinType.Skin4, "Rex", true, true), (Animal.AnimalSex, Animal.AnimalSkinType, nameWord.UserWord, tutorial.IsAnimalCreated, settings.IsPlayerChooseDog));
+				Assert.Equal((AnimalSex.Female, "PuppySkin4"), (pet.Animal.AnimalSex, Skin()));
+				Assert.True(menu.gameObject.activeSelf && ar.IsAREnabled && pet.gameObject.activeSelf);
+				Assert.Null(windows.CurrentWindow);
+				EngineHost.ReloadPlayerPrefs();
+				var restarted = new Profile();
+				restarted.Reset();
+				restarted.LoadFrom(new PlayerPrefsUnityObfImpl());
+				Assert.Equal((AnimalSex.Female, AnimalSkinType.Skin4, "Rex"), (restarted.AnimalInfoSettings.AnimalBehaviourSettings.AnimalSex, restarted.AnimalInfoSettings.AnimalBehaviourSettings.AnimalSkinType, restarted.AnimalInfoSettings.UserKeyWordName));
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				(Animal.AnimalSex, Animal.AnimalSkinType, nameWord.UserWord, tutorial.IsAnimalCreated, settings.IsPlayerChooseDog) = (saved.Item1, saved.Item2, saved.Item3, saved.Item4, saved.Item5);
+				Animal.BonesCount = saved.Item6;
+				Profile.Instance.Save();
+			}
+		}
 
 		/// <summary>The names of the cloth meshes the pet model wears.</summary>
 		static string[] Worn(AnimalController pet) => pet.Animal.SkinedMeshes.Select(m => m.name).ToArray();
@@ -102,6 +168,7 @@ namespace Game.Tests
 			finally
 			{
 				Animal[AnimalDressType.Sailor] = false;
+				MainManager.Instance.TutorialStateInfo.NewClothes.Remove(AnimalDressType.Sailor);
 				Animal.AnimalDressType = AnimalDressType.Base;
 				(Animal.AnimalLevel, Animal.MaxAnimalLevel) = (level, max);
 			}
@@ -116,13 +183,19 @@ namespace Game.Tests
 			try
 			{
 				var pet = MenuAndPet(out var menu);
+				// Earlier, "don't show again" was ticked on another notice.
+				MessageBoardManager.Instance.Show(MessageBoardType.PlayDenial, (Action<bool>)null);
+				CheckBoard().IsCheckMarkChecked = true;
+				Tap(Get<Button>(CheckBoard(), "m_okButton"));
+
 				var education = Get<Button>(menu, "m_educationButton");
 				Tap(education);
 				Assert.Equal(AnimalBehaviourType.Denied, pet.CurrentBehaviour.BehaviourType);
 				RunUntilIdle(pet);
 				Assert.Equal(MessageBoardType.EducationDenial, MessageBoardManager.Instance.CurrentMsgType);
 				Assert.Equal(LoadManager.MainSceneName.ToString(), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-				MessageBoardManager.Instance.TryCloseMessage();
+				Tap(Get<Button>(CheckBoard(), "m_okButton"));
+				Assert.True(tutorial.IsNeedShowEducationDenial);
 
 				// Cheered up, the dog is woken and goes to school.
 				foreach (HappinessType t in Enum.GetValues(typeof(HappinessType))) Animal.SetHappinessValue(t, 0.5f);
@@ -155,12 +228,7 @@ namespace Game.Tests
 			{
 				var pet = MenuAndPet(out var menu);
 				var mic = Get<AnimalSpeechRecognizer>(menu, "m_recognizer");
-				void Say(string words)
-				{
-					KKSpeech.SpeechRecognizer.FeedText(words);
-					Tap(mic.Button);
-					EngineHost.Frame();
-				}
+				void Say(string words) => DressingVoiceTests.Say(mic, words);
 
 				Say("Sit down please");
 				EngineHost.RunSeconds(1.1f); // the dog acts a second after the word
@@ -190,6 +258,59 @@ namespace Game.Tests
 				Animal.GetKeyWord(KeyWordType.SitDown).UserWord = Animal.GetKeyWord(KeyWordType.Bark).UserWord = string.Empty;
 				(Animal.BonesCount, Animal.AnimalLevel, Animal.AnimalExperience) = (bones, level, exp);
 				(tutorial.LearntEducationWordType, Profile.Instance.TutorialSettings.IsNeedShowEducationWarning) = (learnt, warning);
+			}
+		}
+
+		[Fact]
+		public void TheSpeechCommandTutorialWaitsForTheWordLearntInTheNursery()
+		{
+			var info = MainManager.Instance.TutorialStateInfo;
+			var tutorial = Profile.Instance.TutorialSettings;
+			var saved = (info.LearntEducationWordType, tutorial.IsNurseryEducationCompleted, tutorial.IsNeedShowEducationWarning, Animal.AnimalLevel, Animal.BonesCount);
+			(info.LearntEducationWordType, info.IsNurseryEducationSkipped, tutorial.IsNurseryEducationCompleted, tutorial.IsNeedShowEducationWarning) = (KeyWordType.Eat, false, false, false);
+			Animal.GetKeyWord(KeyWordType.Eat).UserWord = "food";
+			Animal.GetKeyWord(KeyWordType.SitDown).UserWord = "sit";
+			(Animal.AnimalLevel, Animal.BonesCount) = (2, 1);
+			Animal.SetHappinessValue(HappinessType.Feed, 0.5f);
+			Animal.SetHappinessValue(HappinessType.Sleep, 0.02f); // too tired for a command outside the tutorial
+			try
+			{
+				var pet = MenuAndPet(out var menu);
+				var mic = Get<AnimalSpeechRecognizer>(menu, "m_recognizer");
+				var tutor = RoomEducationTests.Scene<EducationGameTutorial>("EducationGameTutorial", t =>
+				{
+					PetTests.Set(t, "m_recognizer", mic);
+					PetTests.Set(t, "m_gameMenu", menu);
+					PetTests.Set(t, "m_micro", (RectTransform)mic.transform);
+				});
+				built.Add(tutor.gameObject);
+				tutor.gameObject.SetActive(true);
+				EngineHost.Frame();
+				var sticker = Get<TutorialSticker>(tutor, "m_sticker");
+				string Says() => Get<Text>(sticker, "m_stickerText").text;
+				string Phrase(string key) => string.Format(LocalizationService.Instance.GetTextByKey(key), "food");
+				Assert.Equal(Phrase("educTutor_1"), Says());
+
+				Say(mic, "sit"); // another word: asked again
+				Assert.Equal(Phrase("educTutor_2"), Says());
+				EngineHost.RunSeconds(1.1f);
+				RunUntilIdle(pet);
+				Say(mic, "food");
+				Assert.Equal(Phrase("educTutor_3"), Says());
+				EngineHost.RunSeconds(1.1f);
+				Assert.Equal(AnimalBehaviourType.HappinesFeed, pet.CurrentBehaviour.BehaviourType);
+				Assert.Equal(1, Animal.BonesCount); // free in the tutorial
+				Assert.Equal(0.02f, Animal.GetHappinessValue(HappinessType.Sleep), 3);
+
+				Tap(Get<Button>(sticker, "m_clickBackground"));
+				Assert.False(tutor.gameObject.activeSelf);
+				Assert.Equal((KeyWordType.None, true), (info.LearntEducationWordType, tutorial.IsNurseryEducationCompleted));
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				Animal.GetKeyWord(KeyWordType.Eat).UserWord = Animal.GetKeyWord(KeyWordType.SitDown).UserWord = string.Empty;
+				(info.LearntEducationWordType, tutorial.IsNurseryEducationCompleted, tutorial.IsNeedShowEducationWarning, Animal.AnimalLevel, Animal.BonesCount) = saved;
 			}
 		}
 	}

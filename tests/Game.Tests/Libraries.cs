@@ -9,9 +9,21 @@ using TorroRo;
 using WelmeTix;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+[assembly: Xunit.TestCollectionOrderer("Game.Tests.ByName", "Game.Tests")]
 
 namespace Game.Tests
 {
+	/// <summary>Test classes run in name order, so the one booted game world meets them alike on every run.</summary>
+	public class ByName : Xunit.ITestCollectionOrderer
+	{
+		public System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> collections)
+		{
+			var seed = Environment.GetEnvironmentVariable("TEST_SEED");
+			if (seed != null) { var r = new Random(int.Parse(seed)); return System.Linq.Enumerable.OrderBy(collections, c => r.Next()); }
+			return System.Linq.Enumerable.OrderBy(collections, c => c.DisplayName, StringComparer.Ordinal);
+		}
+	}
+
 	/// <summary>
 	/// The services a host program sets up before the libraries run.
 	/// </summary>

@@ -82,6 +82,7 @@ namespace Game.Tests
 			tutorial.IsAudioPermissionAsked = tutorial.IsPhotoPermissionAsked = tutorial.IsCameraPermissionAsked = false;
 			tutorial.IsNeedShowPhotoPermissionDenial = true;
 			PermissionChecker.Denied.UnionWith(new[] { "Micro", "Photo" });
+			MessageBoardManager.Instance.TryCloseMessage(); // a board left by another test (the pet's age change)
 			var answers = new List<string>();
 			try
 			{

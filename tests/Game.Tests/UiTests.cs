@@ -321,7 +321,10 @@ namespace Game.Tests
 		public void OnboardingShowsTheDailyRewardBeforeTheFirstUnfinishedTutorialWhichATapCompletes()
 		{
 			var windows = Windows();
+			var daily = Profile.Instance.DailyRewardSettings;
+			var saved = (daily.DayNum, daily.LastCompleteDay);
 			Tutorial[TutorialStateType.T_23] = true;
+			(daily.DayNum, daily.LastCompleteDay) = (0, DateTime.Now.AddDays(-1)); // today's reward not yet taken
 			GameMenuUI menu;
 			try
 			{
@@ -332,6 +335,7 @@ namespace Game.Tests
 			finally
 			{
 				Tutorial[TutorialStateType.T_23] = false;
+				(daily.DayNum, daily.LastCompleteDay) = saved;
 			}
 			windows.CloseCurrentWindow();
 			menu.gameObject.SetActive(false);

@@ -26,9 +26,14 @@ namespace Game.Tests
 		{
 			GameWorld.Boot();
 			EngineHost.Exceptions.Clear();
-			// A board another test left is closed; the returning player's nanny message counts as seen
-			// and no level-up reward waits, so the menus built here show what the test is about.
+			// A board or window controller another test left is closed; the returning player's nanny message
+			// counts as seen and no level-up reward waits, so the menus built here show what the test is about.
 			Boards.TryCloseMessage();
+			if (WindowController.runtime)
+			{
+				Object.Destroy(WindowController.runtime.gameObject);
+				EngineHost.Frame();
+			}
 			Profile.Instance.AnimalInfoSettings.IsDogNannyActive = true;
 			ExperienceManager.Instance.LevelChangedFlag = false;
 			UnityDefaults(BalanceManager.Instance, 2);
@@ -224,7 +229,9 @@ namespace Game.Tests
 			Assert.Equal(("Your pet is too sad to study. Cheer it up first!", "Don't show again"), (BoardText("Message"), BoardText("CheckMark/Text")));
 			Assert.False(BoardButton("Additional").gameObject.activeSelf);
 
-			// The back button leaves a one-button board open; Ok unticked keeps the warning.
+			// The back button leaves a one-button board open; Ok unticked keeps the warning (the reused
+			// check board keeps the tick another board got).
+			Board.transform.Find("CheckMark").GetComponent<Toggle>().isOn = false;
 			Input.KeysDown.Add(KeyCode.Escape);
 			EngineHost.Frame();
 			Assert.True(Boards.IsShowing);

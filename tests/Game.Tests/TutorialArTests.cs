@@ -53,42 +53,48 @@ namespace Game.Tests
 		{
 			var pets = new PetTests();
 			var windows = ui.Windows();
-			AfterCareButtons(1, () =>
+			try
 			{
-				pets.SpawnPet();
-				var menu = ui.Menu(m => Child<Button>(m, "UpPanel/ARSwitcher"));
-				Assert.Equal("Choose your pet", Get<Text>(ShownTutorial, "m_TutorialText").text);
-				Tap(Get<Button>(ShownTutorial, "m_TutorialBack"));
-				EngineHost.Frame();
-				Assert.True(Tutorial[TutorialStateType.T_21]);
-				Assert.Equal(WindowName.UnpackingPanel, windows.CurrentWindow.WindowName);
+				AfterCareButtons(1, () =>
+				{
+					pets.SpawnPet();
+					var menu = ui.Menu(m => Child<Button>(m, "UpPanel/ARSwitcher"));
+					Assert.Equal("Choose your pet", Get<Text>(ShownTutorial, "m_TutorialText").text);
+					Tap(Get<Button>(ShownTutorial, "m_TutorialBack"));
+					EngineHost.Frame();
+					Assert.True(Tutorial[TutorialStateType.T_21]);
+					Assert.Equal(WindowName.UnpackingPanel, windows.CurrentWindow.WindowName);
 
-				// The pet made in the unpacking window; the menu shown again points at the AR switch.
-				Profile.Instance.AnimalInfoSettings.IsPlayerChooseDog = true;
-				windows.CloseCurrentWindow();
-				menu.gameObject.SetActive(false);
-				menu.gameObject.SetActive(true);
-				EngineHost.Frame();
-				Assert.Equal("Try your pet in the camera view here", Get<Text>(ShownTutorial, "m_TutorialText").text);
-				Assert.False(menu.GetComponent<GraphicRaycaster>().enabled);
-				Tap(TutorialButton("ARSwitcher"));
-				EngineHost.Frame();
-				Assert.True(Tutorial[TutorialStateType.T_22]);
-				Assert.True(menu.GetComponent<GraphicRaycaster>().enabled);
-				Assert.NotNull(GameObject.Find("/MainGameUI/UpPanel/ARSwitcher"));
+					// The pet made in the unpacking window; the menu shown again points at the AR switch.
+					Profile.Instance.AnimalInfoSettings.IsPlayerChooseDog = true;
+					windows.CloseCurrentWindow();
+					menu.gameObject.SetActive(false);
+					menu.gameObject.SetActive(true);
+					EngineHost.Frame();
+					Assert.Equal("Try your pet in the camera view here", Get<Text>(ShownTutorial, "m_TutorialText").text);
+					Assert.False(menu.GetComponent<GraphicRaycaster>().enabled);
+					Tap(TutorialButton("ARSwitcher"));
+					EngineHost.Frame();
+					Assert.True(Tutorial[TutorialStateType.T_22]);
+					Assert.True(menu.GetComponent<GraphicRaycaster>().enabled);
+					Assert.NotNull(GameObject.Find("/MainGameUI/UpPanel/ARSwitcher"));
 
-				Assert.Equal("Keep your pet happy every day!", Get<Text>(ShownTutorial, "m_TutorialText").text);
-				Assert.Equal(AnimalBehaviourType.Idle, MainManager.Instance.PlayerAnimal.CurrentBehaviour.BehaviourType);
-				Tap(TutorialButton("MainHappines"));
-				EngineHost.Frame();
-				Assert.True(Tutorial[TutorialStateType.T_23]);
-				Assert.False(TutorialManager.IsTutorialShowNow);
-				Assert.Equal(WindowName.DailyRewardPanel, windows.CurrentWindow.WindowName);
-			}, TutorialStateType.T_21, TutorialStateType.T_22, TutorialStateType.T_23);
-			pets.Dispose();
+					Assert.Equal("Keep your pet happy every day!", Get<Text>(ShownTutorial, "m_TutorialText").text);
+					Assert.Equal(AnimalBehaviourType.Idle, MainManager.Instance.PlayerAnimal.CurrentBehaviour.BehaviourType);
+					Tap(TutorialButton("MainHappines"));
+					EngineHost.Frame();
+					Assert.True(Tutorial[TutorialStateType.T_23]);
+					Assert.False(TutorialManager.IsTutorialShowNow);
+					Assert.Equal(WindowName.DailyRewardPanel, windows.CurrentWindow.WindowName);
+				}, TutorialStateType.T_21, TutorialStateType.T_22, TutorialStateType.T_23);
+			}
+			finally
+			{
+				pets.Dispose();
+			}
 		}
 
-				[Fact]
+		[Fact]
 		public void InTheCameraSceneATapThenASlidePlaceTheDogBeforeTheCareButtons()
 		{
 			KudanController kudan = null;

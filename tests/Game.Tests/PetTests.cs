@@ -14,7 +14,7 @@ namespace Game.Tests
 	/// </summary>
 	public class PetTests : IDisposable
 	{
-		readonly List<GameObject> built = new List<GameObject>();
+		internal readonly List<GameObject> built = new List<GameObject>();
 		AnimalController pet;
 
 		public PetTests()

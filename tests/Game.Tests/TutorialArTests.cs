@@ -53,6 +53,8 @@ namespace Game.Tests
 		{
 			var pets = new PetTests();
 			var windows = ui.Windows();
+			var name = MainManager.Instance.AnimalInfo.GetKeyWord(KeyWordType.Name);
+			var saved = (name.UserWord, Tutorial.IsAnimalCreated);
 			try
 			{
 				AfterCareButtons(1, () =>
@@ -60,16 +62,19 @@ namespace Game.Tests
 					pets.SpawnPet();
 					var menu = ui.Menu(m => Child<Button>(m, "UpPanel/ARSwitcher"));
 					Assert.Equal("Choose your pet", Get<Text>(ShownTutorial, "m_TutorialText").text);
+					var ar = RoomEducationTests.Scene<FakeKudanController>("ARController"); // which the unpacking window switches off
+					pets.built.Add(ar.gameObject);
+					ar.gameObject.SetActive(true);
 					Tap(Get<Button>(ShownTutorial, "m_TutorialBack"));
 					EngineHost.Frame();
 					Assert.True(Tutorial[TutorialStateType.T_21]);
 					Assert.Equal(WindowName.UnpackingPanel, windows.CurrentWindow.WindowName);
 
-					// The pet made in the unpacking window; the menu shown again points at the AR switch.
-					Profile.Instance.AnimalInfoSettings.IsPlayerChooseDog = true;
-					windows.CloseCurrentWindow();
-					menu.gameObject.SetActive(false);
-					menu.gameObject.SetActive(true);
+					// The pet named and made in the unpacking window; the menu it shows again points at the AR switch.
+					var view = Get<AnimalCustomisingSexSkinView>(windows.CurrentWindow, "m_skinView");
+					Get<InputField>(view, "m_nameInput").text = "Rex";
+					Tap(Get<Button>(view, "m_confirmButton"));
+					GameWorld.RunUntil(() => ShownTutorial != null); // after the level-up celebration in AR
 					EngineHost.Frame();
 					Assert.Equal("Try your pet in the camera view here", Get<Text>(ShownTutorial, "m_TutorialText").text);
 					Assert.False(menu.GetComponent<GraphicRaycaster>().enabled);
@@ -90,6 +95,7 @@ namespace Game.Tests
 			}
 			finally
 			{
+				(name.UserWord, Tutorial.IsAnimalCreated) = saved;
 				pets.Dispose();
 			}
 		}

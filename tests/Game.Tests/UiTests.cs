@@ -26,7 +26,7 @@ namespace Game.Tests
 		{
 			GameWorld.Boot();
 			EngineHost.Exceptions.Clear();
-			// A board or window controller another test left is closed; the returning player's nanny message
+			// A board, window controller or back-button listener another test left is closed; the returning player's nanny message
 			// counts as seen and no level-up reward waits, so the menus built here show what the test is about.
 			Boards.TryCloseMessage();
 			if (WindowController.runtime)
@@ -34,6 +34,7 @@ namespace Game.Tests
 				Object.Destroy(WindowController.runtime.gameObject);
 				EngineHost.Frame();
 			}
+			Get<List<Action>>(AndroidBackButtonListener.Instance, "m_listeners").Clear(); // those of windows other tests dropped
 			Profile.Instance.AnimalInfoSettings.IsDogNannyActive = true;
 			ExperienceManager.Instance.LevelChangedFlag = false;
 			UnityDefaults(BalanceManager.Instance, 2);
@@ -229,9 +230,7 @@ namespace Game.Tests
 			Assert.Equal(("Your pet is too sad to study. Cheer it up first!", "Don't show again"), (BoardText("Message"), BoardText("CheckMark/Text")));
 			Assert.False(BoardButton("Additional").gameObject.activeSelf);
 
-			// The back button leaves a one-button board open; Ok unticked keeps the warning (the reused
-			// check board keeps the tick another board got).
-			Board.transform.Find("CheckMark").GetComponent<Toggle>().isOn = false;
+			// The back button leaves a one-button board open; Ok unticked keeps the warning.
 			Input.KeysDown.Add(KeyCode.Escape);
 			EngineHost.Frame();
 			Assert.True(Boards.IsShowing);
@@ -301,8 +300,8 @@ namespace Game.Tests
 		{
 			var windows = Windows();
 			int closed = 0;
-			windows.ShowWindow(WindowName.UnpackingPanel);
-			windows.SubscrideOnWindowClose(WindowName.UnpackingPanel, () => closed++);
+			windows.ShowWindow(WindowName.SleepRestoreAds);
+			windows.SubscrideOnWindowClose(WindowName.SleepRestoreAds, () => closed++);
 			windows.ShowNextWindow(WindowName.DailyQuestPanel);
 			var map = windows.CurrentWindow;
 			map.HideWindow();
@@ -311,7 +310,7 @@ namespace Game.Tests
 			Assert.False(map);
 
 			// The close list is emptied by a close; a direct ShowWindow drops a queued one.
-			windows.ShowNextWindow(WindowName.UnpackingPanel);
+			windows.ShowNextWindow(WindowName.SleepRestoreAds);
 			windows.ShowWindow(WindowName.DailyQuestPanel);
 			windows.CloseCurrentWindow();
 			windows.CloseCurrentWindow();

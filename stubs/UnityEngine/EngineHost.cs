@@ -323,13 +323,14 @@ namespace UnityEngine
 			RunCoroutines(false);
 			foreach (var mb in LiveBehaviours()) if (mb.started && !mb.m_Destroyed && mb.isActiveAndEnabled) Send(mb, "LateUpdate");
 			foreach (var mb in LiveBehaviours()) if (mb.started && !mb.m_Destroyed && mb.isActiveAndEnabled) Send(mb, "OnGUI");
-			RunCoroutines(true);
+			// As in Unity, objects are destroyed after the frame's updates and before the end of the frame (WaitForEndOfFrame).
 			foreach (var d in delayed.ToArray()) if (Time.time >= d.at) { delayed.Remove(d); if (d.obj) DestroyNow(d.obj); }
 			while (pendingDestroy.Count > 0)
 			{
 				var list = pendingDestroy.ToArray(); pendingDestroy.Clear();
 				foreach (var o in list) if (o) DestroyNow(o);
 			}
+			RunCoroutines(true);
 			Coroutines.RemoveAll(c => c.done);
 			Input.EndFrame();
 		}

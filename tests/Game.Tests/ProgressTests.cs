@@ -114,6 +114,8 @@ namespace Game.Tests
 				settings.IsAgePermanent = false;
 				ExperienceManager.Instance.AddExperience(ExperienceType.Action);
 				Assert.Equal((10, 10, AnimalAge.Teenager), (Info.AnimalLevel, Info.AnimalExperience, Info.AnimalAge));
+				// The pet's loader asks to fetch the older dog, not yet on this device.
+				Assert.Equal(MessageBoardType.AssetBundleAnimalAgeChanged, MessageBoardManager.Instance.CurrentMsgType);
 				Assert.Empty(EngineHost.Exceptions);
 			}
 			finally
@@ -121,6 +123,7 @@ namespace Game.Tests
 				(Info.AnimalLevel, Info.MaxAnimalLevel, Info.AnimalAge, Info.AnimalExperience, settings.IsAgePermanent, Profile.Instance.TutorialSettings[TutorialStateType.T_21]) = saved;
 				ExperienceManager.Instance.LevelChangedFlag = false;
 				windows.CloseCurrentWindow();
+				MessageBoardManager.Instance.TryCloseMessage();
 				pets.Dispose();
 			}
 		}
@@ -337,6 +340,66 @@ namespace Game.Tests
 			}
 			finally
 			{
+				pets.Dispose();
+			}
+		}
+
+		// ---- new outfit (§4) and the clothes quest (§13)
+
+		[Fact]
+		public void ANewOutfitIsShownOffAfterTheShopAndDressingDoesTheClothesQuest()
+		{
+			var daily = Profile.Instance.DailyRewardSettings;
+			var clothes = MainManager.Instance.TutorialStateInfo.NewClothes;
+			var saved = (Account.TamabuksCount, Info.AnimalDressType, daily.CurrentQuest, daily.GetDaylyQuestStatus(), daily[QuestType.ChangeCloth], daily.QuestUseDay);
+			bool firstTip = Profile.Instance.TutorialSettings[TutorialStateType.T_3];
+			var pets = new PetTests();
+			var ui = new UiTests();
+			ClothShopItem bought = null;
+			try
+			{
+				var pet = pets.SpawnPet();
+				VirtualRoom();
+				var windows = WindowController.runtime ?? Build<WindowController>();
+				var menu = ui.Menu();
+				(daily.CurrentQuest, daily[QuestType.ChangeCloth], daily.QuestUseDay) = (QuestType.ChangeCloth, false, DateTime.Now);
+				Singleton<DailyQuestManager>.Instance.SetDaylyQuestStatus(DailyQuestStatus.Activate);
+				Account.AddCoins(100 - Account.TamabuksCount, CoinSourceType.DailyReward);
+				EngineHost.RunFrames(3);
+
+				PetTests.Call(menu, "OnShopButtonClicked");
+				var shop = (ShopPanel)windows.CurrentWindow;
+				shop.OpenClothShopOnStart();
+				EngineHost.RunFrames(3);
+				var view = ShopTests.Get<ShopClothView>(shop, "m_clothView");
+				void Tap(object owner, string button) => ShopTests.Get<UnityEngine.UI.Button>(owner, button).onClick.Invoke();
+				bought = ShopTests.Get<List<ClothShopItem>>(view, "m_buyItems").Single(i => i.ItemType == AnimalDressType.BlueEars);
+				Tap(bought, "m_button");
+				Tap(view, "m_buyButton"); // bought and worn at once, not yet dressed by the player
+				Assert.Equal((bought.ItemType, 100 - bought.Price), (Info.AnimalDressType, Account.TamabuksCount));
+				Assert.Equal(DailyQuestStatus.Activate, daily.GetDaylyQuestStatus());
+				Tap(view, "m_undressButton");
+				Tap(bought, "m_button");
+				Tap(view, "m_dressButton");
+				Assert.Equal((bought.ItemType, DailyQuestStatus.NeedRewarded), (Info.AnimalDressType, daily.GetDaylyQuestStatus()));
+
+				// The shop closed, the dog is back in the room and poses in its new outfit.
+				Tap(shop, "m_backButton");
+				GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.ClothPosing, 2);
+				Assert.DoesNotContain(bought.ItemType, clothes);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				if (bought != null) { Info[bought.ItemType] = false; clothes.Remove(bought.ItemType); }
+				int coins;
+				(coins, Info.AnimalDressType, daily.CurrentQuest, _, daily[QuestType.ChangeCloth], daily.QuestUseDay) = saved;
+				Account.AddCoins(coins - Account.TamabuksCount, CoinSourceType.DailyReward);
+				daily.SetDaylyQuestStatus(saved.Item4);
+				// The menu's first tutorial tip, shown as it opened in the room, goes with the menu.
+				foreach (var tip in UnityEngine.Object.FindObjectsOfType<TutorialManager>()) UnityEngine.Object.Destroy(tip.gameObject);
+				Profile.Instance.TutorialSettings[TutorialStateType.T_3] = firstTip;
+				ui.Dispose();
 				pets.Dispose();
 			}
 		}

@@ -551,6 +551,7 @@ namespace Game.Tests
 				GameWorld.RunUntil(() => game.activeSelf, 2);
 				kudan = UnityEngine.Object.FindObjectOfType<KudanController>();
 				Assert.Same(kudan, MainManager.Instance.ARController);
+				EngineHost.Frame(); // the loader destroys itself at the end of a frame: gone in the next
 				Assert.True(loader == null);
 				Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
 

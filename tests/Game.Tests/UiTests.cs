@@ -151,7 +151,7 @@ namespace Game.Tests
 		static Button BoardButton(string path) => Board.transform.Find(path).GetComponent<Button>();
 
 		/// <summary>The main scene's menu, shown as OnAnimalSet shows it once the player animal is set.</summary>
-		GameMenuUI Menu(Action<GameMenuUI> fill = null)
+		internal GameMenuUI Menu(Action<GameMenuUI> fill = null)
 		{
 			var menu = Scene<GameMenuUI>("MainGameUI", m =>
 			{

@@ -12,7 +12,7 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Issue 10's remaining jobs: the profile's other stores, experience and level rewards, the daily
-	/// reward, notifications, belly rub and need tips.
+	/// reward, notifications, belly rub, need tips, celebrations and the rub and clothes quests.
 	/// </summary>
 	public class ProgressTests : IDisposable
 	{
@@ -34,6 +34,21 @@ namespace Game.Tests
 
 		static AnimalInfo Info => MainManager.Instance.AnimalInfo;
 		static AccountInfo Account => MainManager.Instance.AccountInfo;
+
+		/// <summary>Puts coins, bones, food and potions back as they were after rewards granted them.</summary>
+		static Action Wallet()
+		{
+			int coins = Account.TamabuksCount, bones = Info.BonesCount;
+			var foods = BalanceManager.Instance.FoodTypes.ToDictionary(f => f, f => Info[f]);
+			var potions = BalanceManager.Instance.PotionTypes.ToDictionary(p => p, p => Info[p]);
+			return () =>
+			{
+				Account.AddCoins(coins - Account.TamabuksCount, CoinSourceType.DailyReward);
+				Info.BonesCount = bones;
+				foreach (var f in foods) Info[f.Key] = f.Value;
+				foreach (var p in potions) Info[p.Key] = p.Value;
+			};
+		}
 
 		T Build<T>(string name = null) where T : Component
 		{
@@ -71,6 +86,7 @@ namespace Game.Tests
 		{
 			var settings = Profile.Instance.AnimalInfoSettings;
 			var saved = (Info.AnimalLevel, Info.MaxAnimalLevel, Info.AnimalAge, Info.AnimalExperience, settings.IsAgePermanent, Profile.Instance.TutorialSettings[TutorialStateType.T_21]);
+			var restoreWallet = Wallet();
 			var windows = Build<WindowController>();
 			var menu = Build<UnityEngine.UI.GraphicRaycaster>("MainGameUI");
 			var pets = new PetTests();
@@ -125,6 +141,7 @@ namespace Game.Tests
 				windows.CloseCurrentWindow();
 				MessageBoardManager.Instance.TryCloseMessage();
 				pets.Dispose();
+				restoreWallet();
 			}
 		}
 
@@ -137,6 +154,7 @@ namespace Game.Tests
 		{
 			var daily = Profile.Instance.DailyRewardSettings;
 			var saved = (daily.DayNum, daily.WeekNum, daily.FirstDayUse, daily.LastCompleteDay, daily.isWatchVideoUsed);
+			var restoreWallet = Wallet();
 			var windows = Build<WindowController>();
 			Component Open()
 			{
@@ -189,6 +207,7 @@ namespace Game.Tests
 				UnityEngine.Advertisements.Advertisement.NextResult = UnityEngine.Advertisements.ShowResult.Finished;
 				windows.CloseCurrentWindow();
 				(daily.DayNum, daily.WeekNum, daily.FirstDayUse, daily.LastCompleteDay, daily.isWatchVideoUsed) = saved;
+				restoreWallet();
 			}
 		}
 

@@ -539,6 +539,8 @@ public class MessageBoardManager : SingletonManual<MessageBoardManager>
     {
         var mbViewCheck = CheckView;
         mbViewCheck.Mode = MessageBoardMode.OneButton;
+        // The reused view would keep the tick of the last check board.
+        mbViewCheck.IsCheckMarkChecked = false;
         mbViewCheck.Message = MessageTypeToText(msgType, args);
         mbViewCheck.OkButtonText = okText;
         mbViewCheck.CheckMarkText = checkText;
@@ -550,6 +552,8 @@ public class MessageBoardManager : SingletonManual<MessageBoardManager>
     {
         var mbViewCheck = CheckView;
         mbViewCheck.Mode = MessageBoardMode.TwoButton;
+        // The reused view would keep the tick of the last check board.
+        mbViewCheck.IsCheckMarkChecked = false;
         mbViewCheck.Message = MessageTypeToText(msgType, args);
         mbViewCheck.OkButtonText = okText;
         mbViewCheck.AdditionalButtonText = additionalText;

@@ -237,6 +237,9 @@ namespace Game.Tests
 			Tap(BoardButton("Ok"));
 			Assert.False(Tutorial.IsNeedShowEducationDenial);
 			Tutorial.IsNeedShowEducationDenial = true;
+			Boards.Show(MessageBoardType.PlayDenial, accept); // the next check board comes unticked
+			Assert.False(Board.transform.Find("CheckMark").GetComponent<Toggle>().isOn);
+			Boards.TryCloseMessage();
 			Assert.Empty(EngineHost.Exceptions);
 		}
 

@@ -130,6 +130,7 @@ namespace Game.Tests
 			(Animal.AnimalLevel, Animal.MaxAnimalLevel) = (2, 2);
 			account.AddCoins(50 - account.TamabuksCount, CoinSourceType.DailyReward);
 			Animal.AnimalDressType = AnimalDressType.Base;
+			Animal[AnimalDressType.Sailor] = Animal[AnimalDressType.BlueEars] = false; // neither bought before
 			try
 			{
 				var pet = PetTests.SpawnPet(built);

@@ -115,9 +115,9 @@ namespace TorroRo
 
         /// <summary>
         /// Used for server-accepted sockets, which are already connected, so the connect step is
-        /// skipped and receiving starts at once.
+        /// skipped; receiving starts once the server has registered the client.
         /// </summary>
-        internal void Init(Socket clientSocket)
+        internal void Init(Socket clientSocket, Action<ClientNetworkConnection> register)
         {
             Init(true);
             Socket = clientSocket;
@@ -125,6 +125,8 @@ namespace TorroRo
             // Must run before BeginReceive so the connection checker has its socket before data
             // can arrive.
             OnConnectionEstablished();
+            // The client's id, handler and events are set before its first command can arrive.
+            register(this);
             Socket.BeginReceive(m_recieveBuffer, 0, m_recieveBuffer.Length, SocketFlags.None, OnRecieved, Socket);
         }
         #endregion

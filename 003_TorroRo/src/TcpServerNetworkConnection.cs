@@ -128,9 +128,8 @@ namespace TorroRo
                 }
 
                 var clientConnection = new TcpClientNetworkConnection();
-                clientConnection.Init(clientSocket);
                 // Called outside the lock so client setup does not block Stop.
-                OnClientConnected(clientConnection);
+                clientConnection.Init(clientSocket, OnClientConnected);
 
                 lock (m_stopSync)
                 {

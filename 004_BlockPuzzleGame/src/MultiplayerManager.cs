@@ -442,6 +442,7 @@ public class MultiplayerManager
         {
             if (!IsStarted) { return; }
 
+            Session.Sex = desc.Sex;
             // Once the host accepts the client, the master link is no longer needed.
             DeinitMasterServerConnection();
         }

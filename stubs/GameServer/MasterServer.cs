@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Threading;
 using GalveDor;
 using TorroRo;
 using WelmeTix;
@@ -93,14 +92,6 @@ namespace GameServer
 	{
 		static readonly Dictionary<int, Player> s_players = new Dictionary<int, Player>();
 
-		// An accepted connection starts receiving before the library gives it its id, so a first
-		// command can run while the id is still 0.
-		public static int WaitClientId<T>(CmdHandler<T> handler) where T : CmdDesc
-		{
-			SpinWait.SpinUntil(() => handler.ClientId != 0, 1000);
-			return handler.ClientId;
-		}
-
 		public static Player Get(int clientId)
 		{
 			Player player;
@@ -147,7 +138,7 @@ namespace GameServer
 	{
 		public sealed override void Execute()
 		{
-			int clientId = Players.WaitClientId(this);
+			int clientId = ClientId;
 			lock (Program.Sync)
 			{
 				Player player = Players.Get(clientId);
@@ -208,7 +199,7 @@ namespace GameServer
 	{
 		public override void Execute()
 		{
-			int clientId = Players.WaitClientId(this);
+			int clientId = ClientId;
 			lock (Program.Sync)
 			{
 				var answer = CommandsCacher.GetDesc<CmdConnectClientToHostAnswerDesc>();

@@ -18,12 +18,12 @@ namespace Game.Tests
 			Libraries.Init();
 		}
 
-		static T RoundTrip<T>(T desc) where T : CmdDesc, new()
+		internal static T RoundTrip<T>(T desc) where T : CmdDesc
 		{
 			var stream = new MemoryStream();
 			desc.WriteTo(new BinaryWriter(stream));
 			stream.Position = 0;
-			var read = new T();
+			var read = (T)Activator.CreateInstance(desc.GetType());
 			read.ReadFrom(new BinaryReader(stream));
 			return read;
 		}

@@ -99,7 +99,7 @@ namespace Game.Tests
 			return c;
 		}
 
-		static void AutoFill(Component c, int depth)
+		internal static void AutoFill(Component c, int depth)
 		{
 			for (var t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -144,11 +144,11 @@ namespace Game.Tests
 			Set(owner, field, more);
 		}
 
-		static void Tap(Button button) => button.OnPointerClick(null);
+		internal static void Tap(Button button) => button.OnPointerClick(null);
 
-		static GameObject Board => (GameObject)FieldOf(typeof(MessageBoardManager), "m_activeView").GetValue(Boards);
+		internal static GameObject Board => (GameObject)FieldOf(typeof(MessageBoardManager), "m_activeView").GetValue(Boards);
 		static string BoardText(string path) => Board.transform.Find(path).GetComponent<Text>().text;
-		static Button BoardButton(string path) => Board.transform.Find(path).GetComponent<Button>();
+		internal static Button BoardButton(string path) => Board.transform.Find(path).GetComponent<Button>();
 
 		/// <summary>The main scene's menu, shown as OnAnimalSet shows it once the player animal is set.</summary>
 		GameMenuUI Menu(Action<GameMenuUI> fill = null)

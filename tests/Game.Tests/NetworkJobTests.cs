@@ -1,0 +1,243 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Facebook.Unity;
+using GalveDor;
+using TorroRo;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using WelmeTix;
+using Xunit;
+using Assert = Xunit.Assert;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The servers' stand-in (stubs/GameServer) run as a child process on the ports the game names, with a fresh
+	/// data folder; a partner waits 10 s before the server plays for the missing one; its version is newer than the game's.
+	/// </summary>
+	public sealed class GameServerProcess : IDisposable
+	{
+		public readonly string Data = Path.Combine(Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N"));
+		readonly Process process;
+		readonly StringBuilder log = new StringBuilder();
+
+		public GameServerProcess()
+		{
+			Directory.CreateDirectory(Path.Combine(Data, "assetbundles"));
+			string folder = AppContext.BaseDirectory.Replace(Path.Combine("tests", "Game.Tests"), Path.Combine("stubs", "GameServer"));
+			string dotnet = Path.GetFileNameWithoutExtension(Environment.ProcessPath) == "dotnet" ? Environment.ProcessPath : "dotnet";
+			var start = new ProcessStartInfo(dotnet) { RedirectStandardOutput = true, RedirectStandardError = true };
+			foreach (string arg in new[] { Path.Combine(folder, "GameServer.dll"), "--data", Data, "--wait-seconds", "10", "--version", "1.0.9" })
+				start.ArgumentList.Add(arg);
+			process = Process.Start(start);
+			DataReceivedEventHandler keep = (s, e) => { lock (log) log.AppendLine(e.Data); };
+			process.OutputDataReceived += keep;
+			process.ErrorDataReceived += keep;
+			process.BeginOutputReadLine();
+			process.BeginErrorReadLine();
+			DateTime end = DateTime.UtcNow.AddSeconds(60);
+			foreach (int port in new[] { 25010, 25011, 8080 })
+				while (!Answers(port))
+				{
+					if (process.HasExited || DateTime.UtcNow > end)
+						throw new InvalidOperationException("GameServer did not start:\n" + log);
+					Thread.Sleep(50);
+				}
+		}
+
+		static bool Answers(int port)
+		{
+			try
+			{
+				using (var client = new TcpClient())
+					client.Connect("127.0.0.1", port);
+				return true;
+			}
+			catch (SocketException)
+			{
+				return false;
+			}
+		}
+
+		public void Dispose()
+		{
+			process.Kill(true);
+			process.WaitForExit();
+			Directory.Delete(Data, true);
+		}
+	}
+
+	/// <summary>
+	/// A second player, played by the test through the libraries' own client connection; what it receives is
+	/// copied off the socket and not handed to the game's handlers.
+	/// </summary>
+	sealed class Partner : IDisposable
+	{
+		readonly ConcurrentQueue<CmdDesc> received = new ConcurrentQueue<CmdDesc>();
+		readonly TcpClientNetworkConnection master, host;
+
+		/// <summary>Registers new accounts until the host gives one of the wanted sex.</summary>
+		public Partner(DogSex sex)
+		{
+			master = Connect(25010);
+			while (true)
+			{
+				master.Send(CommandsCacher.GetDesc<CmdRegisterAccountDesc>());
+				var account = Next<CmdRegisterAccountAnswerDesc>();
+				var auth = CommandsCacher.GetDesc<CmdAuthAccountDesc>();
+				auth.UserName = account.UserName;
+				auth.PassHash = Crypter.GetHash(Encoding.UTF8.GetBytes(account.Password)).ToHexString();
+				master.Send(auth);
+				var login = Next<CmdAuthAccountAnswerDesc>();
+				host = Connect(login.HostPort);
+				var connect = CommandsCacher.GetDesc<CmdConnectClientToHostDesc>();
+				connect.PlayerId = login.PlayerId;
+				connect.ClientToken = login.AuthToken;
+				Send(connect);
+				var answer = Next<CmdConnectClientToHostAnswerDesc>();
+				Assert.True(answer.CanConnect);
+				if (answer.Sex == sex)
+					return;
+				host.DeInit();
+			}
+		}
+
+		TcpClientNetworkConnection Connect(int port)
+		{
+			var connection = new TcpClientNetworkConnection();
+			bool connected = false;
+			connection.EventClientConnected += c => connected = true;
+			connection.EventCmdRecieved += (c, desc) => received.Enqueue(LibraryTests.RoundTrip(desc));
+			connection.Init("127.0.0.1", port);
+			connection.CommandHandler = handler => { };
+			Libraries.WaitFor(() => connected);
+			return connection;
+		}
+
+		public void Send(CmdDesc desc) => Assert.True(host.Send(desc));
+
+		public T Next<T>() where T : CmdDesc
+		{
+			CmdDesc desc = null;
+			Libraries.WaitFor(() => received.TryDequeue(out desc) && desc is T, 30000);
+			return (T)desc;
+		}
+
+		public void Dispose()
+		{
+			host.DeInit();
+			master.DeInit();
+		}
+	}
+
+	/// <summary>
+	/// Issue 9: the network jobs through the game's own classes against the servers' stand-in.
+	/// </summary>
+	public class NetworkJobTests : IClassFixture<GameServerProcess>
+	{
+		readonly GameServerProcess server;
+		static MultiplayerManager Multiplayer => MainManager.Instance.MultiplayerManager;
+		static MessageBoardManager Boards => MessageBoardManager.Instance;
+
+		public NetworkJobTests(GameServerProcess server)
+		{
+			this.server = server;
+			GameWorld.Boot();
+			EngineHost.Exceptions.Clear();
+			Boards.TryCloseMessage();
+			ExperienceManager.Instance.LevelChangedFlag = false;
+		}
+
+		/// <summary>Runs frames until done, giving the sockets a millisecond of real time each frame.</summary>
+		static void Until(Func<bool> done) => GameWorld.RunUntil(() => { if (done()) return true; Thread.Sleep(1); return false; }, 600);
+
+		/// <summary>A launch of the multiplayer part as MainManager starts it, with no saved account or with the saved one.</summary>
+		static void Launch(bool newAccount)
+		{
+			Multiplayer.Stop();
+			if (newAccount)
+				Profile.Instance.AccountSettings.AccountName = Profile.Instance.AccountSettings.AccountPasswordHash = "";
+			Multiplayer.Start();
+			Until(() => Multiplayer.IsConnectedToHost);
+		}
+
+		/// <summary>An object as its scene holds it: fill sets fields first, the rest get child objects (UiTests.AutoFill).</summary>
+		static T View<T>(string name, Action<T> fill = null, Transform parent = null, bool active = true) where T : Component
+		{
+			var go = new GameObject(name);
+			go.SetActive(false);
+			if (parent != null)
+				go.transform.SetParent(parent, false);
+			var c = go.AddComponent<T>();
+			fill?.Invoke(c);
+			UiTests.AutoFill(c, 5);
+			go.SetActive(active);
+			return c;
+		}
+
+		static T Get<T>(object o, string field) => MiniScene.Get<T>(o, field);
+		static void Tap(object view, string button) => UiTests.Tap(Get<Button>(view, button));
+
+		static void TapScreen()
+		{
+			Input.KeysDown.Add(KeyCode.Mouse0);
+			EngineHost.Frame();
+			Input.KeysUp.Add(KeyCode.Mouse0);
+			EngineHost.Frame();
+		}
+
+		static bool InMain => SceneManager.GetActiveScene().name == LoadManager.MainSceneName.ToString();
+
+		[Fact]
+		public void FirstLaunchRegistersAndSavesTheAccountALaterLaunchSignsInWithItAWrongHashIsRefused()
+		{
+			AccountSettings account = Profile.Instance.AccountSettings;
+			string name = account.AccountName, hash = account.AccountPasswordHash;
+			int registered = 0, failed = 0;
+			Action onRegistered = () => registered++, onFailed = () => failed++;
+			Multiplayer.EventAccountRegistered += onRegistered;
+			Multiplayer.EventAccountAuthenticateFailed += onFailed;
+			try
+			{
+				Launch(newAccount: true);
+				int id = Multiplayer.Session.PlayerId;
+				Assert.Equal(1, registered);
+				Assert.Equal(id % 2 == 1 ? DogSex.Male : DogSex.Female, Multiplayer.Session.Sex);
+				EngineHost.ReloadPlayerPrefs();
+				var saved = new Profile();
+				saved.Reset();
+				saved.LoadFrom(new PlayerPrefsUnityObfImpl());
+				Assert.StartsWith("player_", saved.AccountSettings.AccountName);
+				Assert.Equal((account.AccountName, account.AccountPasswordHash), (saved.AccountSettings.AccountName, saved.AccountSettings.AccountPasswordHash));
+
+				Launch(newAccount: false);
+				Assert.Equal((id, 1), (Multiplayer.Session.PlayerId, registered));
+
+				account.AccountPasswordHash = "00";
+				Multiplayer.Stop();
+				Multiplayer.Start();
+				Until(() => failed == 1);
+				Assert.False(Multiplayer.IsConnectedToHost);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				Multiplayer.EventAccountRegistered -= onRegistered;
+				Multiplayer.EventAccountAuthenticateFailed -= onFailed;
+				(account.AccountName, account.AccountPasswordHash) = (name, hash);
+				Multiplayer.Stop();
+				Multiplayer.Start();
+			}
+		}
+	}
+}

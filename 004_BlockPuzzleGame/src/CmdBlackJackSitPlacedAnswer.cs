@@ -12,7 +12,10 @@ public class CmdBlackJackSitPlacedAnswer : CmdHandler<CmdBlackJackSitPlacedAnswe
 	public override void Execute()
 	{
 		// Hands the answer to listeners on the main thread, where Unity objects can be used.
-		MainThread.Call(() => { EventExecute.SafeInvoke(this.Desc);
+		// Kept out of the pool until the listeners on the main thread have read it.
+		var desc = Desc;
+		desc.DoesNotReturn = true;
+		MainThread.Call(() => { EventExecute.SafeInvoke(desc); desc.ReturnToPool();
 		});
 	}
 }

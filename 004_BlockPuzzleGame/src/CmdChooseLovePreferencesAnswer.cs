@@ -11,7 +11,9 @@ public class CmdChooseLovePreferencesAnswer : CmdHandler<CmdChooseLovePreference
     public override void Execute()
     {
         // Marshalled to the main thread so subscribers may touch Unity objects from this event.
-        MainThread.Call(() =>
-            ActionExtentions.SafeInvoke(EventExecute, Desc));
+        // Kept out of the pool until the listeners on the main thread have read it.
+        var desc = Desc;
+        desc.DoesNotReturn = true;
+        MainThread.Call(() => { ActionExtentions.SafeInvoke(EventExecute, desc); desc.ReturnToPool(); });
     }
 }

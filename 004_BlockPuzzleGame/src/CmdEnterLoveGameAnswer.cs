@@ -10,8 +10,10 @@ public class CmdEnterLoveGameAnswer : CmdHandler<CmdEnterLoveGameAnswerDesc>
 
     public override void Execute()
     {
-        // Deferred to the main thread; subscribers see Desc only after Execute has returned.
-        MainThread.Call(() =>
-            ActionExtentions.SafeInvoke(EventExecute, Desc));
+        // Deferred to the main thread, so subscribers run after Execute has returned.
+        // Kept out of the pool until the listeners on the main thread have read it.
+        var desc = Desc;
+        desc.DoesNotReturn = true;
+        MainThread.Call(() => { ActionExtentions.SafeInvoke(EventExecute, desc); desc.ReturnToPool(); });
     }
 }

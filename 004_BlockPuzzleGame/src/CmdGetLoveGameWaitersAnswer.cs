@@ -11,7 +11,9 @@ public class CmdGetLoveGameWaitersAnswer : CmdHandler<CmdGetLoveGameWaitersAnswe
     public override void Execute()
     {
         // Queued onto the main thread, so the waiter list reaches subscribers on a later call.
-        MainThread.Call(() =>
-            ActionExtentions.SafeInvoke(EventExecute, Desc));
+        // Kept out of the pool until the listeners on the main thread have read it.
+        var desc = Desc;
+        desc.DoesNotReturn = true;
+        MainThread.Call(() => { ActionExtentions.SafeInvoke(EventExecute, desc); desc.ReturnToPool(); });
     }
 }

@@ -12,7 +12,9 @@ public class CmdLoveGamePresentBoughtAnswer : CmdHandler<CmdLoveGamePresentBough
     {
         // Main-thread dispatch lets subscribers update Unity state when a gift purchase is
         // answered.
-        MainThread.Call(() =>
-            ActionExtentions.SafeInvoke(EventExecute, Desc));
+        // Kept out of the pool until the listeners on the main thread have read it.
+        var desc = Desc;
+        desc.DoesNotReturn = true;
+        MainThread.Call(() => { ActionExtentions.SafeInvoke(EventExecute, desc); desc.ReturnToPool(); });
     }
 }

@@ -239,5 +239,75 @@ namespace Game.Tests
 				Multiplayer.Start();
 			}
 		}
+
+		static LoveGameScreen LoveGameScene() => View<LoveGameScreen>("LoveGameScreen", s =>
+		{
+			MiniScene.Set(s, "m_preference", View<PreferenceScreen>("Preference", p => MiniScene.Set(p, "m_preferedContent",
+				Enumerable.Range(0, 6).Select(i => new PreferContent()).ToArray()), s.transform));
+			MiniScene.Set(s, "m_shop", View<LoveGamePresentShopScreen>("Shop", p => MiniScene.Set(p, "m_shopItems",
+				new[] { new LoveGameShopItemInfo() }), s.transform));
+		});
+
+		[Fact]
+		public void LoveGameBadgeCountsAWaitingPartnerThenARoundMatchesPreferencesAndPresentsReachTheOtherSide()
+		{
+			// A female dog (odd ids are male on the stand-in) meets a waiting male one.
+			do Launch(newAccount: true); while (Multiplayer.Session.PlayerId % 2 == 1);
+			using (var partner = new Partner(Multiplayer.Session.Sex.ToOpposite()))
+			{
+				var enter = CommandsCacher.GetDesc<CmdEnterLoveGameDesc>();
+				enter.RandomScreens.AddRange(new[] { 5, 4, 3, 2, 1 });
+				partner.Send(enter);
+
+				var badge = View<LoveGameButtonBehaviour>("LoveGameButton");
+				Until(() => Get<Text>(badge, "m_buttonText").text == "1");
+				Tap(badge, "m_button");
+				EngineHost.Frame();
+				Assert.Equal("LoveGame", SceneManager.GetActiveScene().name);
+
+				LoveGameScreen screen = LoveGameScene();
+				var preference = Get<PreferenceScreen>(screen, "m_preference");
+				EngineHost.Frame();
+				Until(() => preference.gameObject.activeSelf);
+				Assert.Equal(new[] { 5, 4, 3, 2, 1 }, partner.Next<CmdEnterLoveGameAnswerDesc>().PlayingScreens);
+				var content = Get<PreferContent[]>(preference, "m_preferedContent");
+				Assert.Equal(new[] { 5, 4, 3, 2, 1 }.Select(i => content[i]), Get<List<PreferContent>>(preference, "m_currentPreferedContent"));
+
+				// The partner chooses first (the waiters' answer shows the host has the choice), so both answers
+				// come when this dog chooses.
+				var choose = CommandsCacher.GetDesc<CmdChooseLovePreferencesDesc>();
+				choose.Preferences.AddRange(new[] { 1, 2, 1, 1, 2 });
+				partner.Send(choose);
+				partner.Send(CommandsCacher.GetDesc<CmdGetLoveGameWaitersDesc>());
+				partner.Next<CmdGetLoveGameWaitersAnswerDesc>();
+				int[] mine = { 1, 2, 3, 4, 1 };
+				foreach (int choice in mine)
+				{
+					Tap(preference, new[] { "m_firstChoiceButton", "m_secondChoiceButton", "m_thirdChoiceButton", "m_fourthChoiceButton" }[choice - 1]);
+					Tap(preference, "m_nextButton");
+				}
+				Assert.Equal(mine, partner.Next<CmdChooseLovePreferencesAnswerDesc>().OtherPreferences);
+
+				// Two of five match: not enough; the present bought here reaches the partner, the partner's present wins.
+				var result = Get<LoveGameResultScreen>(screen, "m_result");
+				Until(() => result.gameObject.activeSelf);
+				Func<(string, string)> shown = () => (Get<Text>(result, "m_conjuctionCountText").text, Get<Text>(result, "m_warningText").text);
+				Assert.Equal(("2/5", "Not enough"), shown());
+				Tap(result, "m_buyButton");
+				var shop = Get<LoveGamePresentShopScreen>(screen, "m_shop");
+				EngineHost.Frame();
+				var item = Get<List<LoveGameShopItem>>(Get<List<LoveGameShopItemsRow>>(shop, "m_rows")[0], "m_items")[0];
+				Tap(item, "m_button");
+				partner.Next<CmdLoveGamePresentBoughtAnswerDesc>();
+				Assert.Equal(("3/5", "Not enough"), shown());
+				partner.Send(CommandsCacher.GetDesc<CmdLoveGamePresentBoughtDesc>());
+				Until(() => shown().Item2 == "Congratulations!");
+
+				Tap(result, "m_backgroundButton");
+				Tap(Get<SharePuppiesScreen>(screen, "m_share"), "m_keepButton");
+				Until(() => InMain);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+		}
 	}
 }

@@ -157,7 +157,7 @@ public class AssetBundleDownloader
 	public static bool IsAssetBundleFileNotExist(AssetBundleType bundleType)
 	{
 		var fileName = ResourceManager.GetAssetBundleName (bundleType);
-		var path = Path.Combine (ResourceManager.PlatformBundlePath, fileName);	
+		var path = Path.Combine (ResourceManager.AssetBundleDownloadFolderPath, fileName);	
 
 		var www = UnityEngine.Networking.UnityWebRequest.Head (path);
 		var asyncOperation = www.Send ();

@@ -216,7 +216,7 @@ public class ResourceManager : WelmeTix.SingletonManual<ResourceManager>
 
 	IEnumerator GetAssetBundle(AssetBundleType bundleType, Action<AssetBundle> callback)
 	{		
-		var path = PlatformBundlePath;
+		var path = AssetBundleDownloadFolderPath;
 		path = Path.Combine (path, GetAssetBundleName (bundleType));
 
 		AssetBundle bundle = null;

@@ -219,8 +219,8 @@ namespace GameServer
 				OnRoundEnded(table);
 		}
 
-		// When every seat is out, the best sum not over 21 wins (all over: the highest); a tie
-		// plays extra rounds of one throw among the tied seats.
+		// When every seat is out, the best sum not over 21 wins (all over: all play an extra round);
+		// a tie plays extra rounds of one throw among the tied seats.
 		static void OnRoundEnded(Table table)
 		{
 			List<Seat> contenders = table.Contenders;
@@ -233,7 +233,7 @@ namespace GameServer
 				if (contenders.Exists(t => !t.IsBusted))
 					contenders.RemoveAll(t => t.IsBusted);
 			}
-			int best = contenders.Max(t => t.Sum);
+			int best = contenders.Exists(t => !t.IsBusted) ? contenders.Max(t => t.Sum) : 0;
 			contenders.RemoveAll(t => t.Sum < best);
 			if (contenders.Count == 1)
 			{

@@ -309,5 +309,196 @@ namespace Game.Tests
 				Assert.Empty(EngineHost.Exceptions);
 			}
 		}
+
+		[Fact]
+		public void BlackJackTableWithTheServersSeatIsPlayedByTheRulesToAWinnerThenLeavingReturnsToMain()
+		{
+			if (!Multiplayer.IsConnectedToHost)
+				Launch(newAccount: Profile.Instance.AccountSettings.AccountName == "");
+			BlackJackGameScreen game = null;
+			BlackJackRules rules = null;
+			int answers = 0, outOfTurn = 0;
+			Action<CmdThrowBlackJackDicesAnswerDesc> onThrow = answer =>
+			{
+				// Heard before the screen applies it to the seat whose turn it counts.
+				if (answer.PlayerIndex != rules.PlayerTurn)
+					outOfTurn++;
+				answers++;
+			};
+			CmdThrowBlackJackDicesAnswer.EventExecute += onThrow;
+			try
+			{
+				LoadManager.Load(SceneNames.BlackJackGame);
+				EngineHost.Frame();
+				View<BlackJackView>("BlackJackView", v => MiniScene.Set(v, "m_blackJackGameScreen", game = View<BlackJackGameScreen>("GameScreen", g =>
+				{
+					MiniScene.Set(g, "m_diceThrower", View<BlackJackPlayerDiceThrower>("Dice", null, g.transform));
+					MiniScene.Set(g, "m_animals", new[] { View<BlackJackAnimalDiceThrower>("Dog", null, g.transform) });
+					MiniScene.Set(g, "m_playersStats", new[] { 0, 1 }.Select(i =>
+						View<BlackJackPlayerStats>("Stats" + i, s => MiniScene.Set(s, "m_gameScreen", g), g.transform)).ToArray());
+				}, v.transform, active: false)));
+				Until(() => game.gameObject.activeSelf);
+				rules = Get<BlackJackRules>(game, "m_rules");
+				TapScreen();
+				Until(() => !Get<bool>(game, "m_isSitting"));
+
+				int me = Get<int>(game, "m_thisPlayerIndex");
+				BlackJackPlayerInfo mine = Get<List<BlackJackPlayerInfo>>(game, "m_players")[me];
+				Button throwDice = Get<Button>(game, "m_throwDiceButton"), skip = Get<Button>(game, "m_skipThrowDiceButton");
+				GameObject winner = Get<Text>(game, "m_playerWinText").gameObject;
+				bool skipped = false;
+				while (true)
+				{
+					Until(() => winner.activeSelf || throwDice.interactable);
+					if (winner.activeSelf)
+						break;
+					Assert.Equal(!rules.IsFirstRound && !rules.IsExtraRound, skip.interactable);
+					int before = answers;
+					if (skip.interactable && mine.CurrentDiceSum >= 15)
+					{
+						UiTests.Tap(skip);
+						skipped = true;
+					}
+					else
+						UiTests.Tap(throwDice);
+					Until(() => answers > before);
+				}
+				Assert.True(skipped);
+				Assert.Equal(0, outOfTurn);
+				Assert.Equal(BlackJackRules.MatchWinsForGame, rules.GameWinner.WinCount);
+				string name = Get<BlackJackPlayerStats[]>(game, "m_playersStats")[Get<List<BlackJackPlayerInfo>>(game, "m_players").IndexOf(rules.GameWinner)].Name;
+				Assert.Equal("Player " + name + " wins", winner.GetComponent<Text>().text);
+
+				TapScreen();
+				Until(() => InMain);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				CmdThrowBlackJackDicesAnswer.EventExecute -= onThrow;
+			}
+		}
+
+		[Fact]
+		public void VersionCheckerSavesTheServersVersionAndPromptsOnTheNextLaunchOnlyWhenItIsNewer()
+		{
+			ApplicationSettings settings = Profile.Instance.ApplicationSettings;
+			string saved = settings.ServerVersion;
+			FieldInfo checkedThisLaunch = typeof(VersionChecker).GetField("s_alreadyChecked", BindingFlags.NonPublic | BindingFlags.Static);
+			var checkers = new List<VersionChecker>();
+			Func<VersionChecker> launch = () =>
+			{
+				checkedThisLaunch.SetValue(null, false);
+				checkers.Add(GameWorld.Build<VersionChecker>());
+				return checkers.Last();
+			};
+			try
+			{
+				// The game's own version saved: no prompt; the server's 1.0.9 is saved for the next launch.
+				settings.ServerVersion = MultiplayerManager.BuildVersion.ToString(3);
+				launch();
+				Until(() => settings.ServerVersion == "1.0.9");
+				Assert.False(Boards.IsShowing);
+
+				launch();
+				Assert.Equal(MessageBoardType.VersionOutOfDate, Boards.CurrentMsgType);
+				Assert.True(Boards.IsShowing);
+				int opened = Application.OpenedUrls.Count;
+				UiTests.Tap(UiTests.BoardButton("Ok"));
+				Assert.Equal(opened + 1, Application.OpenedUrls.Count);
+				Assert.False(Boards.IsShowing);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				settings.ServerVersion = saved;
+				checkers.ForEach(c => Object.Destroy(c.gameObject));
+				Boards.TryCloseMessage();
+			}
+		}
+
+		[Fact]
+		public void ALevelUpIsPublishedOnceLoggedInToFacebookAndFriendsLevelsAreReadBack()
+		{
+			AnimalInfo animal = MainManager.Instance.AnimalInfo;
+			FacebookController facebook = MainManager.Instance.FacebookController;
+			var before = (animal.AnimalLevel, animal.AnimalExperience, animal.MaxAnimalLevel);
+			try
+			{
+				FB.TestUserId = "3003";
+				facebook.Login();
+				Assert.True(facebook.IsLoggedIn);
+				animal.AnimalLevel = 3;
+				animal.AnimalExperience = 0;
+				ExperienceManager.Instance.OpenCompleteCurrentLevel();
+				Assert.Equal(4, animal.AnimalLevel);
+				Until(() => !animal.NeedSendAnimalLevel);
+
+				Dictionary<string, int> levels = null;
+				bool answered = false;
+				ExperienceManager.Instance.RetrieveFacebookUserLevel(new[] { "3003", "4004" }, l => { levels = l; answered = true; }, out _);
+				Until(() => answered);
+				Assert.Equal(new Dictionary<string, int> { { "3003", 4 } }, levels);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				FB.TestUserId = null;
+				facebook.Logout();
+				(animal.AnimalLevel, animal.AnimalExperience, animal.MaxAnimalLevel) = before;
+				ExperienceManager.Instance.LevelChangedFlag = false;
+				Boards.TryCloseMessage();
+			}
+		}
+
+		[Fact]
+		public void RoomBundleMissingOnTheServerReportsAnErrorRetryResumesTheDownloadAndTheBundleLoads()
+		{
+			RoomSettings room = Profile.Instance.RoomSettings;
+			AnimalBehaviourSettings behaviour = Profile.Instance.AnimalInfoSettings.AnimalBehaviourSettings;
+			AnimalAge age = behaviour.AnimalAge;
+			string name = ResourceManager.GetAssetBundleName(AssetBundleType.Room);
+			string local = Path.Combine(ResourceManager.AssetBundleDownloadFolderPath, name);
+			var bundle = new byte[300000];
+			new System.Random(9).NextBytes(bundle);
+			try
+			{
+				behaviour.AnimalAge = AnimalAge.Puppy;
+				room.IsNeedDownloadRoomProps = true;
+				LoadManager.LoadFirstLevel();
+				EngineHost.Frame();
+				Assert.Equal(SceneNames.AssetBundleDownloader.ToString(), SceneManager.GetActiveScene().name);
+				View<AssetBundleDownloadView>("AssetBundleDownloadView");
+				Until(() => Boards.IsShowing);
+				Assert.Equal(MessageBoardType.AssetBundleInternetError, Boards.CurrentMsgType);
+
+				// The server gets the bundle; an interrupted download left its first 100000 bytes (zeros here).
+				File.WriteAllBytes(Path.Combine(server.Data, "assetbundles", "room.unity3d"), bundle);
+				File.WriteAllBytes(local + ".temp", new byte[100000]);
+				UiTests.Tap(UiTests.BoardButton("Ok"));
+				Until(() => InMain);
+				Assert.Equal(new byte[100000].Concat(bundle.Skip(100000)), File.ReadAllBytes(local));
+				Assert.False(File.Exists(local + ".temp"));
+
+				// The next start finds the bundle on disk, and the game loads it from there.
+				room.IsNeedDownloadRoomProps = true;
+				LoadManager.LoadFirstLevel();
+				Assert.Equal(LoadManager.MainSceneName, LoadManager.CurrentScene);
+				AssetBundle loaded = null;
+				ResourceManager.Instance.LoadAssetBundle(AssetBundleType.Room, b => loaded = b);
+				Until(() => ResourceManager.Instance.IsAssetBundleLoaded(AssetBundleType.Room));
+				Assert.Equal(name, loaded?.name);
+				Until(() => InMain);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				if (ResourceManager.Instance.IsAssetBundleLoaded(AssetBundleType.Room))
+					ResourceManager.Instance.UnloadAssetBundle(AssetBundleType.Room);
+				room.IsNeedDownloadRoomProps = false;
+				behaviour.AnimalAge = age;
+				Boards.TryCloseMessage();
+			}
+		}
 	}
 }

@@ -425,6 +425,9 @@ namespace Game.Tests
 			var before = (animal.AnimalLevel, animal.AnimalExperience, animal.MaxAnimalLevel);
 			try
 			{
+				// A fresh main scene: no window left by another test opens the level map on this level-up.
+				LoadManager.Load(LoadManager.MainSceneName);
+				EngineHost.Frame();
 				FB.TestUserId = "3003";
 				facebook.Login();
 				Assert.True(facebook.IsLoggedIn);
@@ -495,6 +498,7 @@ namespace Game.Tests
 			{
 				if (ResourceManager.Instance.IsAssetBundleLoaded(AssetBundleType.Room))
 					ResourceManager.Instance.UnloadAssetBundle(AssetBundleType.Room);
+				File.Delete(local);
 				room.IsNeedDownloadRoomProps = false;
 				behaviour.AnimalAge = age;
 				Boards.TryCloseMessage();

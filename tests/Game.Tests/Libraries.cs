@@ -18,8 +18,6 @@ namespace Game.Tests
 	{
 		public System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> collections)
 		{
-			var seed = Environment.GetEnvironmentVariable("TEST_SEED");
-			if (seed != null) { var r = new Random(int.Parse(seed)); return System.Linq.Enumerable.OrderBy(collections, c => r.Next()); }
 			return System.Linq.Enumerable.OrderBy(collections, c => c.DisplayName, StringComparer.Ordinal);
 		}
 	}

@@ -504,5 +504,40 @@ namespace Game.Tests
 				Boards.TryCloseMessage();
 			}
 		}
+		[Fact]
+		public void TheElbiPanelOpenedFromACoinPackShowsTheDogAndPhotoTheServerHas()
+		{
+			FieldInfo fetched = typeof(ShopElbi).GetField("s_dogInfo", BindingFlags.NonPublic | BindingFlags.Static);
+			string folder = Directory.CreateDirectory(Path.Combine(server.Data, "elbi")).FullName;
+			byte[] photo = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAMAAAACCAIAAAASFvFNAAAAEElEQVR4nGNocFCAIAY4CwA21AVBYVAZNAAAAABJRU5ErkJggg==");
+			File.WriteAllBytes(Path.Combine(folder, "dog.png"), photo);
+			File.WriteAllText(Path.Combine(folder, "dog_info.json"), "{\"image\": \"http://" + Environment.GetEnvironmentVariable("GAME_SERVER_ADDRESS") +
+				"/elbi/dog.png\", \"name\": \"Rex\", \"sex\": 0, \"age\": {\"year\": 2, \"month\": 7}, \"location\": \"Riga\"}");
+			try
+			{
+				// Not fetched yet in this launch.
+				fetched.SetValue(null, null);
+				ShopPanel panel = ShopTests.OpenShop(p => p.OpenCoinShopOnStart());
+				var view = ShopTests.Get<ShopCoinView>(panel, "m_coinView");
+				var elbi = ShopTests.Get<ShopElbi>(view, "m_elbiView");
+				ShopTests.Click(ShopTests.Get<List<CoinsShopItem>>(view, "m_coinsList")[0]);
+				EngineHost.Frame();
+				Until(() => Get<GameObject>(elbi, "m_textGroup").activeSelf);
+				Assert.False(Get<GameObject>(elbi, "m_clocks").activeSelf);
+				Assert.Equal(("Rex, " + "Male".Translate(), "Age".Translate() + " (" + "Years".Translate() + "): 2", "Riga"),
+					(Get<Text>(elbi, "m_nameSexText").text, Get<Text>(elbi, "m_ageText").text, Get<Text>(elbi, "m_locationText").text));
+				Assert.Equal(photo, ((Texture2D)Get<RawImage>(elbi, "m_image").texture).EncodeToPNG());
+				UiTests.Tap(Get<Button[]>(elbi, "m_closeButtons")[0]);
+				Assert.False(elbi.gameObject.activeSelf);
+				ShopTests.Close(panel);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				fetched.SetValue(null, null);
+				if (WindowController.runtime) Object.Destroy(WindowController.runtime.gameObject);
+				EngineHost.Frame();
+			}
+		}
 	}
 }

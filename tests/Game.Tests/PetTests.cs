@@ -412,5 +412,67 @@ namespace Game.Tests
 			Assert.Equal(DailyQuestStatus.Complete, daily.GetDaylyQuestStatus());
 			Assert.Empty(EngineHost.Exceptions);
 		}
+
+		[Fact]
+		public void TheDogLicksAnARCameraCloseInFrontOfItsHeadThenWaitsOutTheCooldown()
+		{
+			var pet = SpawnPet();
+			var arGo = Inactive("ARController");
+			var cam = new GameObject("ARCamera").AddComponent<Camera>();
+			built.Add(cam.gameObject);
+			Add<FakeKudanController>(arGo, "m_camera", cam);
+			arGo.SetActive(true);
+			GameObject face = new GameObject("LickAnimator"), lickCamera = new GameObject("LickCamera");
+			built.Add(face); built.Add(lickCamera);
+			var lickGo = Inactive("CameraLicking");
+			Add<CameraLickingController>(lickGo, "m_animatorObject", face, "m_lickCamera", lickCamera, "m_lickCooldown", 5f);
+			lickGo.SetActive(true);
+			var rate = new StoreRateController(); // the main menu's rate-us counter
+			rate.Init();
+			var tutorial = Profile.Instance.TutorialSettings;
+			int tries = tutorial.LickRateTriesCount;
+			bool prompt = tutorial.IsNeedShowStoreRateMessage;
+			tutorial.IsNeedShowStoreRateMessage = true;
+			tutorial.LickRateTriesCount = 1;
+			MessageBoardManager.Instance.TryCloseMessage();
+			var log = new List<AnimalBehaviourType>();
+			pet.EventBehaviourStarted += log.Add;
+			var body = pet.Animal.transform;
+			void CameraAt(float ahead, float up)
+			{
+				cam.transform.position = body.position + body.forward * ahead + Vector3.up * up;
+				cam.transform.LookAt(pet.Animal.HeadTransform);
+				EngineHost.RunFrames(3);
+			}
+			try
+			{
+				Assert.False(face.activeSelf || lickCamera.activeSelf);
+				CameraAt(100, 100); // too far
+				CameraAt(-10, 10); // behind the dog
+				CameraAt(10, 0); // level with the head
+				Assert.Empty(log);
+				CameraAt(10, 10);
+				Assert.Equal(new[] { AnimalBehaviourType.CameraLick }, log);
+				Assert.True(face.activeSelf && lickCamera.activeSelf);
+				RunUntilIdle(pet);
+				Assert.False(face.activeSelf || lickCamera.activeSelf);
+				Assert.Equal(MessageBoardType.RateOnStore, MessageBoardManager.Instance.CurrentMsgType);
+				Assert.Equal(10, tutorial.LickRateTriesCount);
+				MessageBoardManager.Instance.TryCloseMessage();
+				CameraAt(10, 10); // still cooling down
+				Assert.Single(log, AnimalBehaviourType.CameraLick);
+				EngineHost.RunSeconds(5);
+				Assert.Equal(2, log.FindAll(b => b == AnimalBehaviourType.CameraLick).Count);
+				RunUntilIdle(pet);
+			}
+			finally
+			{
+				rate.DeInit();
+				tutorial.LickRateTriesCount = tries;
+				tutorial.IsNeedShowStoreRateMessage = prompt;
+				MessageBoardManager.Instance.TryCloseMessage();
+			}
+			Assert.Empty(EngineHost.Exceptions);
+		}
 	}
 }

@@ -198,6 +198,57 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void BuyTheNannyWithCoinsAndTheFoodPackThroughTheStoreOnlyWhenPaid()
+		{
+			MessageBoardManager.Instance.TryCloseMessage();
+			SetCoins(120);
+			var settings = Profile.Instance.AnimalInfoSettings;
+			bool nanny = settings.IsDogNannyActive;
+			settings.IsDogNannyActive = false;
+			var foods = SingletonGameObjectManual<BalanceManager>.Instance.FoodTypes;
+			var before = foods.Select(f => Animal[f]).ToArray();
+			try
+			{
+				var panel = OpenShop(p => p.OpenCoinShopOnStart());
+				var view = Get<ShopCoinView>(panel, "m_coinView");
+				var extras = Get<List<ExtraShopItem>>(view, "m_extrasList");
+				var pack = Get<List<ExtraShopItem>>(view, "m_packageList").Single(i => i.ExtraType == ExtraItemType.FoodPack);
+				void Confirm(ExtraShopItem item, MessageBoardType board)
+				{
+					Click(item);
+					Assert.Equal(board, MessageBoardManager.Instance.CurrentMsgType);
+					var buy = Get<Button>(Get<GameObject>(MessageBoardManager.Instance, "m_activeView").GetComponent<MessageBoardExtraItemView>(), "m_buyButton");
+					Assert.True(buy.interactable);
+					buy.onClick.Invoke();
+					EngineHost.Frame();
+				}
+
+				var nannyItem = extras.Single(i => i.ExtraType == ExtraItemType.DogNanny);
+				Confirm(nannyItem, MessageBoardType.ExtraItemBuyConfirmation);
+				Assert.Equal((true, 20), (settings.IsDogNannyActive, Account.TamabuksCount));
+				Assert.DoesNotContain(nannyItem, extras);
+				Assert.False(nannyItem.IsItemAvailable);
+
+				Confirm(pack, MessageBoardType.FoodPackBuyConfirmation);
+				Assert.Equal(before, foods.Select(f => Animal[f]));
+				Assert.False(SingletonGameObjectManual<PurchaseManager>.Instance.IsPurchaseInProgress);
+				Assert.False(Get<WaitView>(view, "m_waitView").gameObject.activeSelf);
+				StandInStore.PayNextPurchases = true;
+				Confirm(pack, MessageBoardType.FoodPackBuyConfirmation);
+				Assert.Equal(before.Select(n => n + 5), foods.Select(f => Animal[f]));
+				Assert.True(pack.IsItemAvailable);
+				Close(panel);
+			}
+			finally
+			{
+				StandInStore.PayNextPurchases = false;
+				settings.IsDogNannyActive = nanny;
+				MessageBoardManager.Instance.TryCloseMessage();
+			}
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
 		public void WatchAnAdForCoinsWhileTodaysAllowanceLasts()
 		{
 			SetCoins(0);

@@ -201,6 +201,7 @@ namespace Game.Tests
 		public void BuyTheNannyWithCoinsAndTheFoodPackThroughTheStoreOnlyWhenPaid()
 		{
 			MessageBoardManager.Instance.TryCloseMessage();
+			int coins = Account.TamabuksCount;
 			SetCoins(120);
 			var settings = Profile.Instance.AnimalInfoSettings;
 			bool nanny = settings.IsDogNannyActive;
@@ -243,6 +244,8 @@ namespace Game.Tests
 			{
 				StandInStore.PayNextPurchases = false;
 				settings.IsDogNannyActive = nanny;
+				SetCoins(coins);
+				for (int i = 0; i < foods.Length; i++) Animal[foods[i]] = before[i];
 				MessageBoardManager.Instance.TryCloseMessage();
 			}
 			Assert.Empty(EngineHost.Exceptions);

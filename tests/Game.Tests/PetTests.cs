@@ -367,6 +367,66 @@ namespace Game.Tests
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
+		[Fact]
+		public void TheOvereatingBoardUsesAnOwnedPotionInTheShopOrSendsTheDogToHealing()
+		{
+			var pet = SpawnPet();
+			var ui = new UiTests();
+			int potions = Info[PotionType.HealDisease], burgers = Info[FoodType.Burger], level = Info.AnimalLevel;
+			void Overeat()
+			{
+				Info[FoodType.Burger] = 1;
+				Info.SetHappinessValue(HappinessType.Feed, 1.9f);
+				pet.GetBehaviour<AnimalBehaviourFood>(AnimalBehaviourType.Food).SetAnimalFood(FoodType.Burger);
+				GameWorld.RunUntil(() => MessageBoardManager.Instance.IsShowing, 10);
+				Assert.Equal((DiseaseState.Overeating, MessageBoardType.DiseaseOvereatInfo), (Info.DiseaseValue, MessageBoardManager.Instance.CurrentMsgType));
+			}
+			try
+			{
+				var menu = ui.Menu(); // no window controller yet: no tutorial tip over the menu
+				var windows = ui.Windows();
+				var ar = Inactive("ARController");
+				var room = Add<FakeKudanController>(ar, "m_camera", ar.AddComponent<Camera>(), "m_cameraRoot", new GameObject("CameraRoot"), "m_roomRoot", new GameObject("Room"));
+				ar.SetActive(true);
+				Info.AnimalLevel = 3;
+				Info.DiseaseValue = DiseaseState.Normal;
+				Info[PotionType.HealDisease] = 1;
+				Overeat();
+				var board = UiTests.Board.GetComponent<MessageBoardDiseaseView>();
+				Assert.NotNull(board);
+				Assert.Equal((LocalizationService.Instance.GetTextByKey("DiseaseOvereatInfo"), "Heal", "Potion"),
+					(Child("Message"), Child("Ok/Text"), Child("Cancel/Text")));
+				string Child(string path) => board.transform.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+
+				UiTests.Tap(UiTests.BoardButton("Cancel")); // the potion shop, the owned cure picked
+				var shop = (ShopPanel)windows.CurrentWindow;
+				EngineHost.RunFrames(3);
+				ShopTests.Get<UnityEngine.UI.Button>(ShopTests.Get<ShopPotionView>(shop, "m_potionView"), "m_selectButton").onClick.Invoke();
+				Assert.Equal((DiseaseState.Healed, 0), (Info.DiseaseValue, Info[PotionType.HealDisease]));
+				// Out of the shop (without the AR room and window controller, which would start the level-up
+				// and tutorials) the dog is placed again and the menu, back on, turns Healed to Normal.
+				room.StartTracking();
+				UnityEngine.Object.Destroy(ar);
+				UnityEngine.Object.Destroy(windows.gameObject);
+				EngineHost.Frame();
+				menu.gameObject.SetActive(true);
+				Assert.Equal(DiseaseState.Normal, Info.DiseaseValue);
+
+				Overeat();
+				UiTests.Tap(UiTests.BoardButton("Ok"));
+				GameWorld.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == SceneNames.HealingPills.ToString(), 10);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				Info.DiseaseValue = DiseaseState.Normal;
+				(Info[PotionType.HealDisease], Info[FoodType.Burger], Info.AnimalLevel) = (potions, burgers, level);
+				ui.Dispose();
+				LoadManager.LoadLevelFromLoader(LoadManager.MainSceneName);
+				GameWorld.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == LoadManager.MainSceneName.ToString());
+			}
+		}
+
 		DailyQuestUI DailyQuestWindow()
 		{
 			var go = Inactive("DailyQuestPanel");

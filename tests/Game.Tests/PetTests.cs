@@ -394,7 +394,7 @@ namespace Game.Tests
 				Overeat();
 				var board = UiTests.Board.GetComponent<MessageBoardDiseaseView>();
 				Assert.NotNull(board);
-				Assert.Equal((LocalizationService.Instance.GetTextByKey("DiseaseOvereatInfo"), "Heal", "Potion"),
+				Assert.Equal(("Your pet ate too much! Heal it, or give it a potion.", "Heal", "Potion"),
 					(Child("Message"), Child("Ok/Text"), Child("Cancel/Text")));
 				string Child(string path) => board.transform.Find(path).GetComponent<UnityEngine.UI.Text>().text;
 

@@ -452,6 +452,14 @@ namespace Game.Tests
 			daily.CurrentQuest = QuestType.EatMeToday; // yesterday's quest: today's is the next one
 			daily[QuestType.ToiletToday] = false;
 			Singleton<DailyQuestManager>.Instance.SetDaylyQuestStatus(DailyQuestStatus.NeedActivate);
+			// The menu's quest button: shown with its animation while a quest waits, then counting down.
+			var windows = Build<WindowController>();
+			var badgeGo = Inactive("DailyQuestButton");
+			Text(out var countdown);
+			countdown.transform.SetParent(badgeGo.transform, false);
+			var badge = Add<DailyQuestLeftTimer>(badgeGo, "ButtonRoot", countdown.gameObject, "leftTime", countdown, "Animator", countdown.gameObject.AddComponent<Animator>());
+			badgeGo.SetActive(true);
+			Assert.True(badge.Animator.enabled && badge.Animator.GetBool("Play") && countdown.gameObject.activeSelf);
 			var window = DailyQuestWindow();
 			window.gameObject.SetActive(true); // the quest panel opened: today's quest is given
 			Assert.Equal((DailyQuestStatus.Activate, QuestType.ToiletToday), (daily.GetDaylyQuestStatus(), daily.CurrentQuest));
@@ -459,17 +467,24 @@ namespace Game.Tests
 			Assert.False(string.IsNullOrEmpty(task.text));
 			EngineHost.Frame();
 			Assert.Matches(@"^\d\d:\d\d:\d\d$", Singleton<DailyQuestManager>.Instance.GetLeftQuestTime());
+			Assert.False(badge.Animator.enabled);
+			Assert.Equal(Singleton<DailyQuestManager>.Instance.GetLeftQuestTime(), countdown.text);
 
 			Singleton<DailyQuestManager>.Instance.ApplyQuestAction(QuestType.RubMyBelly); // another quest's action counts for nothing
 			Assert.Equal(DailyQuestStatus.Activate, daily.GetDaylyQuestStatus());
 			NeedButton(AnimalBehaviourType.HappinesToilet, out _).StartHappines();
 			RunUntilIdle(pet);
 			Assert.Equal(DailyQuestStatus.NeedRewarded, daily.GetDaylyQuestStatus());
+			badgeGo.SetActive(false);
+			badgeGo.SetActive(true); // the menu shown again opens the quest panel for the reward
+			Assert.Equal(WindowName.DailyQuestPanel, windows.CurrentWindow.WindowName);
+			windows.CloseCurrentWindow();
 
 			int coins = MainManager.Instance.AccountInfo.TamabuksCount, bones = Info.BonesCount, frisbees = Info[ToyType.Frisbee];
 			DailyQuestWindow().gameObject.SetActive(true); // reopened: the reward is collected
 			Assert.Equal((coins + 3, bones + 5, frisbees + 1), (MainManager.Instance.AccountInfo.TamabuksCount, Info.BonesCount, Info[ToyType.Frisbee]));
 			Assert.Equal(DailyQuestStatus.Complete, daily.GetDaylyQuestStatus());
+			Assert.False(countdown.gameObject.activeSelf);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 

@@ -36,15 +36,7 @@ namespace Game.Tests
 
 		static AnimalInfo Info => MainManager.Instance.AnimalInfo;
 
-		internal static void Set(object target, string field, object value)
-		{
-			for (var t = target.GetType(); t != null; t = t.BaseType)
-			{
-				var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(target, value); return; }
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
+		internal static void Set(object target, string field, object value) => MiniScene.Set(target, field, value);
 
 		internal static object Call(object target, string method, params object[] args) =>
 			target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);

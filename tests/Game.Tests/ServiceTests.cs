@@ -23,16 +23,7 @@ namespace Game.Tests
 			GameWorld.Boot();
 		}
 
-		static FieldInfo FieldOf(Type type, string name)
-		{
-			for (; type != null; type = type.BaseType)
-			{
-				FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (field != null)
-					return field;
-			}
-			throw new MissingFieldException(name);
-		}
+		static FieldInfo FieldOf(Type type, string name) => UiTests.FieldOf(type, name);
 
 		static object Get(object target, string field) => FieldOf(target.GetType(), field).GetValue(target);
 

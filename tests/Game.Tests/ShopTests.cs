@@ -24,15 +24,7 @@ namespace Game.Tests
 			EngineHost.Frame();
 		}
 
-		internal static T Get<T>(object o, string field)
-		{
-			for (var t = o.GetType(); t != null; t = t.BaseType)
-			{
-				var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-				if (f != null) return (T)f.GetValue(o);
-			}
-			throw new System.MissingFieldException(o.GetType().Name, field);
-		}
+		internal static T Get<T>(object o, string field) => MiniScene.Get<T>(o, field);
 
 		internal static void SetProperty(object o, string name, object value) =>
 			o.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);

@@ -74,7 +74,7 @@ namespace Game.Tests
 
 		// ---- building what a scene holds
 
-		static FieldInfo FieldOf(Type t, string name)
+		internal static FieldInfo FieldOf(Type t, string name)
 		{
 			for (; t != null; t = t.BaseType)
 			{

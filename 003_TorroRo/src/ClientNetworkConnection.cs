@@ -184,6 +184,7 @@ namespace TorroRo
 			m_aliveCheker = new NetworkConnectionChecker(this);
 			m_aliveCheker.EventDisconnected += OnConnectionDisconnected;
 			CommandHandler = DefaultCommandHandlerFunction;
+			m_pendingData = null;
 
 			IsStarted = true;
 		}
@@ -208,7 +209,19 @@ namespace TorroRo
 			if (length < 1)
 				return false;
 			
-			// One read may hold several commands back to back: each is decoded in turn.
+			// The bytes of a command that had not fully arrived go before this read's.
+			if (m_pendingData != null)
+			{
+				Byte[] joined = new Byte[m_pendingData.Length + length];
+				Buffer.BlockCopy(m_pendingData, 0, joined, 0, m_pendingData.Length);
+				Buffer.BlockCopy(data, 0, joined, m_pendingData.Length, length);
+				data = joined;
+				length = joined.Length;
+				m_pendingData = null;
+			}
+			
+			// One read may hold several commands back to back, the last perhaps only in part:
+			// each whole one is decoded in turn.
 			Int32 offset = 0;
 			while (offset < length)
 			{
@@ -224,7 +237,7 @@ namespace TorroRo
 				return false;
 
 			CmdDesc cmdDesc = CommandsCacher.GetDesc(cmdDescType);
-			using (MemoryStream memoryStream = new MemoryStream(data, offset, length - offset))
+			using (MemoryStream memoryStream = new ReceivedDataStream(data, offset, length - offset))
 			{
 				// Skips the index byte; the reader sees only the received bytes, and ReadFrom stops
 				// at its own fields, where the next command starts.
@@ -235,6 +248,14 @@ namespace TorroRo
 					{
 						cmdDesc.ReadFrom(reader);
 						offset += (Int32)memoryStream.Position;
+					}
+					catch(EndOfStreamException)
+					{
+						// The command runs past the bytes received so far: they wait for the next read.
+						m_pendingData = new Byte[length - offset];
+						Buffer.BlockCopy(data, offset, m_pendingData, 0, m_pendingData.Length);
+						CommandsCacher.ReturnDesc(cmdDesc);
+						return true;
 					}
 					catch(Exception ex)
 					{
@@ -312,6 +333,7 @@ namespace TorroRo
 		#region Private Properties
 		PingController m_pingController = null;
 		NetworkConnectionChecker m_aliveCheker = null;
+		Byte[] m_pendingData = null;
 		#endregion
 		
 		
@@ -337,5 +359,21 @@ namespace TorroRo
 		#endregion
 		
 		#endregion
+		
+		/// <summary>
+		/// The received bytes; a read past them throws, so a command that has not fully arrived is
+		/// told apart from one that has (BinaryReader.ReadBytes would return fewer bytes instead).
+		/// </summary>
+		sealed class ReceivedDataStream : MemoryStream
+		{
+			public ReceivedDataStream(Byte[] data, Int32 offset, Int32 count) : base(data, offset, count) { }
+			
+			public override Int32 Read(Byte[] buffer, Int32 offset, Int32 count)
+			{
+				if (count > 0 && Position >= Length)
+					throw new EndOfStreamException();
+				return base.Read(buffer, offset, count);
+			}
+		}
 	}
 }

@@ -30,6 +30,30 @@ namespace Game.Tests
 		}
 	}
 
+	// Settings asked for and answered: each answer, with its three encrypted fields, runs to about 800 bytes.
+	[CmdHandler(typeof(CmdGetSettingsDesc))]
+	public class TestGetSettingsHandler : CmdHandler<CmdGetSettingsDesc>
+	{
+		public override void Execute()
+		{
+			var answer = CommandsCacher.GetDesc<CmdGetSettingsAnswerDesc>();
+			answer.DatabaseAddress = Desc.Port.ToString();
+			answer.DatabaseUser = answer.DatabasePassword = answer.DatabaseName = "settings";
+			SendBack(answer);
+		}
+	}
+
+	[CmdHandler(typeof(CmdGetSettingsAnswerDesc))]
+	public class TestGetSettingsAnswerHandler : CmdHandler<CmdGetSettingsAnswerDesc>
+	{
+		public static readonly ConcurrentQueue<string> Answers = new ConcurrentQueue<string>();
+
+		public override void Execute()
+		{
+			Answers.Enqueue(Desc.DatabaseAddress + " " + Desc.DatabaseName);
+		}
+	}
+
 	public class NetworkTests
 	{
 		public NetworkTests()
@@ -72,6 +96,46 @@ namespace Game.Tests
 			Assert.True(server.Kick(serverConnected));
 			Libraries.WaitFor(() => clientDisconnected);
 			Assert.Equal(serverConnected, serverDisconnected);
+
+			client.DeInit();
+			server.DeInit();
+		}
+
+		[Fact]
+		public void AnswersSplitAcrossReadsAllArriveInOrderAndOnlyAMalformedCommandDrops()
+		{
+			int port = Libraries.FreePort();
+			var server = new TcpServerNetworkConnection();
+			server.Init("127.0.0.1", port);
+			int serverConnected = 0;
+			server.EventClientConnected += (s, id) => serverConnected = id;
+			server.Start();
+			var client = new TcpClientNetworkConnection();
+			bool clientDisconnected = false;
+			client.EventClientDisconnected += c => clientDisconnected = true;
+			while (TestGetSettingsAnswerHandler.Answers.TryDequeue(out _)) { }
+			client.Init("127.0.0.1", port);
+			Libraries.WaitFor(() => serverConnected != 0);
+
+			for (int i = 1; i <= 100; ++i)
+			{
+				var request = CommandsCacher.GetDesc<CmdGetSettingsDesc>();
+				request.Port = i;
+				Assert.True(client.Send(request));
+			}
+			Libraries.WaitFor(() => TestGetSettingsAnswerHandler.Answers.Count == 100 || clientDisconnected);
+			Assert.Equal(Enumerable.Range(1, 100).Select(i => i + " settings"), TestGetSettingsAnswerHandler.Answers.ToArray());
+			Assert.False(clientDisconnected);
+
+			// A command whose index names no command is malformed: its sender is dropped.
+			int serverDisconnected = 0;
+			server.EventClientDisconnected += (s, id) => serverDisconnected = id;
+			using (var raw = new System.Net.Sockets.TcpClient("127.0.0.1", port))
+			{
+				raw.GetStream().Write(new byte[] { 255, 1, 2, 3 });
+				Libraries.WaitFor(() => serverDisconnected != 0);
+			}
+			Assert.False(clientDisconnected);
 
 			client.DeInit();
 			server.DeInit();

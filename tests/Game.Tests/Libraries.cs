@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -42,6 +43,7 @@ namespace Game.Tests
 		{
 			Assembly.SetEntryAssembly(typeof(Libraries).Assembly);
 			Environment.SetEnvironmentVariable("GAME_SERVER_ADDRESS", "127.0.0.1:8080");
+			Environment.SetEnvironmentVariable("PLAY_GAMES_SAVED_GAMES", Path.Combine(Path.GetTempPath(), "game-tests-cloud-" + Guid.NewGuid().ToString("N")));
 		}
 
 		/// <summary>

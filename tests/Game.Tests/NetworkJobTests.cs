@@ -430,6 +430,7 @@ namespace Game.Tests
 				EngineHost.Frame();
 				FB.TestUserId = "3003";
 				facebook.Login();
+				EngineHost.Frame(); // the SDK answers on a later frame
 				Assert.True(facebook.IsLoggedIn);
 				animal.AnimalLevel = 3;
 				animal.AnimalExperience = 0;

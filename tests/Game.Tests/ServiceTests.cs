@@ -222,12 +222,14 @@ namespace Game.Tests
 				Tap(notification, "m_button");
 				Assert.Equal(MessageBoardType.FacebookLogin, MessageBoardManager.Instance.CurrentMsgType);
 				Tap(Get(MessageBoardManager.Instance, "m_mbFacebook"), "m_okButton");
+				EngineHost.Frame();
 				Assert.False(facebook.IsLoggedIn);
 				Assert.Equal(2, account.FacebookNotifyState);
 
 				FB.TestUserId = "1001";
 				Tap(notification, "m_button");
 				Tap(Get(MessageBoardManager.Instance, "m_mbFacebook"), "m_okButton");
+				EngineHost.Frame();
 				Assert.True(facebook.IsLoggedIn);
 				Assert.Equal("1001", facebook.FacebookId);
 				Assert.Equal(3, account.FacebookNotifyState);
@@ -549,17 +551,19 @@ namespace Game.Tests
 
 				var cameraController = (GameCameraController)kudan.CameraController;
 				EngineHost.Frame();
-				Assert.True(kudan.IsTrackingNow);
-				Assert.True((bool)Get(cameraController, "m_isTrackingObjectPlaced"));
+				Assert.False(kudan.IsTrackingNow || (bool)Get(cameraController, "m_isTrackingObjectPlaced"));
 				Assert.True(cameraController.IsScreenClickEnabled);
 
 				// Phone held upright: the tap does not place the dog; looking down, it does.
 				var tracker = (Kudan.AR.KudanTracker)Get(kudan, "m_kudanTracker");
 				Call(cameraController, "OnScreenClicked", new Vector2(540, 960));
-				Assert.False(tracker.ArbiTrackIsTracking());
+				EngineHost.Frame();
+				Assert.False(tracker.ArbiTrackIsTracking() || kudan.IsTrackingNow);
 				Input.gyro.gravity = new Vector3(0, 0, -1);
 				Call(cameraController, "OnScreenClicked", new Vector2(540, 960));
 				Assert.True(tracker.ArbiTrackIsTracking());
+				GameWorld.RunUntil(() => (bool)Get(cameraController, "m_isTrackingObjectPlaced"), 1);
+				Assert.True(kudan.IsTrackingNow);
 				Assert.Empty(EngineHost.Exceptions);
 			}
 			finally
@@ -653,6 +657,8 @@ namespace Game.Tests
 			int coins = account.TamabuksCount;
 			string device = SystemInfo.deviceUniqueIdentifier;
 			SceneNames main = LoadManager.MainSceneName;
+			var dataFolder = typeof(Application).GetProperty(nameof(Application.persistentDataPath));
+			string data = Application.persistentDataPath, fresh = data + "-another-install";
 			try
 			{
 				SettingsPanel panel = BuildSyncPanel();
@@ -661,8 +667,9 @@ namespace Game.Tests
 				PressBoard();
 				GameWorld.RunUntil(() => !((WaitView)Get(panel, "m_waitView")).gameObject.activeSelf, 1);
 
-				// Another install: another device, other progress.
+				// Another install: another device and data folder, other progress.
 				SystemInfo.deviceUniqueIdentifier = "another-device";
+				dataFolder.SetValue(null, fresh);
 				account.AddCoins(40, CoinSourceType.DailyReward);
 				panel = BuildSyncPanel();
 				Call(panel, "OnSyncFromCloudButtonClicked");
@@ -679,6 +686,10 @@ namespace Game.Tests
 			finally
 			{
 				SystemInfo.deviceUniqueIdentifier = device;
+				dataFolder.SetValue(null, data);
+				foreach (string folder in new[] { fresh, Environment.GetEnvironmentVariable("PLAY_GAMES_SAVED_GAMES") }) // the saved games' folder of this run
+					if (System.IO.Directory.Exists(folder))
+						System.IO.Directory.Delete(folder, true);
 				MessageBoardManager.Instance.TryCloseMessage();
 			}
 		}

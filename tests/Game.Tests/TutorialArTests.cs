@@ -222,7 +222,7 @@ namespace Game.Tests
 					loader.OnMainHUDShowed();
 					EngineHost.RunFrames(3);
 					var board = loader.GetComponentInChildren<SharesBoard>();
-					Assert.Equal(("A welcome pack for your first purchase!", "$0.99"), (Get<Text>(board, "m_headline").text, Get<Text>(board, "m_ordinalPrice").text));
+					Assert.Equal(("A welcome pack for your first purchase!", "$2.99"), (Get<Text>(board, "m_headline").text, Get<Text>(board, "m_ordinalPrice").text));
 					Assert.False(Get<Text>(board, "m_timer").gameObject.activeSelf);
 					Assert.Equal(3, Tutorial.SharesShownLevel["FirstPurchase"]);
 
@@ -263,6 +263,7 @@ namespace Game.Tests
 			try
 			{
 				var pet = pets.SpawnPet();
+				Input.gyro.gravity = new Vector3(0, 0, -1); // the phone looks down: the dog is placed
 				kudan = Object.Instantiate(ServiceTests.BuildKudanPrototype());
 				GameWorld.RunUntil(() => pet.gameObject.activeSelf && pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle);
 				var root = kudan.TrackRoot;
@@ -292,6 +293,7 @@ namespace Game.Tests
 			}
 			finally
 			{
+				Input.gyro.gravity = new Vector3(0, -1, 0);
 				Input.TouchList.Clear();
 				Input.KeysHeld.Clear();
 				Input.mousePosition = Vector3.zero;

@@ -459,6 +459,7 @@ namespace Game.Tests
 			try
 			{
 				facebook.isOn = true;
+				EngineHost.Frame();
 				Assert.True(MainManager.Instance.FacebookController.IsLoggedIn);
 				facebook.isOn = false;
 				Assert.False(MainManager.Instance.FacebookController.IsLoggedIn);
@@ -552,6 +553,7 @@ namespace Game.Tests
 			Append(store, "m_profuctInfos", "{\"m_purchaseProductType\":\"" + product + "\",\"m_productId\":\"" + product.ToLower() + "\"}");
 			Append(inapps, "m_itemInfos", "{\"m_productType\":\"" + product + "\",\"m_count\":1,\"m_price\":2.99}");
 			shop.SetValue(balance, new ShopItemsBalance(inapps));
+			UnityEngine.Purchasing.StandInStore.Prices[product.ToLower()] = 2.99m;
 			Call(store, "Init");
 			EngineHost.Frame();
 			try
@@ -565,6 +567,7 @@ namespace Game.Tests
 				Set(store, "m_profuctInfos", savedProducts);
 				Set(inapps, "m_itemInfos", savedPrices);
 				shop.SetValue(balance, savedShop);
+				UnityEngine.Purchasing.StandInStore.Prices.Remove(product.ToLower());
 				Call(store, "Init");
 				EngineHost.Frame();
 				string name = offers.Infos[0].Name;

@@ -1,7 +1,9 @@
-// Stand-in for the Facebook Unity SDK (Facebook.Unity): initialised, not logged in; a login reports "cancelled"
-// unless a test sets FB.TestUserId (then it logs in with that user); app invites and app events are recorded in
-// the static lists FB.Invites and FB.AppEvents. Graph API calls answer with an error (no network).
+// Stand-in for the Facebook Unity SDK (Facebook.Unity): initialised, not logged in; a login answers on the next
+// frame, as the SDK answers after its dialog: "cancelled" unless a test sets FB.TestUserId (then it logs in with that
+// user); app invites and app events are recorded in the static lists FB.Invites and FB.AppEvents. Graph API calls
+// answer on the next frame with an error (no network).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 namespace Facebook.Unity
@@ -58,28 +60,43 @@ namespace Facebook.Unity
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
-			Result result = new Result();
-			if (string.IsNullOrEmpty(TestUserId))
+			string userId = TestUserId;
+			UnityMainThread.CallCoroutine(Answer(() =>
 			{
-				result.Cancelled = true;
-			}
-			else
-			{
-				AccessToken.CurrentAccessToken = new AccessToken(TestUserId);
-				result.RawResult = "{\"user_id\":\"" + TestUserId + "\"}";
-			}
-			if (callback != null)
-			{
-				callback(result);
-			}
+				Result result = new Result();
+				if (string.IsNullOrEmpty(userId))
+				{
+					result.Cancelled = true;
+				}
+				else
+				{
+					AccessToken.CurrentAccessToken = new AccessToken(userId);
+					result.RawResult = "{\"user_id\":\"" + userId + "\"}";
+				}
+				if (callback != null)
+				{
+					callback(result);
+				}
+			}));
 		}
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
 		{
+			Later(callback, new Result { Error = "No network in the stand-in" });
+		}
+
+		private static void Later<T>(FacebookDelegate<T> callback, T result) where T : IResult
+		{
 			if (callback != null)
 			{
-				callback(new Result { Error = "No network in the stand-in" });
+				UnityMainThread.CallCoroutine(Answer(() => callback(result)));
 			}
+		}
+
+		private static IEnumerator Answer(Action answer)
+		{
+			yield return null;
+			answer();
 		}
 
 		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)

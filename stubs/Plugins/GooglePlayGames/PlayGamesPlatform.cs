@@ -1,6 +1,8 @@
-// Stand-in for Google Play Games (GooglePlayGames): a local account that authenticates, and saved games kept as
-// files under Application.persistentDataPath/SavedGames (<name>.bin data, <name>.meta description line); saved-game
-// requests answer on the next frame, as the service answers later.
+// Stand-in for Google Play Games (GooglePlayGames): a local account that authenticates, and the account's saved games
+// kept, as the service keeps them on its servers, in one folder shared by every install on this machine: the setting
+// PLAY_GAMES_SAVED_GAMES (environment) names it, by default PlayGamesSavedGames under the system's temp folder
+// (<name>.bin data, <name>.meta description line); saved-game requests answer on the next frame, as the service
+// answers later.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -49,7 +51,14 @@ namespace GooglePlayGames
 			public DateTime LastModifiedTimestamp { get; set; }
 		}
 
-		private static string Folder { get { return Path.Combine(Application.persistentDataPath, "SavedGames"); } }
+		private static string Folder
+		{
+			get
+			{
+				string folder = Environment.GetEnvironmentVariable("PLAY_GAMES_SAVED_GAMES");
+				return string.IsNullOrEmpty(folder) ? Path.Combine(Path.GetTempPath(), "PlayGamesSavedGames") : folder;
+			}
+		}
 		private static string DataPath(string name) { return Path.Combine(Folder, name + ".bin"); }
 		private static string MetaPath(string name) { return Path.Combine(Folder, name + ".meta"); }
 

@@ -1,5 +1,6 @@
 // Stand-in for the Kudan AR SDK (Kudan.AR): the tracker picks markerless tracking at start and, while tracking,
-// reports the placement as found every frame; the floor pose is the point two metres in front of the rendering camera.
+// reports every frame whether the placement is found: only once ArbiTrack has been started (and until tracking
+// stops); the floor pose is the point two metres in front of the rendering camera.
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -47,7 +48,7 @@ namespace Kudan.AR
 			TrackingMethodMarkerless markerless = CurrentTrackingMethod as TrackingMethodMarkerless;
 			if (m_isTracking && markerless != null)
 			{
-				markerless._updateMarkerEvent.Invoke(new Trackable { isDetected = true });
+				markerless._updateMarkerEvent.Invoke(new Trackable { isDetected = m_isArbiTracking });
 			}
 		}
 

@@ -35,9 +35,9 @@ public class PermissionChecker : SingletonGameObject<PermissionChecker>
 	public bool IsPhotoPermission { get { return Granted("Photo"); } }
 	public bool IsPhotoReaskWork { get { return false; } }
 	public bool IsSpeechRecognitionPermission { get { return Granted("SpeechRecognition"); } }
-	public bool IsSpeechRecognitionPermissionUndefined { get { return false; } }
+	public bool IsSpeechRecognitionPermissionUndefined { get { return Undecided.Contains("SpeechRecognition"); } }
 	public bool IsGeoLocationPermission { get { return Granted("GeoLocation"); } }
-	public bool IsGeoLocationPermissionUndefined { get { return false; } }
+	public bool IsGeoLocationPermissionUndefined { get { return Undecided.Contains("GeoLocation"); } }
 	public bool IsNotificationPermission { get { return Granted("Notification"); } }
 
 	public void AskCameraPermission() { Ask("Camera", () => EventCameraPermissionGained); }

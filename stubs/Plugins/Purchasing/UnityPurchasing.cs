@@ -1,9 +1,12 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): initialises with the game's own product catalogue and answers
-// every purchase unpaid (OnPurchaseFailed) unless a test sets StandInStore.PayNextPurchases; each paid purchase gets
-// its own transaction id.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): initialises with the game's own product catalogue, each product
+// priced from the store's own list (StoreProducts.json beside the build: currency and one price per product id; a
+// product the list lacks is unavailable), and answers every purchase unpaid (OnPurchaseFailed) unless a test sets
+// StandInStore.PayNextPurchases; each paid purchase gets its own transaction id.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using UnityEngine.Purchasing.Extension;
 
 namespace UnityEngine.Purchasing.Extension
@@ -19,6 +22,24 @@ namespace UnityEngine.Purchasing
 	{
 		/// <summary>When true, purchases are paid (ProcessPurchase); when false (default) they fail as cancelled.</summary>
 		public static bool PayNextPurchases;
+
+		private class PriceList
+		{
+			public string currency;
+			public Dictionary<string, decimal> prices;
+		}
+
+		private static PriceList s_list;
+
+		private static PriceList List
+		{
+			get { return s_list ?? (s_list = JsonConvert.DeserializeObject<PriceList>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "StoreProducts.json")))); }
+		}
+
+		/// <summary>The store's price of each product id, read from StoreProducts.json (a test may add a product of its own).</summary>
+		public static Dictionary<string, decimal> Prices { get { return List.prices; } }
+
+		public static string Currency { get { return List.currency; } }
 	}
 
 	public enum ProductType { Consumable, NonConsumable, Subscription }
@@ -77,10 +98,16 @@ namespace UnityEngine.Purchasing
 	{
 		public ProductDefinition definition { get; private set; }
 		public ProductMetadata metadata { get; private set; }
-		public bool availableToPurchase { get { return true; } }
+		public bool availableToPurchase { get; private set; }
 		public string transactionID { get; internal set; }
 		public string receipt { get; internal set; }
-		internal Product(ProductDefinition definition) { this.definition = definition; metadata = new ProductMetadata(0.99m, "USD"); }
+		internal Product(ProductDefinition definition)
+		{
+			decimal price;
+			this.definition = definition;
+			availableToPurchase = StandInStore.Prices.TryGetValue(definition.id, out price);
+			metadata = new ProductMetadata(price, StandInStore.Currency);
+		}
 	}
 
 	public class ProductCollection
@@ -137,9 +164,9 @@ namespace UnityEngine.Purchasing
 
 			public void InitiatePurchase(Product product)
 			{
-				if (product == null || !StandInStore.PayNextPurchases)
+				if (product == null || !product.availableToPurchase || !StandInStore.PayNextPurchases)
 				{
-					m_listener.OnPurchaseFailed(product, product == null ? PurchaseFailureReason.ProductUnavailable : PurchaseFailureReason.UserCancelled);
+					m_listener.OnPurchaseFailed(product, product == null || !product.availableToPurchase ? PurchaseFailureReason.ProductUnavailable : PurchaseFailureReason.UserCancelled);
 					return;
 				}
 				product.transactionID = Guid.NewGuid().ToString();

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Assert = Xunit.Assert;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Issue 17: jobs that rest on the stand-ins answering as the real services do (a later frame, their own
+	/// data).
+	/// </summary>
+	public class StandInTests : IDisposable
+	{
+		readonly UiTests ui = new UiTests();
+		static FacebookController Facebook => MainManager.Instance.FacebookController;
+		static T Get<T>(object o, string field) => UiTests.Get<T>(o, field);
+
+
+		public void Dispose()
+		{
+			FB.TestUserId = null;
+			Facebook.Logout();
+			ui.Dispose();
+		}
+
+		[Fact]
+		public void TheSettingsFacebookToggleIsLockedOnlyUntilTheLoginAnswers()
+		{
+			ui.Menu();
+			var panel = ui.Scene<SettingsPanel>("SettingsPanel", p =>
+				UiTests.Set(p, "m_panels", Enumerable.Range(0, 5).Select(i => UiTests.Child<RectTransform>(p, "Panel" + i).gameObject).ToArray()));
+			EngineHost.Frame();
+			var toggle = Get<Toggle>(panel, "FacebookToggle");
+
+			toggle.isOn = true; // the login dialog is cancelled
+			Assert.False(toggle.interactable);
+			EngineHost.Frame();
+			Assert.Equal((true, false, false), (toggle.interactable, toggle.isOn, Facebook.IsLoggedIn));
+
+			FB.TestUserId = "1001";
+			toggle.isOn = true;
+			EngineHost.Frame();
+			Assert.Equal((true, true, true), (toggle.interactable, toggle.isOn, Facebook.IsLoggedIn));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void AFirstVoiceCommandExplainsTheSpeechPermissionOnceAndRemembersTheAnswer()
+		{
+			var menu = ui.Menu(m =>
+			{
+				var bonesInfo = Get<PanelAnimationUI>(m, "m_bonesInfo");
+				foreach (var e in new[] { "OnShowPanel", "OnHidePanel" }) UiTests.Set(bonesInfo, e, new UnityEngine.Events.UnityEvent());
+			});
+			var mic = Get<AnimalSpeechRecognizer>(menu, "m_recognizer");
+			bool warning = Profile.Instance.TutorialSettings.IsNeedShowEducationWarning;
+			Profile.Instance.TutorialSettings.IsNeedShowEducationWarning = false;
+			PermissionChecker.Undecided.Add("SpeechRecognition"); // a fresh install: not asked yet
+			void Say(string words)
+			{
+				KKSpeech.SpeechRecognizer.FeedText(words);
+				UiTests.Tap(mic.Button);
+			}
+			try
+			{
+				Say("sit");
+				Assert.Equal(MessageBoardType.AcceptPermissionSpeech, MessageBoardManager.Instance.CurrentMsgType);
+				UiTests.Tap(Get<Button>(UiTests.Board.GetComponent<MessageBoardView>(), "m_okButton"));
+				EngineHost.RunFrames(2);
+				Assert.True(PermissionChecker.Instance.IsSpeechRecognitionPermission);
+				Assert.False(MessageBoardManager.Instance.IsShowing);
+
+				Say("sit");
+				EngineHost.RunFrames(2);
+				Assert.False(MessageBoardManager.Instance.IsShowing);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				PermissionChecker.Undecided.Clear();
+				Profile.Instance.TutorialSettings.IsNeedShowEducationWarning = warning;
+			}
+		}
+
+		[Fact]
+		public void TheCoinShopShowsEachPacksPriceFromTheStore()
+		{
+			var panel = ShopTests.OpenShop(p => p.OpenCoinShopOnStart());
+			var items = Get<List<CoinsShopItem>>(Get<ShopCoinView>(panel, "m_coinView"), "m_coinsList");
+			Assert.Equal(new[] { "$0.99", "$4.99" }, items.Select(i => Get<Text>(i, "m_priceText").text));
+			ShopTests.Close(panel);
+			Object.Destroy(WindowController.runtime.gameObject);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
+}

@@ -191,6 +191,15 @@ public class ExperienceLevelUI : WindowBehavior
 
     private void LoadFriends()
     {
+        FacebookController facebook = MainManager.Instance.FacebookController;
+        if (!facebook.IsLoggedIn)
+        {
+            return;
+        }
+
+        facebook.EventContactsGot += OnContactsGot;
+        facebook.EventGetContactsFailed += OnGetContactsFailed;
+        facebook.GetFriendList();
     }
 
     private void FullFillFriends()

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Threading;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,18 +14,22 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Issue 17: jobs that rest on the stand-ins answering as the real services do (a later frame, their own
-	/// data).
+	/// data); issue 19: friends' levels on the level map, with the servers' stand-in running.
 	/// </summary>
-	public class StandInTests : IDisposable
+	public class StandInTests : IClassFixture<GameServerProcess>, IDisposable
 	{
 		readonly UiTests ui = new UiTests();
 		static FacebookController Facebook => MainManager.Instance.FacebookController;
 		static T Get<T>(object o, string field) => UiTests.Get<T>(o, field);
 
+		public StandInTests(GameServerProcess server)
+		{
+		}
 
 		public void Dispose()
 		{
 			FB.TestUserId = null;
+			FB.TestFriends.Clear();
 			Facebook.Logout();
 			ui.Dispose();
 		}
@@ -96,6 +102,57 @@ namespace Game.Tests
 			ShopTests.Close(panel);
 			Object.Destroy(WindowController.runtime.gameObject);
 			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		/// <summary>The level map opened as the menu opens it, waiting for what comes from the network.</summary>
+		ExperienceLevelUI OpenMap(int friends)
+		{
+			var windows = WindowController.runtime ?? ui.Windows();
+			var map = windows.ShowWindow(WindowName.LevelMapPanel).GetComponent<ExperienceLevelUI>();
+			GameWorld.RunUntil(() => { Thread.Sleep(1); return map.GetComponentsInChildren<ExperienceLevelUser>().Length >= friends; }, 30);
+			EngineHost.RunFrames(10);
+			return map;
+		}
+
+		static string[] FriendsOn(ExperienceLevelUI map, int level) => map.transform.Find("Levels/" + level)
+			.GetComponentsInChildren<ExperienceLevelUser>().Select(u => Get<Text>(u, "m_nameText").text).ToArray();
+
+		[Fact]
+		public void TheLevelMapShowsFacebookFriendsOnTheirLevels()
+		{
+			var animal = MainManager.Instance.AnimalInfo;
+			int level = animal.AnimalLevel;
+			using (var http = new HttpClient())
+				foreach (var (id, friendLevel) in new[] { ("6006", 2), ("7007", 5) })
+					http.PostAsync("http://127.0.0.1:8080/user/set_level.php", new FormUrlEncodedContent(new Dictionary<string, string>
+						{ { "fb_id", id }, { "fb_token", "token" }, { "level", friendLevel.ToString() } })).Result.EnsureSuccessStatusCode();
+			FB.TestFriends.Add(new TestFriend { Id = "6006", Name = "Anna", PictureUrl = "missing-6006.png" });
+			FB.TestFriends.Add(new TestFriend { Id = "7007", Name = "Boris", PictureUrl = "missing-7007.png" });
+			try
+			{
+				animal.AnimalLevel = 3;
+				ui.Scene<FakeKudanController>("ARController");
+				var map = OpenMap(0);
+				Assert.Empty(map.GetComponentsInChildren<ExperienceLevelUser>());
+				map.HideWindow();
+
+				FB.TestUserId = "5005";
+				Facebook.Login();
+				EngineHost.Frame();
+				map = OpenMap(2);
+				Assert.Equal(new[] { "Anna" }, FriendsOn(map, 2));
+				Assert.Equal(new[] { "Boris" }, FriendsOn(map, 5));
+				Assert.Equal(2, map.GetComponentsInChildren<ExperienceLevelUser>().Length);
+				map.HideWindow();
+				EngineHost.Frame();
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				animal.AnimalLevel = level;
+				if (WindowController.runtime) Object.Destroy(WindowController.runtime.gameObject);
+				EngineHost.Frame();
+			}
 		}
 	}
 }

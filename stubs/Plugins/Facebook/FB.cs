@@ -1,10 +1,13 @@
 // Stand-in for the Facebook Unity SDK (Facebook.Unity): initialised, not logged in; a login answers on the next
 // frame, as the SDK answers after its dialog: "cancelled" unless a test sets FB.TestUserId (then it logs in with that
-// user); app invites and app events are recorded in the static lists FB.Invites and FB.AppEvents. Graph API calls
-// answer on the next frame with an error (no network).
+// user); app invites and app events are recorded in the static lists FB.Invites and FB.AppEvents. The Graph API
+// answers "me/friends" of a logged-in user, on the next frame, with the friends a test puts in FB.TestFriends (none
+// unless set); other queries answer with an error (no network).
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
 
 namespace Facebook.Unity
 {
@@ -30,6 +33,13 @@ namespace Facebook.Unity
 		public string RawResult { get; set; }
 	}
 
+	public class TestFriend
+	{
+		public string Id;
+		public string Name;
+		public string PictureUrl;
+	}
+
 	public class AccessToken
 	{
 		public static AccessToken CurrentAccessToken { get; internal set; }
@@ -47,6 +57,9 @@ namespace Facebook.Unity
 	{
 		/// <summary>Test-facing: when set, a login succeeds as this user id; when null (default) the login is cancelled.</summary>
 		public static string TestUserId;
+
+		/// <summary>Test-facing: the logged-in user's friends (id, name, picture url), as the Graph API lists them.</summary>
+		public static readonly List<TestFriend> TestFriends = new List<TestFriend>();
 
 		/// <summary>App events as logged: name, value to sum, parameters (purchases are logged as "fb_mobile_purchase").</summary>
 		public static readonly List<KeyValuePair<string, Dictionary<string, object>>> AppEvents = new List<KeyValuePair<string, Dictionary<string, object>>>();
@@ -82,7 +95,13 @@ namespace Facebook.Unity
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
 		{
-			Later(callback, new Result { Error = "No network in the stand-in" });
+			Result result = new Result { Error = "No network in the stand-in" };
+			if (query.StartsWith("me/friends") && method == HttpMethod.GET && AccessToken.CurrentAccessToken != null)
+			{
+				var friends = TestFriends.Select(f => new { id = f.Id, name = f.Name, picture = new { data = new { url = f.PictureUrl } } }).ToList();
+				result = new Result { RawResult = JsonConvert.SerializeObject(new { data = friends, summary = new { total_count = friends.Count } }) };
+			}
+			Later(callback, result);
 		}
 
 		private static void Later<T>(FacebookDelegate<T> callback, T result) where T : IResult

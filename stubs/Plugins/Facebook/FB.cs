@@ -1,8 +1,13 @@
-// Stand-in for the Facebook Unity SDK (Facebook.Unity): initialised, not logged in; a login reports "cancelled"
-// unless a test sets FB.TestUserId (then it logs in with that user); app invites and app events are recorded in
-// the static lists FB.Invites and FB.AppEvents. Graph API calls answer with an error (no network).
+// Stand-in for the Facebook Unity SDK (Facebook.Unity): initialised, not logged in; a login answers on the next
+// frame, as the SDK answers after its dialog: "cancelled" unless a test sets FB.TestUserId (then it logs in with that
+// user); app invites and app events are recorded in the static lists FB.Invites and FB.AppEvents. The Graph API
+// answers "me/friends" of a logged-in user, on the next frame, with the friends a test puts in FB.TestFriends (none
+// unless set); other queries answer with an error (no network).
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
 
 namespace Facebook.Unity
 {
@@ -28,6 +33,13 @@ namespace Facebook.Unity
 		public string RawResult { get; set; }
 	}
 
+	public class TestFriend
+	{
+		public string Id;
+		public string Name;
+		public string PictureUrl;
+	}
+
 	public class AccessToken
 	{
 		public static AccessToken CurrentAccessToken { get; internal set; }
@@ -46,6 +58,9 @@ namespace Facebook.Unity
 		/// <summary>Test-facing: when set, a login succeeds as this user id; when null (default) the login is cancelled.</summary>
 		public static string TestUserId;
 
+		/// <summary>Test-facing: the logged-in user's friends (id, name, picture url), as the Graph API lists them.</summary>
+		public static readonly List<TestFriend> TestFriends = new List<TestFriend>();
+
 		/// <summary>App events as logged: name, value to sum, parameters (purchases are logged as "fb_mobile_purchase").</summary>
 		public static readonly List<KeyValuePair<string, Dictionary<string, object>>> AppEvents = new List<KeyValuePair<string, Dictionary<string, object>>>();
 
@@ -58,28 +73,49 @@ namespace Facebook.Unity
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
-			Result result = new Result();
-			if (string.IsNullOrEmpty(TestUserId))
+			string userId = TestUserId;
+			UnityMainThread.CallCoroutine(Answer(() =>
 			{
-				result.Cancelled = true;
-			}
-			else
-			{
-				AccessToken.CurrentAccessToken = new AccessToken(TestUserId);
-				result.RawResult = "{\"user_id\":\"" + TestUserId + "\"}";
-			}
-			if (callback != null)
-			{
-				callback(result);
-			}
+				Result result = new Result();
+				if (string.IsNullOrEmpty(userId))
+				{
+					result.Cancelled = true;
+				}
+				else
+				{
+					AccessToken.CurrentAccessToken = new AccessToken(userId);
+					result.RawResult = "{\"user_id\":\"" + userId + "\"}";
+				}
+				if (callback != null)
+				{
+					callback(result);
+				}
+			}));
 		}
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
 		{
+			Result result = new Result { Error = "No network in the stand-in" };
+			if (query.StartsWith("me/friends") && method == HttpMethod.GET && AccessToken.CurrentAccessToken != null)
+			{
+				var friends = TestFriends.Select(f => new { id = f.Id, name = f.Name, picture = new { data = new { url = f.PictureUrl } } }).ToList();
+				result = new Result { RawResult = JsonConvert.SerializeObject(new { data = friends, summary = new { total_count = friends.Count } }) };
+			}
+			Later(callback, result);
+		}
+
+		private static void Later<T>(FacebookDelegate<T> callback, T result) where T : IResult
+		{
 			if (callback != null)
 			{
-				callback(new Result { Error = "No network in the stand-in" });
+				UnityMainThread.CallCoroutine(Answer(() => callback(result)));
 			}
+		}
+
+		private static IEnumerator Answer(Action answer)
+		{
+			yield return null;
+			answer();
 		}
 
 		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)

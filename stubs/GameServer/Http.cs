@@ -97,7 +97,7 @@ namespace GameServer
 			Write(response, "application/json", "{}");
 		}
 
-		// Body: JSON array of Facebook ids; answer: JSON object id -> level for the known ids.
+		// Body: JSON array of Facebook ids; answer: JSON object id -> level, -1 for an id with no level (the game skips those).
 		static void GetLevel(HttpListenerRequest request, HttpListenerResponse response)
 		{
 			List<string> ids;
@@ -120,8 +120,8 @@ namespace GameServer
 				foreach (string id in ids)
 				{
 					int level;
-					if (id != null && s_levels.TryGetValue(id, out level))
-						levels[id] = level;
+					if (id != null)
+						levels[id] = s_levels.TryGetValue(id, out level) ? level : -1;
 				}
 			}
 			Write(response, "application/json", JsonSerializer.Serialize(levels));

@@ -442,7 +442,7 @@ namespace Game.Tests
 				bool answered = false;
 				ExperienceManager.Instance.RetrieveFacebookUserLevel(new[] { "3003", "4004" }, l => { levels = l; answered = true; }, out _);
 				Until(() => answered);
-				Assert.Equal(new Dictionary<string, int> { { "3003", 4 } }, levels);
+				Assert.Equal(new Dictionary<string, int> { { "3003", 4 }, { "4004", -1 } }, levels);
 				Assert.Empty(EngineHost.Exceptions);
 			}
 			finally

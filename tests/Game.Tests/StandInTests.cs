@@ -128,6 +128,7 @@ namespace Game.Tests
 						{ { "fb_id", id }, { "fb_token", "token" }, { "level", friendLevel.ToString() } })).Result.EnsureSuccessStatusCode();
 			FB.TestFriends.Add(new TestFriend { Id = "6006", Name = "Anna", PictureUrl = "missing-6006.png" });
 			FB.TestFriends.Add(new TestFriend { Id = "7007", Name = "Boris", PictureUrl = "missing-7007.png" });
+			FB.TestFriends.Add(new TestFriend { Id = "8008", Name = "Clara", PictureUrl = "missing-8008.png" });
 			try
 			{
 				animal.AnimalLevel = 3;

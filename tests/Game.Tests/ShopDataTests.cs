@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using WelmeTix;
 using Xunit;
@@ -20,6 +21,7 @@ namespace Game.Tests
 		readonly List<GameObject> built = new List<GameObject>();
 		static AnimalInfo Info => MainManager.Instance.AnimalInfo;
 		static AccountInfo Account => MainManager.Instance.AccountInfo;
+		static TutorialSettings Tutorial => Profile.Instance.TutorialSettings;
 		static MessageBoardManager Boards => MessageBoardManager.Instance;
 
 		public void Dispose()
@@ -244,6 +246,141 @@ namespace Game.Tests
 				(settings.IsAgePermanent, Info.AnimalSkinType) = (saved.Item1, saved.Item2);
 				Info.SetHappinessValue(HappinessType.Sleep, saved.Item3);
 				restore();
+			}
+		}
+
+		// ---- special offers: the project's own balance and store catalogue
+
+		static SharesTypeInfo Offer(SharesType type) => BalanceManager.Instance.SharesBalance.Infos.Single(i => i.SharesType == type);
+
+		[Fact]
+		public void TheFirstPurchaseOfferShowsOncePerLevelStepToPayersAndIsBoughtWhenPaid()
+		{
+			var analytics = Profile.Instance.AnalyticsSettings;
+			var saved = (Info.AnimalLevel, analytics.PayerStatus, analytics.PurchaseNum);
+			var restore = Wallet();
+			string name = Offer(SharesType.FirstPurchase).Name;
+			try
+			{
+				(Info.AnimalLevel, analytics.PurchaseNum) = (3, 0);
+				var loader = ui.Scene<SharesBoardLoader>("SharesLoader");
+				analytics.PayerStatus = PlayerStatus.payed_once;
+				loader.OnMainHUDShowed();
+				EngineHost.RunFrames(3);
+				Assert.Null(loader.GetComponentInChildren<SharesBoard>());
+
+				analytics.PayerStatus = PlayerStatus.payer;
+				loader.OnMainHUDShowed();
+				EngineHost.RunFrames(3);
+				var board = loader.GetComponentInChildren<SharesBoard>();
+				Assert.Equal("A welcome pack for your first purchase!", Get<Text>(board, "m_headline").text);
+				Assert.False(Get<Text>(board, "m_timer").gameObject.activeSelf);
+				Assert.Equal(3, Tutorial.SharesShownLevel[name]);
+
+				var buy = Get<Button>(board, "m_buyButton");
+				int coins = Account.TamabuksCount, burgers = Info[FoodType.Burger];
+				Tap(buy);
+				EngineHost.Frame();
+				Assert.True(board && coins == Account.TamabuksCount);
+				StandInStore.PayNextPurchases = true;
+				Tap(buy);
+				GameWorld.RunUntil(() => !board, 2);
+				Assert.Equal((coins + 100, burgers + 3), (Account.TamabuksCount, Info[FoodType.Burger]));
+				Assert.False(Get<SharesNotification>(loader, "m_notification").gameObject.activeSelf);
+
+				// Shown at level 3: not again before the next step (5); the purchase made the player a one-time payer.
+				Assert.Equal(PlayerStatus.payed_once, analytics.PayerStatus);
+				analytics.PayerStatus = PlayerStatus.payer;
+				Info.AnimalLevel = 4;
+				loader.OnMainHUDShowed();
+				EngineHost.RunFrames(3);
+				Assert.Null(loader.GetComponentInChildren<SharesBoard>());
+				Info.AnimalLevel = 5;
+				loader.OnMainHUDShowed();
+				EngineHost.RunFrames(3);
+				Assert.NotNull(loader.GetComponentInChildren<SharesBoard>());
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				StandInStore.PayNextPurchases = false;
+				(Info.AnimalLevel, analytics.PayerStatus, analytics.PurchaseNum) = saved;
+				restore();
+				Tutorial.SharesShownLevel.Remove(name);
+				Tutorial.SharesAcceptTime.Remove(name);
+			}
+		}
+
+		[Fact]
+		public void TheHalloweenOfferShowsInItsDatesKeepsAReminderAndIsBoughtOnlyWhenPaid()
+		{
+			var offer = Offer(SharesType.Holiday);
+			var date = Get<SharesDate>(offer, "m_startDate");
+			var savedDate = (Get<int>(date, "m_day"), Get<int>(date, "m_month"));
+			var clothes = offer.Bonus.Cloth.Where(c => !Info[c]).ToArray();
+			var restore = Wallet();
+			var now = DateTime.Now;
+			try
+			{
+				var loader = ui.Scene<SharesBoardLoader>("SharesLoader");
+				var badge = Get<SharesNotification>(loader, "m_notification");
+				EngineHost.Frame();
+				Assert.False(badge.gameObject.activeSelf);
+				if (now < offer.StartDate || now > offer.StartDate + offer.Duration)
+				{
+					loader.OnMainHUDShowed();
+					EngineHost.RunFrames(3);
+					Assert.Null(loader.GetComponentInChildren<SharesBoard>());
+				}
+
+				// The clock can't be moved: the offer's dates are, to start today.
+				Set(date, "m_day", now.Day - 1);
+				Set(date, "m_month", now.Month - 1);
+				loader.OnMainHUDShowed();
+				EngineHost.RunFrames(3);
+				var board = loader.GetComponentInChildren<SharesBoard>();
+				Assert.Equal("Halloween treats for your pet!", Get<Text>(board, "m_headline").text);
+				Assert.StartsWith("06d:", Get<Text>(board, "m_timer").text);
+				Assert.True(Tutorial.SharesShownTime.ContainsKey(offer.Name));
+
+				Tap(Get<Button>(board, "m_buyButton"));
+				EngineHost.Frame();
+				Assert.True(board && !Tutorial.SharesAcceptTime.ContainsKey(offer.Name));
+				Tap(Get<Button>(board, "m_closeButton"));
+				EngineHost.Frame();
+				Assert.False(board);
+				Assert.True(badge.gameObject.activeSelf);
+
+				// A restart within two days keeps the reminder; tapping it reopens the board.
+				UnityEngine.Object.Destroy(loader.gameObject);
+				EngineHost.Frame();
+				loader = ui.Scene<SharesBoardLoader>("SharesLoader");
+				badge = Get<SharesNotification>(loader, "m_notification");
+				EngineHost.Frame();
+				Assert.True(badge.gameObject.activeSelf);
+				Tap(Get<Button>(badge, "m_button"));
+				EngineHost.RunFrames(3);
+				board = loader.GetComponentInChildren<SharesBoard>();
+
+				int coins = Account.TamabuksCount, pies = Info[FoodType.HalloweenPie];
+				StandInStore.PayNextPurchases = true;
+				Tap(Get<Button>(board, "m_buyButton"));
+				GameWorld.RunUntil(() => !board, 2);
+				Assert.True(Tutorial.SharesAcceptTime.ContainsKey(offer.Name));
+				Assert.Equal((coins + 50, pies + 5), (Account.TamabuksCount, Info[FoodType.HalloweenPie]));
+				Assert.All(offer.Bonus.Cloth, c => Assert.True(Info[c]));
+				Assert.False(badge.gameObject.activeSelf);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				StandInStore.PayNextPurchases = false;
+				Set(date, "m_day", savedDate.Item1);
+				Set(date, "m_month", savedDate.Item2);
+				restore();
+				foreach (var cloth in clothes) Info[cloth] = false;
+				Tutorial.SharesShownTime.Remove(offer.Name);
+				Tutorial.SharesAcceptTime.Remove(offer.Name);
 			}
 		}
 	}

@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Tutorial, message board, settings panel, shares and navigation, run through the objects their
+	/// Tutorial, message board, settings panel and navigation, run through the objects their
 	/// scene holds (built here with their serialized fields) and the handlers a tap calls.
 	/// </summary>
 	public class UiTests : IDisposable
@@ -38,13 +38,6 @@ namespace Game.Tests
 			Profile.Instance.AnimalInfoSettings.IsDogNannyActive = true;
 			ExperienceManager.Instance.LevelChangedFlag = false;
 			UnityDefaults(BalanceManager.Instance, 2);
-			if (Get<Array>(BalanceManager.Instance.FoodBalance, "m_foodItems").Length == 0)
-			{
-				// No balance file in this tree: every food, toy and cloth open from the start; words cost 1 bone.
-				string Rows(Type e, string field) => string.Join(",", Enum.GetNames(e).Select(n => "{\"" + field + "\":\"" + n + "\"}"));
-				JsonUtility.FromJsonOverwrite("{\"m_foodBalance\":{\"m_foodItems\":[" + Rows(typeof(FoodType), "m_foodType") + "]},\"m_toyBalance\":{\"m_toyItems\":["
-					+ Rows(typeof(ToyType), "m_toyType") + "]},\"m_clothBalance\":{\"m_foodItems\":[" + Rows(typeof(AnimalDressType), "m_clothType") + "]},\"m_education\":{\"m_wordBalances\":[" + Rows(typeof(KeyWordType), "m_wordType") + "]}}", BalanceManager.Instance);
-			}
 		}
 
 		/// <summary>
@@ -139,15 +132,6 @@ namespace Game.Tests
 				at = next;
 			}
 			return at.GetComponent<T>() ?? at.gameObject.AddComponent<T>();
-		}
-
-		internal static void Append(object owner, string field, string json)
-		{
-			var rows = Get<Array>(owner, field);
-			var more = Array.CreateInstance(rows.GetType().GetElementType(), rows.Length + 1);
-			rows.CopyTo(more, 0);
-			more.SetValue(JsonUtility.FromJson(json, more.GetType().GetElementType()), rows.Length);
-			Set(owner, field, more);
 		}
 
 		internal static void Tap(Button button) => button.OnPointerClick(null);
@@ -487,91 +471,6 @@ namespace Game.Tests
 			Assert.StartsWith("mailto:support@game-support.example?subject=Question%20to%20Dalrerio%20Team&body=", Application.OpenedUrls[0]);
 			Assert.Equal("https://facebook.com/DalrerioGame", Application.OpenedUrls[1]);
 			Assert.Empty(EngineHost.Exceptions);
-		}
-
-		// ---- shares (§14)
-
-		[Fact]
-		public void HolidayOfferBoardKeepsAReminderAndIsBoughtOnlyWhenPaid()
-		{
-			var now = DateTime.Now;
-			WithOffer("{\"m_sharesType\":\"Holiday\",\"m_sharesName\":\"Haloween\",\"m_originalPrice\":\"HaloweenPackage\",\"m_startDate\":{\"m_day\":" + (now.Day - 1)
-				+ ",\"m_month\":" + (now.Month - 1) + "},\"m_duration\":{\"m_seconds\":259200},\"m_bonus\":{\"m_coinCount\":50,\"m_boneCount\":10}}", "HaloweenPackage", () =>
-			{
-				int coins = MainManager.Instance.AccountInfo.TamabuksCount;
-				var loader = Scene<SharesBoardLoader>("SharesLoader");
-				var badge = Get<SharesNotification>(loader, "m_notification");
-				EngineHost.Frame();
-				Assert.False(badge.gameObject.activeSelf);
-				loader.OnMainHUDShowed();
-				EngineHost.RunFrames(3);
-				var board = loader.GetComponentInChildren<SharesBoard>();
-				Assert.Equal("Halloween treats for your pet!", Get<Text>(board, "m_headline").text);
-				Assert.StartsWith("02d:", Get<Text>(board, "m_timer").text);
-				Assert.True(Tutorial.SharesShownTime.ContainsKey("Haloween"));
-
-				Tap(Get<Button>(board, "m_buyButton"));
-				EngineHost.Frame();
-				Assert.True(board && !Tutorial.SharesAcceptTime.ContainsKey("Haloween"));
-				Tap(Get<Button>(board, "m_closeButton"));
-				EngineHost.Frame();
-				Assert.False(board);
-				Assert.True(badge.gameObject.activeSelf);
-
-				// A restart within two days keeps the reminder; tapping it reopens the board.
-				Object.Destroy(loader.gameObject);
-				EngineHost.Frame();
-				loader = Scene<SharesBoardLoader>("SharesLoader");
-				badge = Get<SharesNotification>(loader, "m_notification");
-				EngineHost.Frame();
-				Assert.True(badge.gameObject.activeSelf);
-				Tap(Get<Button>(badge, "m_button"));
-				EngineHost.RunFrames(3);
-				board = loader.GetComponentInChildren<SharesBoard>();
-
-				UnityEngine.Purchasing.StandInStore.PayNextPurchases = true;
-				Tap(Get<Button>(board, "m_buyButton"));
-				GameWorld.RunUntil(() => !board, 2);
-				Assert.True(Tutorial.SharesAcceptTime.ContainsKey("Haloween"));
-				Assert.Equal(coins + 50, MainManager.Instance.AccountInfo.TamabuksCount);
-				Assert.False(badge.gameObject.activeSelf);
-				Assert.Empty(EngineHost.Exceptions);
-			});
-		}
-
-		/// <summary>One offer in the balance, its product in the store (priced 2.99), while body runs.</summary>
-		internal static void WithOffer(string offer, string product, Action body)
-		{
-			var balance = BalanceManager.Instance;
-			var store = SingletonGameObjectManual<PurchaseManager>.Instance;
-			var inapps = Get<ShopInAppItemsBalance>(balance, "m_inappsItems");
-			var shop = typeof(BalanceManager).GetProperty("ShopBalance");
-			var (savedOffers, savedProducts, savedPrices, savedShop) = (balance.SharesBalance, Get<Array>(store, "m_profuctInfos"), Get<Array>(inapps, "m_itemInfos"), balance.ShopBalance);
-			var offers = JsonUtility.FromJson<SharesInfoBalance>("{\"m_infos\":[" + offer + "]}");
-			Set(balance, "m_sharesContainer", offers);
-			Append(store, "m_profuctInfos", "{\"m_purchaseProductType\":\"" + product + "\",\"m_productId\":\"" + product.ToLower() + "\"}");
-			Append(inapps, "m_itemInfos", "{\"m_productType\":\"" + product + "\",\"m_count\":1,\"m_price\":2.99}");
-			shop.SetValue(balance, new ShopItemsBalance(inapps));
-			Call(store, "Init");
-			EngineHost.Frame();
-			try
-			{
-				body();
-			}
-			finally
-			{
-				UnityEngine.Purchasing.StandInStore.PayNextPurchases = false;
-				Set(balance, "m_sharesContainer", savedOffers);
-				Set(store, "m_profuctInfos", savedProducts);
-				Set(inapps, "m_itemInfos", savedPrices);
-				shop.SetValue(balance, savedShop);
-				Call(store, "Init");
-				EngineHost.Frame();
-				string name = offers.Infos[0].Name;
-				Tutorial.SharesShownTime.Remove(name);
-				Tutorial.SharesShownLevel.Remove(name);
-				Tutorial.SharesAcceptTime.Remove(name);
-			}
 		}
 	}
 }

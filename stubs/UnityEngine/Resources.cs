@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: Resources (assets built from JSON files, blank placeholders for art), TextAsset and JsonUtility.
+// Stand-in for the Unity engine: Resources (assets built from JSON files, blank placeholders for art, each one told by a
+// warning line), TextAsset and JsonUtility.
 //
 // Asset files live in 004_BlockPuzzleGame/Resources (copied next to the build output as Resources/). <path>.json is either
 //   a data asset:  the ScriptableObject's serialized fields, or {"type": "FullTypeName", "fields": {...}}
@@ -90,7 +91,9 @@ namespace UnityEngine
 				if (FindFile(path, ".wav", ".mp3", ".ogg") != null) return new AudioClip { name = name };
 				if (FindFile(path, textExt) is string txt) return new TextAsset(File.ReadAllBytes(txt)) { name = name };
 			}
-			return Placeholder(name, type);
+			var placeholder = Placeholder(name, type);
+			if (placeholder != null) Debug.LogWarning("Resources: no asset at " + path + ", a blank " + type.Name + " stands in");
+			return placeholder;
 		}
 		internal static Object Placeholder(string name, Type type)
 		{

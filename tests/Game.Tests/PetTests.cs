@@ -262,15 +262,43 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ARewardedAdAddsAQuarterOfSleep()
+		public void TheSleepTimersAdOfferAddsAQuarterOfSleepAfterAFinishedAdOnly()
 		{
-			SpawnPet();
-			var window = Build<SleepAdsRestore>();
-			Profile.Instance.AnimalInfoSettings.IsSleepRestoreAdsUsed = false;
-			window.WatchVideo();
-			GameWorld.RunUntil(() => Profile.Instance.AnimalInfoSettings.IsSleepRestoreAdsUsed, 5);
-			Assert.Equal(0.75f, Need(HappinessType.Sleep), 3);
-			Assert.Empty(EngineHost.Exceptions);
+			var pet = SpawnPet();
+			var windows = Build<WindowController>();
+			var settings = Profile.Instance.AnimalInfoSettings;
+			bool chose = settings.IsPlayerChooseDog;
+			(settings.IsPlayerChooseDog, settings.IsSleepRestoreAdsUsed) = (true, false);
+			try
+			{
+				Build<SleepTimerController>();
+				EngineHost.Frame();
+				pet.StartNewBehaviour(AnimalBehaviourType.HappinesSleep);
+				EngineHost.RunSeconds(1.5f); // the timer offers the ad a second after the dog falls asleep
+				Assert.Equal(WindowName.SleepRestoreAds, windows.CurrentWindow.WindowName);
+				var watch = windows.CurrentWindow.transform.Find("WatchVideo").GetComponent<UnityEngine.UI.Button>();
+
+				UnityEngine.Advertisements.Advertisement.NextResult = UnityEngine.Advertisements.ShowResult.Skipped;
+				UiTests.Tap(watch);
+				Assert.Null(windows.CurrentWindow);
+				Assert.Equal(0.5f, Need(HappinessType.Sleep), 3);
+				Assert.False(settings.IsSleepRestoreAdsUsed);
+
+				UnityEngine.Advertisements.Advertisement.NextResult = UnityEngine.Advertisements.ShowResult.Finished;
+				Info.ChangeHappiness(HappinessType.Sleep, 0.4f); // the timer offers it again on a change of sleep
+				EngineHost.RunSeconds(1.5f);
+				UiTests.Tap(windows.CurrentWindow.transform.Find("WatchVideo").GetComponent<UnityEngine.UI.Button>());
+				Assert.Null(windows.CurrentWindow);
+				Assert.Equal(0.65f, Need(HappinessType.Sleep), 3);
+				Assert.True(settings.IsSleepRestoreAdsUsed);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				UnityEngine.Advertisements.Advertisement.NextResult = UnityEngine.Advertisements.ShowResult.Finished;
+				settings.IsPlayerChooseDog = chose;
+				Info.SetSleep(false);
+			}
 		}
 
 		HappinessToyItemUI ToySlot(out int[] shopOpened)
@@ -419,20 +447,6 @@ namespace Game.Tests
 			}
 		}
 
-		DailyQuestUI DailyQuestWindow()
-		{
-			var go = Inactive("DailyQuestPanel");
-			var rewards = new DailyQuestRewardUi[3];
-			for (int i = 0; i < 3; i++)
-				rewards[i] = Add<DailyQuestRewardUi>(new GameObject("Reward" + i), "m_Icon", new GameObject("Icon").AddComponent<UnityEngine.UI.Image>(),
-					"m_CountView", new GameObject("CountView"), "m_Count", new GameObject("Count").AddComponent<UnityEngine.UI.Text>());
-			Text(out var timer); Text(out var task); Text(out var collect);
-			var sound = Add<SoundObject>(new GameObject("Sound"), "m_AudioClips", new[] { new AudioClip() });
-			var ui = Add<DailyQuestUI>(go, "m_Sound", sound, "m_TimerView", timer, "m_TaskText", task, "m_CollectText", collect,
-				"m_GetRewardView", new GameObject("Reward"), "m_GetTastView", new GameObject("Task"), "m_Rewards", rewards, "m_RewardSprites", new Sprite[2]);
-			return ui;
-		}
-
 		static void Text(out UnityEngine.UI.Text text) => text = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
 
 		[Fact]
@@ -452,15 +466,17 @@ namespace Game.Tests
 			var badge = Add<DailyQuestLeftTimer>(badgeGo, "ButtonRoot", countdown.gameObject, "leftTime", countdown, "Animator", countdown.gameObject.AddComponent<Animator>());
 			badgeGo.SetActive(true);
 			Assert.True(badge.Animator.enabled && badge.Animator.GetBool("Play") && countdown.gameObject.activeSelf);
-			var window = DailyQuestWindow();
-			window.gameObject.SetActive(true); // the quest panel opened: today's quest is given
+			var window = windows.ShowWindow(WindowName.DailyQuestPanel); // the quest button: today's quest is given
 			Assert.Equal((DailyQuestStatus.Activate, QuestType.ToiletToday), (daily.GetDaylyQuestStatus(), daily.CurrentQuest));
-			var task = (UnityEngine.UI.Text)typeof(DailyQuestUI).GetField("m_TaskText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
-			Assert.False(string.IsNullOrEmpty(task.text));
+			Assert.Equal("Take your pet to the toilet today", window.transform.Find("TaskText").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Equal("5", window.transform.Find("Rewards/Reward2/CountView/Count").GetComponent<UnityEngine.UI.Text>().text); // 3 coins, 5 bones, a frisbee
+			Assert.False(window.transform.Find("Rewards/Reward3/CountView").gameObject.activeSelf);
 			EngineHost.Frame();
 			Assert.Matches(@"^\d\d:\d\d:\d\d$", Singleton<DailyQuestManager>.Instance.GetLeftQuestTime());
 			Assert.False(badge.Animator.enabled);
 			Assert.Equal(Singleton<DailyQuestManager>.Instance.GetLeftQuestTime(), countdown.text);
+			UiTests.Tap(window.transform.Find("TaskView/Ok").GetComponent<UnityEngine.UI.Button>());
+			Assert.Null(windows.CurrentWindow);
 
 			Singleton<DailyQuestManager>.Instance.ApplyQuestAction(QuestType.RubMyBelly); // another quest's action counts for nothing
 			Assert.Equal(DailyQuestStatus.Activate, daily.GetDaylyQuestStatus());
@@ -468,15 +484,18 @@ namespace Game.Tests
 			RunUntilIdle(pet);
 			Assert.Equal(DailyQuestStatus.NeedRewarded, daily.GetDaylyQuestStatus());
 			badgeGo.SetActive(false);
-			badgeGo.SetActive(true); // the menu shown again opens the quest panel for the reward
-			Assert.Equal(WindowName.DailyQuestPanel, windows.CurrentWindow.WindowName);
-			windows.CloseCurrentWindow();
-
 			int coins = MainManager.Instance.AccountInfo.TamabuksCount, bones = Info.BonesCount, frisbees = Info[ToyType.Frisbee];
-			DailyQuestWindow().gameObject.SetActive(true); // reopened: the reward is collected
+			badgeGo.SetActive(true); // the menu shown again opens the quest panel, which gives the reward
+			Assert.Equal(WindowName.DailyQuestPanel, windows.CurrentWindow.WindowName);
 			Assert.Equal((coins + 3, bones + 5, frisbees + 1), (MainManager.Instance.AccountInfo.TamabuksCount, Info.BonesCount, Info[ToyType.Frisbee]));
 			Assert.Equal(DailyQuestStatus.Complete, daily.GetDaylyQuestStatus());
 			Assert.False(countdown.gameObject.activeSelf);
+			UiTests.Tap(windows.CurrentWindow.transform.Find("RewardView/Collect").GetComponent<UnityEngine.UI.Button>());
+			Assert.Null(windows.CurrentWindow);
+			badgeGo.SetActive(false);
+			badgeGo.SetActive(true); // collected once: the menu opens nothing more
+			Assert.Null(windows.CurrentWindow);
+			Assert.Equal(coins + 3, MainManager.Instance.AccountInfo.TamabuksCount);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 

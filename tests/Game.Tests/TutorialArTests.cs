@@ -112,7 +112,7 @@ namespace Game.Tests
 				EngineHost.Frame();
 				ui.Windows();
 				var menu = ui.Menu();
-				Assert.Equal("T_1", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Assert.Equal("Point the camera at the floor and tap", Get<Text>(ShownTutorial, "m_TutorialText").text);
 				Assert.False(menu.GetComponent<GraphicRaycaster>().enabled);
 				Input.KeysDown.Add(KeyCode.Mouse0);
 				EngineHost.Frame();
@@ -178,7 +178,7 @@ namespace Game.Tests
 				Assert.True(Shown(photo));
 				Assert.False(TutorialManager.IsTutorialShowNow);
 				EngineHost.RunSeconds(1.6f);
-				Assert.Equal("T_17", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Assert.Equal("Tap here to take a selfie with your pet", Get<Text>(ShownTutorial, "m_TutorialText").text);
 				Assert.False(photo.GetComponent<CanvasGroup>().blocksRaycasts);
 				Tap(TutorialButton("Selfie"));
 				EngineHost.Frame();
@@ -189,7 +189,7 @@ namespace Game.Tests
 				menu.gameObject.SetActive(true);
 				EngineHost.RunSeconds(1.6f);
 				Assert.True(Shown(entertainment));
-				Assert.Equal("T_15", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Assert.Equal("Your pet is ready to learn! Tap here to go to school", Get<Text>(ShownTutorial, "m_TutorialText").text);
 				Tap(TutorialButton("Agility"));
 				EngineHost.Frame();
 				Assert.True(Tutorial[TutorialStateType.T_15]);

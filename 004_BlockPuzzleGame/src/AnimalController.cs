@@ -545,6 +545,8 @@ public class AnimalController : BaseAnimalController
         var value = MainManager.Instance.AnimalInfo.GetHappinessValue(HappinessType.Feed);
 
         MainManager.Instance.AnimalInfo.ChangeHappiness(HappinessType.Feed, value + foodValue);
+
+        Singleton<DailyQuestManager>.Instance.ApplyQuestAction(QuestType.EatMeToday, foodType);
     }
 
     private void OnStimulationFinished(float foodValue)

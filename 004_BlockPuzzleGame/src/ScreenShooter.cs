@@ -42,6 +42,38 @@ public class ScreenShooter : MonoBehaviour {
 		yield return new WaitForEndOfFrame();
 		m_soundObject.PlaySound(AudioSoundType.SoundEffects2DType.Menu.Screenshot);
 		m_uniShare.TakeScreenshot();
+		ApplyPhotoQuest();
+	}
+
+	/// <summary>
+	/// The shot counts for the daily photo quest of its place (room, AR room or selfie) and of what the
+	/// pet is doing; only the current quest's type is taken.
+	/// </summary>
+	private void ApplyPhotoQuest() {
+		var quests = WelmeTix.Singleton<DailyQuestManager>.Instance;
+		switch (LoadManager.CurrentScene) {
+			case SceneNames.MainGame: quests.ApplyQuestAction(QuestType.PhotoInMyRoom); break;
+			case SceneNames.ARRoom: quests.ApplyQuestAction(QuestType.PhotoinAr); break;
+			case SceneNames.Selfie: quests.ApplyQuestAction(QuestType.PhotoSelfie); break;
+		}
+		var animal = MainManager.Instance.PlayerAnimal;
+		if (!animal || animal.CurrentBehaviour == null) {
+			return;
+		}
+		switch (animal.CurrentBehaviour.BehaviourType) {
+			case AnimalBehaviourType.Food:
+			case AnimalBehaviourType.HappinesFeed: quests.ApplyQuestAction(QuestType.PhotoWhenEat); break;
+			case AnimalBehaviourType.HappinesSleep: quests.ApplyQuestAction(QuestType.PhotoWhenSleep); break;
+			case AnimalBehaviourType.ScratchTummy: quests.ApplyQuestAction(QuestType.PhotoWhenStratch); break;
+			case AnimalBehaviourType.HappinesPlay:
+				quests.ApplyQuestAction(QuestType.PhotoWhenPlay);
+				switch (((AnimalBehaviourPlay)animal.CurrentBehaviour).GetToyType()) {
+					case ToyType.Ball: quests.ApplyQuestAction(QuestType.PhotoWhenPlayBall); break;
+					case ToyType.Bone: quests.ApplyQuestAction(QuestType.PhotoWhenPlayBone); break;
+					case ToyType.Frisbee: quests.ApplyQuestAction(QuestType.PhotoWhenPlayFrisbee); break;
+				}
+				break;
+		}
 	}
 	#endregion
 }

@@ -35,6 +35,110 @@ namespace Game.Tests
 			EngineHost.Frame();
 		}
 
+		static AnimalInfo Info => MainManager.Instance.AnimalInfo;
+
+		void StartQuest(QuestType quest)
+		{
+			(daily.CurrentQuest, daily[quest], daily.QuestUseDay) = (quest, false, DateTime.Now);
+			daily.SetDaylyQuestStatus(DailyQuestStatus.Activate);
+		}
+
+		AnimalController Pet()
+		{
+			var pet = PetTests.SpawnPet(built);
+			built.Add(pet.gameObject);
+			return pet;
+		}
+
+		[Fact]
+		public void TheEatQuestIsDoneByEatingTheFoodItNamesOnly()
+		{
+			var pet = Pet();
+			var food = pet.GetComponentInChildren<AnimalBehaviourFood>();
+			(Info[FoodType.Burger], Info[FoodType.Pizza]) = (1, 1);
+			StartQuest(QuestType.EatMeToday);
+			daily.ItemIndex = (int)FoodType.Pizza;
+
+			Info.SetHappinessValue(HappinessType.Feed, 0.2f);
+			food.SetAnimalFood(FoodType.Burger);
+			GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle);
+			Assert.Equal((0, DailyQuestStatus.Activate), (Info[FoodType.Burger], daily.GetDaylyQuestStatus()));
+
+			Info.SetHappinessValue(HappinessType.Feed, 0.2f);
+			food.SetAnimalFood(FoodType.Pizza);
+			GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle);
+			Assert.Equal(DailyQuestStatus.NeedRewarded, daily.GetDaylyQuestStatus());
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		/// <summary>The main scene's screenshot button.</summary>
+		Button Shooter()
+		{
+			var go = new GameObject("ScreenShooter");
+			go.SetActive(false);
+			built.Add(go);
+			var shooter = go.AddComponent<ScreenShooter>();
+			var sound = shooter.gameObject.AddComponent<SoundObject>();
+			PetTests.Set(sound, "m_AudioClips", new[] { new AudioClip() });
+			var button = shooter.gameObject.AddComponent<Button>();
+			PetTests.Set(shooter, "m_uniShare", shooter.gameObject.AddComponent<UniShare>());
+			PetTests.Set(shooter, "m_button", button);
+			PetTests.Set(shooter, "m_soundObject", sound);
+			shooter.gameObject.SetActive(true);
+			return button;
+		}
+
+		static void Shoot(Button shooter)
+		{
+			int shots = UniShare.Shares.Count;
+			UiTests.Tap(shooter);
+			EngineHost.Frame();
+			Assert.Equal(shots + 1, UniShare.Shares.Count);
+		}
+
+		[Fact]
+		public void APhotoOfWhatTheQuestNamesDoesItAndTheSharePanelThenOpensItsRewardOnce()
+		{
+			var pet = Pet();
+			var windows = GameWorld.Build<WindowController>();
+			var shooter = Shooter();
+			var share = ServiceTests.BuildSharePanel();
+			built.Add(share.gameObject);
+			Info[ToyType.Bone] = 1;
+			Info.SetHappinessValue(HappinessType.Sleep, 1f);
+			var toys = Profile.Instance.AnimalInfoSettings.SelectedToys;
+			var selected = (ToyType[])toys.Clone();
+			toys[0] = ToyType.Bone;
+			StartQuest(QuestType.PhotoWhenPlayBone);
+
+			Shoot(shooter); // the dog idles
+			Assert.Equal(DailyQuestStatus.Activate, daily.GetDaylyQuestStatus());
+			pet.GetComponentInChildren<AnimalBehaviourPlay>().RunPlayAnimation(ToyType.Bone);
+			EngineHost.Frame();
+			selected.CopyTo(toys, 0);
+			Shoot(shooter);
+			Assert.Equal(DailyQuestStatus.NeedRewarded, daily.GetDaylyQuestStatus());
+
+			int coins = MainManager.Instance.AccountInfo.TamabuksCount, bones = Info.BonesCount, burgers = Info[FoodType.Burger];
+			UiTests.Tap(MiniScene.Get<Button>(share, "m_Close"));
+			Assert.Equal(WindowName.DailyQuestPanel, windows.CurrentWindow.WindowName);
+			Assert.Equal((coins + 3, bones + 5, burgers + 1), (MainManager.Instance.AccountInfo.TamabuksCount, Info.BonesCount, Info[FoodType.Burger]));
+			Assert.Equal("Task complete!", windows.CurrentWindow.transform.Find("RewardView/CollectText").GetComponent<Text>().text);
+			UiTests.Tap(windows.CurrentWindow.transform.Find("RewardView/Collect").GetComponent<Button>());
+			Assert.Null(windows.CurrentWindow);
+			UiTests.Tap(MiniScene.Get<Button>(share, "m_Close"));
+			Assert.Null(windows.CurrentWindow);
+			Assert.Equal(coins + 3, MainManager.Instance.AccountInfo.TamabuksCount);
+
+			// A place: the AR room the game starts in.
+			GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle);
+			Assert.Equal(SceneNames.ARRoom, LoadManager.CurrentScene);
+			StartQuest(QuestType.PhotoinAr);
+			Shoot(shooter);
+			Assert.Equal(DailyQuestStatus.NeedRewarded, daily.GetDaylyQuestStatus());
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
 		[Fact]
 		public void TappingTheShopsTabsInTurnShowsOneViewAtATime()
 		{

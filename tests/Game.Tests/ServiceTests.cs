@@ -416,7 +416,7 @@ namespace Game.Tests
 			}
 		}
 
-		static SharePanel BuildSharePanel()
+		internal static SharePanel BuildSharePanel()
 		{
 			var panel = Inactive<SharePanel>();
 			foreach (string field in new[] { "m_Watermark", "m_Panel", "m_FbObject", "m_TwObject", "m_RewardPanel" })

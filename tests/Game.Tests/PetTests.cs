@@ -475,7 +475,7 @@ namespace Game.Tests
 			Assert.Matches(@"^\d\d:\d\d:\d\d$", Singleton<DailyQuestManager>.Instance.GetLeftQuestTime());
 			Assert.False(badge.Animator.enabled);
 			Assert.Equal(Singleton<DailyQuestManager>.Instance.GetLeftQuestTime(), countdown.text);
-			UiTests.Tap(window.transform.Find("TaskView/Ok").GetComponent<UnityEngine.UI.Button>());
+			UiTests.Tap(window.transform.Find("Close").GetComponent<UnityEngine.UI.Button>());
 			Assert.Null(windows.CurrentWindow);
 
 			Singleton<DailyQuestManager>.Instance.ApplyQuestAction(QuestType.RubMyBelly); // another quest's action counts for nothing

@@ -124,6 +124,10 @@ public class AssetBundleDownloadView : MonoBehaviour
             {
                 list.Add(AssetBundleType.AgeAdult);
             }
+            if (ResourceManager.IsNeedLoadAssetBundleForAge(AnimalAge.Old) && AssetBundleDownloader.IsAssetBundleFileNotExist(AssetBundleType.AgeOld))
+            {
+                list.Add(AssetBundleType.AgeOld);
+            }
         }
 
         // An empty list is still handed to the downloader; what it does with one is up to it.

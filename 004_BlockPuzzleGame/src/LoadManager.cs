@@ -68,9 +68,10 @@ public class LoadManager : MonoBehaviour
         bool needLoadAssetBundleAge = ResourceManager.IsNeedLoadAssetBundleForAge(age);
         if (needLoadAssetBundleAge)
 		{
-			// Age bundles are needed only if the teenager or the adult file is missing.
+			// Age bundles are needed if the teenager, the adult or the old file is missing.
 			needLoadAssetBundleAge = AssetBundleDownloader.IsAssetBundleFileNotExist(AssetBundleType.AgeTeenager) ||
-				AssetBundleDownloader.IsAssetBundleFileNotExist(AssetBundleType.AgeAdult);
+				AssetBundleDownloader.IsAssetBundleFileNotExist(AssetBundleType.AgeAdult) ||
+				AssetBundleDownloader.IsAssetBundleFileNotExist(AssetBundleType.AgeOld);
 		}
         #endregion
 

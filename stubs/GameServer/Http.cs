@@ -18,9 +18,6 @@ namespace GameServer
 		static HttpListener s_listener;
 		// Dog level per Facebook id.
 		static Dictionary<string, int> s_levels;
-		// A 1x1 PNG, the dog photo when the data folder has none.
-		static readonly byte[] s_blankPng = Convert.FromBase64String(
-			"iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
 
 		public static void Start(int port)
 		{
@@ -59,10 +56,7 @@ namespace GameServer
 				else if (path == "elbi/dog_info.php")
 					DogInfo(request, response);
 				else if (path == "elbi/dog.png")
-				{
-					string file = Path.Combine(Program.DataFolder, "elbi", "dog.png");
-					Write(response, "image/png", File.Exists(file) ? File.ReadAllBytes(file) : s_blankPng);
-				}
+					Write(response, "image/png", File.ReadAllBytes(Program.DataFile("elbi", "dog.png")));
 				else if (path.StartsWith("assetbundles/"))
 					AssetBundle(request, response, path.Split('/').Skip(1).ToArray());
 				else
@@ -127,31 +121,22 @@ namespace GameServer
 			Write(response, "application/json", JsonSerializer.Serialize(levels));
 		}
 
-		// ShopElbi's DogInfo: image, name, sex (0 male, 1 female), age {year, month}, location.
+		// ShopElbi's DogInfo: image, name, sex (0 male, 1 female), age {year, month}, location; "{server}"
+		// in the file stands for this server's address.
 		static void DogInfo(HttpListenerRequest request, HttpListenerResponse response)
 		{
-			string file = Path.Combine(Program.DataFolder, "elbi", "dog_info.json");
-			if (File.Exists(file))
-			{
-				Write(response, "application/json", File.ReadAllText(file));
-				return;
-			}
-			var info = new Dictionary<string, object>
-			{
-				{ "image", request.Url.GetLeftPart(UriPartial.Authority) + "/elbi/dog.png" },
-				{ "name", "Elbi" },
-				{ "sex", 1 },
-				{ "age", new Dictionary<string, int> { { "year", 0 }, { "month", 7 } } },
-				{ "location", "Shelter" },
-			};
-			Write(response, "application/json", JsonSerializer.Serialize(info));
+			string info = File.ReadAllText(Program.DataFile("elbi", "dog_info.json"));
+			Write(response, "application/json", info.Replace("{server}", request.Url.GetLeftPart(UriPartial.Authority)));
 		}
 
-		// assetbundles/<platform>/<version>/<name>: the file under the data folder's assetbundles
-		// with that path, or with just that name; "Range: bytes=N-" resumes with 206.
+		// assetbundles/<platform>/<version>/<name>: the file under the data folder's assetbundles (the
+		// default data's when the data folder has no assetbundles folder) with that path, or with just
+		// that name; "Range: bytes=N-" resumes with 206.
 		static void AssetBundle(HttpListenerRequest request, HttpListenerResponse response, string[] parts)
 		{
 			string root = Path.Combine(Program.DataFolder, "assetbundles");
+			if (!Directory.Exists(root))
+				root = Path.Combine(Program.DefaultDataFolder, "assetbundles");
 			string file = null;
 			if (parts.Length == 3 && !parts.Any(t => t == "" || t == "." || t == ".."))
 			{

@@ -25,6 +25,8 @@ namespace GameServer
 		public static readonly object Sync = new object();
 		public static MixedServerNetworkConnection Server;
 		public static string DataFolder = Path.Combine(Environment.CurrentDirectory, "GameServerData");
+		// Shipped beside the program: what the server answers where the data folder has nothing of its own.
+		public static readonly string DefaultDataFolder = Path.Combine(AppContext.BaseDirectory, "DefaultData");
 		public static int HostPort = 25011;
 		// Seconds a player waits for a partner before the server plays the partner.
 		public static int WaitSeconds = 10;
@@ -94,6 +96,13 @@ namespace GameServer
 				}
 				Thread.Sleep(20);
 			}
+		}
+
+		// The data folder's file, else the default data's.
+		public static string DataFile(params string[] parts)
+		{
+			string path = Path.Combine(DataFolder, Path.Combine(parts));
+			return File.Exists(path) ? path : Path.Combine(DefaultDataFolder, Path.Combine(parts));
 		}
 
 		public static T ReadJson<T>(string name) where T : new()

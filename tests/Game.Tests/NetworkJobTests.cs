@@ -25,15 +25,18 @@ namespace Game.Tests
 	/// The servers' stand-in (stubs/GameServer) run as a child process on the ports the game names, with a fresh
 	/// data folder; a partner waits 10 s before the server plays for the missing one; its version is newer than the game's.
 	/// </summary>
-	public sealed class GameServerProcess : IDisposable
+	public class GameServerProcess : IDisposable
 	{
 		public readonly string Data = Path.Combine(Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N"));
 		readonly Process process;
 		readonly StringBuilder log = new StringBuilder();
 
-		public GameServerProcess()
+		public GameServerProcess() : this(ownBundles: true) { }
+
+		/// <summary>Without bundles of its own, the server answers the ones its default data ships.</summary>
+		protected GameServerProcess(bool ownBundles)
 		{
-			Directory.CreateDirectory(Path.Combine(Data, "assetbundles"));
+			Directory.CreateDirectory(ownBundles ? Path.Combine(Data, "assetbundles") : Data);
 			string folder = AppContext.BaseDirectory.Replace(Path.Combine("tests", "Game.Tests"), Path.Combine("stubs", "GameServer"));
 			string dotnet = Path.GetFileNameWithoutExtension(Environment.ProcessPath) == "dotnet" ? Environment.ProcessPath : "dotnet";
 			var start = new ProcessStartInfo(dotnet) { RedirectStandardOutput = true, RedirectStandardError = true };

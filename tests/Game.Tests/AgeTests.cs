@@ -246,5 +246,49 @@ namespace Game.Tests
 				Account.AddCoins(coins - Account.TamabuksCount, CoinSourceType.DailyReward);
 			}
 		}
+
+		[Fact]
+		public void TheRoomDesignersDownloadConfirmedFetchesTheRoomBundleAndItsPropsCanThenBeTriedOn()
+		{
+			var room = Profile.Instance.RoomSettings;
+			var selected = new Dictionary<RoomPropCategory, int>(room.SelectedRoomProps);
+			string bundle = BundleFile(AssetBundleType.Room);
+			try
+			{
+				var d = RoomEducationTests.OpenDesigner();
+				d.Tab("m_leftGroupButton");
+				Assert.Equal(3, d.Previews.Count(p => p.gameObject.activeSelf));
+				// The lock tile's board confirmed (the tile itself passes no list position the view can match).
+				PetTests.Call(d.View, "OnConfirmAssetBundleDownload");
+				EngineHost.Frame();
+				Assert.Equal(SceneNames.AssetBundleDownloader.ToString(), SceneManager.GetActiveScene().name);
+				RoomEducationTests.Scene<AssetBundleDownloadView>("AssetBundleDownloadView").gameObject.SetActive(true);
+				EngineHost.Frame();
+				// Not come from the main scene: the downloader asks first.
+				Assert.Equal(MessageBoardType.NeedDownloadAssetBundlesLoadScreen, MessageBoardManager.Instance.CurrentMsgType);
+				Tap(UiTests.BoardButton("Ok"));
+				GameWorld.RunUntil(() => { Thread.Sleep(1); return InMain; }, 600);
+				Assert.True(File.Exists(bundle));
+
+				// Back in the designer, the bundle's props follow the default ones.
+				d = RoomEducationTests.OpenDesigner();
+				d.Tab("m_rightGroupButton");
+				Assert.Equal(Enum.GetValues(typeof(RoomGroupRightPropType)).Length, d.Previews.Count(p => p.gameObject.activeSelf));
+				d.Pick(8);
+				Assert.Equal(("GhostChair", "80"), (Get<MeshFilter>(d.Applyer, "m_groupRightFilter").mesh.name, Get<Text>(d.View, "m_priceText").text));
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				if (ResourceManager.Instance.IsAssetBundleLoaded(AssetBundleType.Room))
+					ResourceManager.Instance.UnloadAssetBundle(AssetBundleType.Room);
+				File.Delete(bundle);
+				foreach (var kv in selected) room.SelectedRoomProps[kv.Key] = kv.Value;
+				room.IsNeedDownloadRoomProps = false;
+				MessageBoardManager.Instance.TryCloseMessage();
+				LoadManager.Load(LoadManager.MainSceneName);
+				EngineHost.Frame();
+			}
+		}
 	}
 }

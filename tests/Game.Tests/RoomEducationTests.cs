@@ -88,7 +88,7 @@ namespace Game.Tests
 
 		#region Room designer
 
-		sealed class Designer
+		internal sealed class Designer
 		{
 			public RoomDesignerPanel Panel;
 			public RoomDesignerView View;
@@ -102,7 +102,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Opens the designer from the AR room's menu button and builds what its scene holds.</summary>
-		static Designer OpenDesigner()
+		internal static Designer OpenDesigner()
 		{
 			var menu = new GameObject("MainGameUI");
 			menu.SetActive(false);

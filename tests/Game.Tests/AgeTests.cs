@@ -142,7 +142,7 @@ namespace Game.Tests
 		/// The dog in a fresh main scene earns the last level of its age; the board that follows is confirmed, the
 		/// downloader scene (if the game goes there) fetches what is missing, and the older dog spawns in the main scene.
 		/// </summary>
-		AnimalController GrowUp(AnimalController pet, bool downloads)
+		AnimalController GrowUp(bool downloads)
 		{
 			AnimalAge age = Animal.AnimalAge;
 			while (Animal.AnimalAge == age)
@@ -166,27 +166,26 @@ namespace Game.Tests
 		{
 			var saved = (Animal.AnimalLevel, Animal.MaxAnimalLevel, Animal.AnimalAge, Animal.AnimalSex, Animal.AnimalExperience, Animal.AnimalDressType, Animal.BonesCount);
 			int coins = Account.TamabuksCount;
-			var tutorial = Profile.Instance.TutorialSettings;
-			bool t21 = tutorial[TutorialStateType.T_21];
-			var owned = new List<AnimalDressType>();
+			// Clothes bought, rewarded and carried over to the next age.
+			var owned = BalanceManager.Instance.ClothTypes.ToDictionary(d => d, d => Animal[d]);
 			var ages = new[] { AssetBundleType.AgeTeenager, AssetBundleType.AgeAdult, AssetBundleType.AgeOld };
 			try
 			{
 				(Animal.AnimalLevel, Animal.MaxAnimalLevel, Animal.AnimalAge, Animal.AnimalSex, Animal.AnimalDressType) = (9, 9, AnimalAge.Puppy, AnimalSex.Male, AnimalDressType.Base);
 				LoadManager.Load(LoadManager.MainSceneName);
 				EngineHost.Frame();
-				var pet = Pet();
+				Pet();
 				foreach (var (age, downloads) in new[] { (AnimalAge.Teenager, true), (AnimalAge.Adult, false), (AnimalAge.Old, true) })
 				{
 					if (age == AnimalAge.Old)
 						// A device that fetched the younger ages before the old one was queued.
 						File.Delete(BundleFile(AssetBundleType.AgeOld));
-					pet = GrowUp(pet, downloads);
+					var pet = GrowUp(downloads);
 					Assert.All(ages, t => Assert.True(File.Exists(BundleFile(t))));
 					Assert.Equal((age, AnimalSex.Male, age + "Male"), (pet.Animal.AnimalAge, pet.Animal.AnimalSex, pet.Animal.name.Replace("(Clone)", "")));
 
 					var shop = ShopTests.OpenShop(p => p.OpenClothShopOnStart());
-					owned.Add(BuyAndWear(shop, pet, d => d.GetAnimalAge() == age));
+					BuyAndWear(shop, pet, d => d.GetAnimalAge() == age);
 					ShopTests.Close(shop);
 
 					// The level's reward: bones, coins and, at 10 and 20, a cloth of the new age.
@@ -196,7 +195,6 @@ namespace Game.Tests
 					var rewards = BalanceManager.Instance.LastApplyRewards;
 					Assert.Equal(bones + rewards.Single(r => r.RewardType == RewardType.Bones).Count, Animal.BonesCount);
 					var cloth = rewards.Where(r => r.RewardType == RewardType.Cloth).Select(r => (AnimalDressType)r.Index).ToArray();
-					owned.AddRange(cloth);
 					Assert.Equal(age == AnimalAge.Old ? new AnimalAge[0] : new[] { age }, cloth.Select(d => d.GetAnimalAge()));
 					Assert.All(cloth, d => Assert.True(Animal[d]));
 					windows.CloseCurrentWindow();
@@ -205,7 +203,7 @@ namespace Game.Tests
 			}
 			finally
 			{
-				foreach (var dress in owned) Animal[dress] = false;
+				foreach (var dress in owned) Animal[dress.Key] = dress.Value;
 				foreach (var type in ages.Where(ResourceManager.Instance.IsAssetBundleLoaded)) ResourceManager.Instance.UnloadAssetBundle(type);
 				foreach (var type in ages) File.Delete(BundleFile(type));
 				(Animal.AnimalLevel, Animal.MaxAnimalLevel, Animal.AnimalAge, Animal.AnimalSex, Animal.AnimalExperience, Animal.AnimalDressType, Animal.BonesCount) = saved;

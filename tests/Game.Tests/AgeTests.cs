@@ -74,11 +74,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AFemalePuppyMadeInTheUnpackingWindowShopsOnEveryTabAndWearsAGirlsOutfit()
+		public void AFemalePuppyMadeInTheUnpackingWindowTakesABoneShopsOnEveryTabAndWearsAGirlsOutfit()
 		{
 			var (settings, tutorial) = (Profile.Instance.AnimalInfoSettings, Profile.Instance.TutorialSettings);
 			var nameWord = Animal.GetKeyWord(KeyWordType.Name);
 			var saved = (Animal.AnimalSex, Animal.AnimalSkinType, nameWord.UserWord, tutorial.IsAnimalCreated, settings.IsPlayerChooseDog, Animal.AnimalDressType);
+			var care = (Animal.BonesCount, Animal.AnimalExperience, Animal.AnimalLevel);
 			int coins = Account.TamabuksCount;
 			AnimalDressType bought = AnimalDressType.Base;
 			(Animal.AnimalSex, Animal.AnimalSkinType) = (AnimalSex.Male, AnimalSkinType.Skin1);
@@ -113,6 +114,12 @@ namespace Game.Tests
 				EngineHost.Frame();
 				Assert.Equal((AnimalSex.Female, AnimalAge.Puppy, AnimalSkinType.Skin3), (pet.Animal.AnimalSex, pet.Animal.AnimalAge, Animal.AnimalSkinType));
 
+				// Her bone treat, from the menu.
+				Animal.BonesCount = 1;
+				PetTests.Call(menu, "OnThrowBones");
+				Assert.Equal(AnimalBehaviourType.Stimulation, pet.CurrentBehaviour.BehaviourType);
+				GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle);
+
 				var shop = ShopTests.OpenShop(p => p.OpenFoodShopOnStart());
 				foreach (string tab in new[] { "m_potionsButton", "m_toysButton", "m_coinsButton", "m_foodButton", "m_clothesButton" })
 				{
@@ -131,6 +138,7 @@ namespace Game.Tests
 				MainManager.Instance.TutorialStateInfo.NewClothes.Remove(bought);
 				foreach (var t in steps) tutorial[t.Key] = t.Value;
 				(Animal.AnimalSex, Animal.AnimalSkinType, nameWord.UserWord, tutorial.IsAnimalCreated, settings.IsPlayerChooseDog, Animal.AnimalDressType) = saved;
+				(Animal.BonesCount, Animal.AnimalExperience, Animal.AnimalLevel) = care;
 				Account.AddCoins(coins - Account.TamabuksCount, CoinSourceType.DailyReward);
 				Profile.Instance.Save();
 			}

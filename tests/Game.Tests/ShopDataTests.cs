@@ -193,7 +193,7 @@ namespace Game.Tests
 			var restore = Wallet();
 			try
 			{
-				PetTests.SpawnPet(built);
+				var pet = PetTests.SpawnPet(built);
 				foreach (var potion in BalanceManager.Instance.PotionTypes) Info[potion] = 1;
 				var panel = ShopTests.OpenShop(p => p.OpenPotionShopOnStart());
 				var view = Get<ShopPotionView>(panel, "m_potionView");
@@ -220,6 +220,7 @@ namespace Game.Tests
 				var skin = Info.AnimalSkinType;
 				Use(PotionType.ChangeSkin);
 				Assert.NotEqual(skin, Info.AnimalSkinType);
+				Assert.Equal("PuppySkin" + (int)Info.AnimalSkinType, pet.Animal.BodyMesh.GetComponent<SkinnedMeshRenderer>().material.mainTexture?.name);
 
 				// The puppy's age made permanent: the age potions are refused with a board offering the cancel potion.
 				Use(PotionType.TransformAgePermanentPuppy);

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -15,7 +17,7 @@ namespace Game.Tests
 	/// Issue 20: the foods, toys, potions, extras and special offers the balance offers, met the way a
 	/// player meets them, from the project's own data.
 	/// </summary>
-	public class ShopDataTests : IDisposable
+	public class ShopDataTests : IClassFixture<FreshGameServerProcess>, IDisposable
 	{
 		readonly UiTests ui = new UiTests();
 		readonly List<GameObject> built = new List<GameObject>();
@@ -247,6 +249,66 @@ namespace Game.Tests
 				(settings.IsAgePermanent, Info.AnimalSkinType) = (saved.Item1, saved.Item2);
 				Info.SetHappinessValue(HappinessType.Sleep, saved.Item3);
 				restore();
+			}
+		}
+
+		/// <summary>
+		/// The age potions drunk from the potion tab of the main scene: the pet's loader reloads the level, through the
+		/// downloader scene (the servers' stand-in answering) when the new age's content is not yet on the device.
+		/// </summary>
+		[Fact]
+		public void TheAgePotionsGrowHerWithHerDownloadedContentBringHerBackAndFixTheAdultAge()
+		{
+			var settings = Profile.Instance.AnimalInfoSettings;
+			var saved = (Info.AnimalLevel, Info.MaxAnimalLevel, Info.AnimalAge, Info.AnimalSex, Info.AnimalExperience, Info.AnimalDressType, settings.IsAgePermanent);
+			var clothes = BalanceManager.Instance.ClothTypes.ToDictionary(d => d, d => Info[d]);
+			var bundles = new[] { AssetBundleType.AgeTeenager, AssetBundleType.AgeAdult, AssetBundleType.AgeOld };
+			string Bundle(AssetBundleType type) => Path.Combine(ResourceManager.AssetBundleDownloadFolderPath, ResourceManager.GetAssetBundleName(type));
+			bool InMain() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == LoadManager.MainSceneName.ToString();
+			var restore = Wallet();
+			try
+			{
+				(Info.AnimalLevel, Info.AnimalAge, Info.AnimalSex, Info.AnimalDressType, settings.IsAgePermanent) = (3, AnimalAge.Puppy, AnimalSex.Female, AnimalDressType.Base, false);
+				LoadManager.Load(LoadManager.MainSceneName);
+				EngineHost.Frame();
+				PetTests.SpawnPet(built);
+				foreach (var (potion, board, age) in new[] {
+					(PotionType.TransformAgeUp, MessageBoardType.AssetBundleConfirmAge, AnimalAge.Teenager),
+					(PotionType.TransformAgeDown, MessageBoardType.ConfirmAge, AnimalAge.Puppy),
+					(PotionType.TransformAgePermanentAdult, MessageBoardType.ConfirmAge, AnimalAge.Adult) })
+				{
+					Info[potion] = 1;
+					var view = Get<ShopPotionView>(ShopTests.OpenShop(p => p.OpenPotionShopOnStart()), "m_potionView");
+					ShopTests.Click(Get<List<PotionShopItem>>(view, "m_ownItems").Single(i => i.PotionType == potion));
+					Get<Button>(view, "m_selectButton").onClick.Invoke();
+					Assert.Equal(board, Boards.CurrentMsgType);
+					Tap(BoardButton("Ok"));
+					EngineHost.Frame();
+					if (board == MessageBoardType.AssetBundleConfirmAge) // the new age's content is fetched first
+						RoomEducationTests.Scene<AssetBundleDownloadView>("AssetBundleDownloadView").gameObject.SetActive(true);
+					GameWorld.RunUntil(() => { Thread.Sleep(1); return InMain(); }, 600);
+					EngineHost.Frame();
+					PetTests.SpawnPet(built);
+					GameWorld.RunUntil(() => MainManager.Instance.PlayerAnimal);
+					var pet = (AnimalController)MainManager.Instance.PlayerAnimal;
+					Assert.Equal((age, ExperienceManager.Instance.GetMinLevelByAge(age), 0), (Info.AnimalAge, Info.AnimalLevel, Info[potion]));
+					Assert.Equal((age, age + "Female"), (pet.Animal.AnimalAge, pet.Animal.name.Replace("(Clone)", "")));
+					Assert.All(bundles, b => Assert.True(File.Exists(Bundle(b))));
+				}
+				Assert.True(settings.IsAgePermanent);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				foreach (var dress in clothes) Info[dress.Key] = dress.Value;
+				foreach (var type in bundles.Where(ResourceManager.Instance.IsAssetBundleLoaded)) ResourceManager.Instance.UnloadAssetBundle(type);
+				foreach (var type in bundles) File.Delete(Bundle(type));
+				(Info.AnimalLevel, Info.MaxAnimalLevel, Info.AnimalAge, Info.AnimalSex, Info.AnimalExperience, Info.AnimalDressType, settings.IsAgePermanent) = saved;
+				restore();
+				ExperienceManager.Instance.LevelChangedFlag = false;
+				Boards.TryCloseMessage();
+				LoadManager.Load(LoadManager.MainSceneName);
+				EngineHost.Frame();
 			}
 		}
 

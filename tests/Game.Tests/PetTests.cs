@@ -450,14 +450,14 @@ namespace Game.Tests
 		static void Text(out UnityEngine.UI.Text text) => text = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
 
 		[Fact]
-		public void TheToiletQuestOfTheDayIsCompletedByTheToiletAndCollectedOnce()
+		public void AFreshProfilesQuestOfTheDayIsShownInWordsDoneByItsPhotoAndCollectedOnce()
 		{
 			var pet = SpawnPet();
 			var daily = Profile.Instance.DailyRewardSettings;
-			daily.QuestUseDay = DateTime.Now;
-			daily.CurrentQuest = QuestType.EatMeToday; // yesterday's quest: today's is the next one
-			daily[QuestType.ToiletToday] = false;
-			Singleton<DailyQuestManager>.Instance.SetDaylyQuestStatus(DailyQuestStatus.NeedActivate);
+			// A fresh profile: no quest day yet, the first quest stored, none done.
+			(daily.QuestUseDay, daily.CurrentQuest) = (new DateTime(), QuestType.PhotoWhenEat);
+			foreach (QuestType quest in Enum.GetValues(typeof(QuestType))) daily[quest] = false;
+			daily.SetDaylyQuestStatus(DailyQuestStatus.NeedActivate);
 			// The menu's quest button: shown with its animation while a quest waits, then counting down.
 			var windows = Build<WindowController>();
 			var badgeGo = Inactive("DailyQuestButton");
@@ -467,10 +467,13 @@ namespace Game.Tests
 			badgeGo.SetActive(true);
 			Assert.True(badge.Animator.enabled && badge.Animator.GetBool("Play") && countdown.gameObject.activeSelf);
 			var window = windows.ShowWindow(WindowName.DailyQuestPanel); // the quest button: today's quest is given
-			Assert.Equal((DailyQuestStatus.Activate, QuestType.ToiletToday), (daily.GetDaylyQuestStatus(), daily.CurrentQuest));
-			Assert.Equal("Take your pet to the toilet today", window.transform.Find("TaskText").GetComponent<UnityEngine.UI.Text>().text);
-			Assert.Equal("5", window.transform.Find("Rewards/Reward2/CountView/Count").GetComponent<UnityEngine.UI.Text>().text); // 3 coins, 5 bones, a frisbee
-			Assert.False(window.transform.Find("Rewards/Reward3/CountView").gameObject.activeSelf);
+			Assert.Equal((DailyQuestStatus.Activate, QuestType.PhotoWhenSleep), (daily.GetDaylyQuestStatus(), daily.CurrentQuest));
+			Assert.Equal("Take a photo of your pet while it sleeps", window.transform.Find("TaskText").GetComponent<UnityEngine.UI.Text>().text);
+			Transform Reward(int i, string part) => window.transform.Find("Rewards/Reward" + i + "/" + part);
+			// A sleep potion, 5 bones and an ice cream: their icons, the count shown where more than one.
+			Assert.Equal(new[] { "HappinessHalf", "Bones", "Icecream" }, Array.ConvertAll(new[] { 1, 2, 3 }, i => Reward(i, "Icon").GetComponent<UnityEngine.UI.Image>().sprite.name));
+			Assert.Equal(new[] { false, true, false }, Array.ConvertAll(new[] { 1, 2, 3 }, i => Reward(i, "CountView").gameObject.activeSelf));
+			Assert.Equal("5", Reward(2, "CountView/Count").GetComponent<UnityEngine.UI.Text>().text);
 			EngineHost.Frame();
 			Assert.Matches(@"^\d\d:\d\d:\d\d$", Singleton<DailyQuestManager>.Instance.GetLeftQuestTime());
 			Assert.False(badge.Animator.enabled);
@@ -480,14 +483,18 @@ namespace Game.Tests
 
 			Singleton<DailyQuestManager>.Instance.ApplyQuestAction(QuestType.RubMyBelly); // another quest's action counts for nothing
 			Assert.Equal(DailyQuestStatus.Activate, daily.GetDaylyQuestStatus());
-			NeedButton(AnimalBehaviourType.HappinesToilet, out _).StartHappines();
-			RunUntilIdle(pet);
+			var shooter = QuestWindowTests.Shooter(built);
+			NeedButton(AnimalBehaviourType.HappinesSleep, out _).StartHappines();
+			EngineHost.RunSeconds(1.5f);
+			QuestWindowTests.Shoot(shooter); // a photo of the sleeping dog
 			Assert.Equal(DailyQuestStatus.NeedRewarded, daily.GetDaylyQuestStatus());
+			pet.StartNewBehaviour(AnimalBehaviourType.HappinesToilet); // wakes the dog
+			RunUntilIdle(pet);
 			badgeGo.SetActive(false);
-			int coins = MainManager.Instance.AccountInfo.TamabuksCount, bones = Info.BonesCount, frisbees = Info[ToyType.Frisbee];
+			int potions = Info[PotionType.HappinessHalf], bones = Info.BonesCount, icecreams = Info[FoodType.Icecream];
 			badgeGo.SetActive(true); // the menu shown again opens the quest panel, which gives the reward
 			Assert.Equal(WindowName.DailyQuestPanel, windows.CurrentWindow.WindowName);
-			Assert.Equal((coins + 3, bones + 5, frisbees + 1), (MainManager.Instance.AccountInfo.TamabuksCount, Info.BonesCount, Info[ToyType.Frisbee]));
+			Assert.Equal((potions + 1, bones + 5, icecreams + 1), (Info[PotionType.HappinessHalf], Info.BonesCount, Info[FoodType.Icecream]));
 			Assert.Equal(DailyQuestStatus.Complete, daily.GetDaylyQuestStatus());
 			Assert.False(countdown.gameObject.activeSelf);
 			UiTests.Tap(windows.CurrentWindow.transform.Find("RewardView/Collect").GetComponent<UnityEngine.UI.Button>());
@@ -495,7 +502,8 @@ namespace Game.Tests
 			badgeGo.SetActive(false);
 			badgeGo.SetActive(true); // collected once: the menu opens nothing more
 			Assert.Null(windows.CurrentWindow);
-			Assert.Equal(coins + 3, MainManager.Instance.AccountInfo.TamabuksCount);
+			Assert.Equal(potions + 1, Info[PotionType.HappinessHalf]);
+			(Info[PotionType.HappinessHalf], Info.BonesCount, Info[FoodType.Icecream]) = (potions, bones, icecreams);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 

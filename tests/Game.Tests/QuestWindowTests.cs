@@ -9,7 +9,7 @@ using Assert = Xunit.Assert;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The daily quests done by what their names say (eating a food, taking a photo), and the windows the game loads
+	/// The daily quests done by what their names say (eating a food, the toilet, taking a photo), and the windows the game loads
 	/// for them and for the shop's tabs.
 	/// </summary>
 	public class QuestWindowTests : IDisposable
@@ -51,7 +51,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheEatQuestIsDoneByEatingTheFoodItNamesOnly()
+		public void TheEatQuestIsDoneByEatingTheFoodItNamesOnlyAndTheToiletQuestByTheToilet()
 		{
 			var pet = Pet();
 			var food = pet.GetComponentInChildren<AnimalBehaviourFood>();
@@ -68,11 +68,17 @@ namespace Game.Tests
 			food.SetAnimalFood(FoodType.Pizza);
 			GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle);
 			Assert.Equal(DailyQuestStatus.NeedRewarded, daily.GetDaylyQuestStatus());
+
+			StartQuest(QuestType.ToiletToday);
+			Info.SetHappinessValue(HappinessType.Toilet, 0.2f);
+			pet.StartNewBehaviour(AnimalBehaviourType.HappinesToilet);
+			GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType == AnimalBehaviourType.Idle);
+			Assert.Equal(DailyQuestStatus.NeedRewarded, daily.GetDaylyQuestStatus());
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
 		/// <summary>The main scene's screenshot button.</summary>
-		Button Shooter()
+		internal static Button Shooter(List<GameObject> built)
 		{
 			var go = new GameObject("ScreenShooter");
 			go.SetActive(false);
@@ -88,7 +94,7 @@ namespace Game.Tests
 			return button;
 		}
 
-		static void Shoot(Button shooter)
+		internal static void Shoot(Button shooter)
 		{
 			int shots = UniShare.Shares.Count;
 			UiTests.Tap(shooter);
@@ -101,7 +107,7 @@ namespace Game.Tests
 		{
 			var pet = Pet();
 			var windows = GameWorld.Build<WindowController>();
-			var shooter = Shooter();
+			var shooter = Shooter(built);
 			var share = ServiceTests.BuildSharePanel();
 			built.Add(share.gameObject);
 			Info[ToyType.Bone] = 1;

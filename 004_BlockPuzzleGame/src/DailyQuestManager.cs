@@ -106,9 +106,7 @@ public class DailyQuestManager : Singleton<DailyQuestManager>
         // Сравниваем текущую дату с датой выполнения
         var questUseDate = SingletonManual<Profile>.Instance.DailyRewardSettings.QuestUseDay;
 
-        // Only the day of year is compared, so the same date in a different year does not count as
-        // a new day.
-        if ( questUseDate.DayOfYear != DateTime.Now.DayOfYear)
+        if ( questUseDate.Date != DateTime.Now.Date)
         {
             SingletonManual<Profile>.Instance.DailyRewardSettings.QuestUseDay = DateTime.Now;
             SingletonManual<Profile>.Instance.DailyRewardSettings.SetDaylyQuestStatus(DailyQuestStatus.NeedActivate);

@@ -72,9 +72,7 @@ public class DailyRewardSettings
     {
         if (DayNum == 0)
         {
-			// Only DayOfYear is compared, so the same calendar day in a different year counts as
-			// today.
-			var result = LastCompleteDay.DayOfYear != DateTime.Now.DayOfYear;
+			var result = LastCompleteDay.Date != DateTime.Now.Date;
 			if (result)
 			{
 				return DailyRewardStatus.NeedReward;
@@ -83,7 +81,7 @@ public class DailyRewardSettings
 		var leftDates = GetLeftDates();
         // Checked in order; with DayNum 2 and FirstDayUse three days ago, leftDates is 3, so
         // leftDates + 1 == DayNum fails and leftDates - DayNum is 1, giving NeedRestore.
-        if (leftDates == 0 || leftDates + 1 == DayNum || LastCompleteDay.DayOfYear == DateTime.Now.DayOfYear)
+        if (leftDates == 0 || leftDates + 1 == DayNum || LastCompleteDay.Date == DateTime.Now.Date)
             return DailyRewardStatus.Complete;
         if (leftDates - DayNum == 0)
             return DailyRewardStatus.NeedReward;

@@ -454,9 +454,8 @@ namespace Game.Tests
 		{
 			var pet = SpawnPet();
 			var daily = Profile.Instance.DailyRewardSettings;
-			// A fresh profile: the first quest stored, none done, no quest day of today (its year-one date is
-			// read by day of year only, which on 1 January would count as today: a day before stands in).
-			(daily.QuestUseDay, daily.CurrentQuest) = (DateTime.Now.AddDays(-1), QuestType.PhotoWhenEat);
+			// A fresh profile: no quest day yet, the first quest stored, none done.
+			(daily.QuestUseDay, daily.CurrentQuest) = (new DateTime(), QuestType.PhotoWhenEat);
 			foreach (QuestType quest in Enum.GetValues(typeof(QuestType))) daily[quest] = false;
 			daily.SetDaylyQuestStatus(DailyQuestStatus.NeedActivate);
 			// The menu's quest button: shown with its animation while a quest waits, then counting down.

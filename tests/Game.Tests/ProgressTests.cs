@@ -165,7 +165,8 @@ namespace Game.Tests
 			void DaysPass(int days) => (daily.FirstDayUse, daily.LastCompleteDay) = (daily.FirstDayUse.AddDays(-days), daily.LastCompleteDay.AddDays(-days));
 			try
 			{
-				(daily.DayNum, daily.WeekNum, daily.LastCompleteDay) = (0, 1, DateTime.Now.AddDays(-1));
+				// The last reward taken a year ago to the day: today is a new day.
+				(daily.DayNum, daily.WeekNum, daily.LastCompleteDay) = (0, 1, DateTime.Now.AddYears(-1));
 				int coins = Account.TamabuksCount;
 				var panel = Open();
 				Assert.Equal((coins + 2, 1), (Account.TamabuksCount, daily.DayNum));

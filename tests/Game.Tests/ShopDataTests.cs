@@ -134,13 +134,6 @@ namespace Game.Tests
 			}
 		}
 
-		DailyQuestUI QuestWindow() => ui.Scene<DailyQuestUI>("DailyQuestPanel", w =>
-		{
-			Set(w, "m_Rewards", Enumerable.Range(0, 3).Select(i => ui.Scene<DailyQuestRewardUi>("Reward" + i, null, w.transform)).ToArray());
-			Set(w, "m_RewardSprites", new Sprite[2]);
-			Set(Get<SoundObject>(w, "m_Sound"), "m_AudioClips", new[] { new AudioClip() });
-		});
-
 		[Fact]
 		public void DailyRewardsOfWeeksTwoAndThreeAndEveryQuestsRewardOpenAndGrant()
 		{
@@ -170,8 +163,11 @@ namespace Game.Tests
 					var rewards = BalanceManager.Instance.GetQuestRewards((int)quest);
 					var potion = rewards.FirstOrDefault(r => r.RewardType == RewardType.Potion);
 					int potions = potion == null ? 0 : Info[(PotionType)potion.Index];
-					QuestWindow();
+					windows.ShowWindow(WindowName.DailyQuestPanel);
+					EngineHost.Frame();
 					Assert.Equal(DailyQuestStatus.Complete, daily.GetDaylyQuestStatus());
+					Assert.DoesNotContain("DailyQuest", Get<Text>(windows.CurrentWindow, "m_TaskText").text);
+					windows.CloseCurrentWindow();
 					if (potion != null) Assert.Equal(potions + potion.Count, Info[(PotionType)potion.Index]);
 				}
 				Assert.Empty(EngineHost.Exceptions);

@@ -120,8 +120,12 @@ namespace Game.Tests
 					Info.SetHappinessValue(HappinessType.Feed, 0f);
 					slots[0].SetFood();
 					Assert.Equal(AnimalBehaviourType.Food, pet.CurrentBehaviour.BehaviourType);
+					EngineHost.Frame();
+					var model = pet.Root.GetComponentInChildren<DogHumanFoodInstancer>();
+					Assert.Equal((food, food + "(Clone)"), (model.CurrentFoodType, model.transform.GetChild(0).name));
 					RunUntilIdle(pet);
 					Assert.Equal(0, Info[food]);
+					Assert.False(model);
 				}
 				Assert.Empty(EngineHost.Exceptions);
 			}

@@ -144,7 +144,17 @@ namespace Game.Tests
 			}
 		}
 
-		static string BundleFile(AssetBundleType type) => Path.Combine(ResourceManager.AssetBundleDownloadFolderPath, ResourceManager.GetAssetBundleName(type));
+		internal static string BundleFile(AssetBundleType type) => Path.Combine(ResourceManager.AssetBundleDownloadFolderPath, ResourceManager.GetAssetBundleName(type));
+
+		/// <summary>Waits out the loader and downloader scenes until the main scene is active.</summary>
+		internal static void RunUntilInMain() => GameWorld.RunUntil(() => { Thread.Sleep(1); return InMain; }, 600);
+
+		/// <summary>Unloads the bundles and deletes their downloaded files, which other tests expect absent.</summary>
+		internal static void DropBundles(IEnumerable<AssetBundleType> types)
+		{
+			foreach (var type in types.Where(ResourceManager.Instance.IsAssetBundleLoaded)) ResourceManager.Instance.UnloadAssetBundle(type);
+			foreach (var type in types) File.Delete(BundleFile(type));
+		}
 
 		/// <summary>
 		/// The dog in a fresh main scene earns the last level of its age; the board that follows is confirmed, the
@@ -164,7 +174,7 @@ namespace Game.Tests
 				var view = RoomEducationTests.Scene<AssetBundleDownloadView>("AssetBundleDownloadView");
 				view.gameObject.SetActive(true);
 			}
-			GameWorld.RunUntil(() => { Thread.Sleep(1); return InMain; }, 600);
+			RunUntilInMain();
 			EngineHost.Frame();
 			return Pet();
 		}
@@ -212,8 +222,7 @@ namespace Game.Tests
 			finally
 			{
 				foreach (var dress in owned) Animal[dress.Key] = dress.Value;
-				foreach (var type in ages.Where(ResourceManager.Instance.IsAssetBundleLoaded)) ResourceManager.Instance.UnloadAssetBundle(type);
-				foreach (var type in ages) File.Delete(BundleFile(type));
+				DropBundles(ages);
 				(Animal.AnimalLevel, Animal.MaxAnimalLevel, Animal.AnimalAge, Animal.AnimalSex, Animal.AnimalExperience, Animal.AnimalDressType, Animal.BonesCount) = saved;
 				Account.AddCoins(coins - Account.TamabuksCount, CoinSourceType.DailyReward);
 				ExperienceManager.Instance.LevelChangedFlag = false;
@@ -243,7 +252,7 @@ namespace Game.Tests
 				// Not come from the main scene: the downloader asks first.
 				Assert.Equal(MessageBoardType.NeedDownloadAssetBundlesLoadScreen, MessageBoardManager.Instance.CurrentMsgType);
 				Tap(UiTests.BoardButton("Ok"));
-				GameWorld.RunUntil(() => { Thread.Sleep(1); return InMain; }, 600);
+				RunUntilInMain();
 				Assert.True(File.Exists(bundle));
 
 				// Back in the designer, the bundle's props follow the default ones.
@@ -256,9 +265,7 @@ namespace Game.Tests
 			}
 			finally
 			{
-				if (ResourceManager.Instance.IsAssetBundleLoaded(AssetBundleType.Room))
-					ResourceManager.Instance.UnloadAssetBundle(AssetBundleType.Room);
-				File.Delete(bundle);
+				DropBundles(new[] { AssetBundleType.Room });
 				foreach (var kv in selected) room.SelectedRoomProps[kv.Key] = kv.Value;
 				room.IsNeedDownloadRoomProps = false;
 				MessageBoardManager.Instance.TryCloseMessage();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -263,8 +262,6 @@ namespace Game.Tests
 			var saved = (Info.AnimalLevel, Info.MaxAnimalLevel, Info.AnimalAge, Info.AnimalSex, Info.AnimalExperience, Info.AnimalDressType, settings.IsAgePermanent);
 			var clothes = BalanceManager.Instance.ClothTypes.ToDictionary(d => d, d => Info[d]);
 			var bundles = new[] { AssetBundleType.AgeTeenager, AssetBundleType.AgeAdult, AssetBundleType.AgeOld };
-			string Bundle(AssetBundleType type) => Path.Combine(ResourceManager.AssetBundleDownloadFolderPath, ResourceManager.GetAssetBundleName(type));
-			bool InMain() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == LoadManager.MainSceneName.ToString();
 			var restore = Wallet();
 			try
 			{
@@ -286,14 +283,14 @@ namespace Game.Tests
 					EngineHost.Frame();
 					if (board == MessageBoardType.AssetBundleConfirmAge) // the new age's content is fetched first
 						RoomEducationTests.Scene<AssetBundleDownloadView>("AssetBundleDownloadView").gameObject.SetActive(true);
-					GameWorld.RunUntil(() => { Thread.Sleep(1); return InMain(); }, 600);
+					AgeTests.RunUntilInMain();
 					EngineHost.Frame();
 					PetTests.SpawnPet(built);
 					GameWorld.RunUntil(() => MainManager.Instance.PlayerAnimal);
 					var pet = (AnimalController)MainManager.Instance.PlayerAnimal;
 					Assert.Equal((age, ExperienceManager.Instance.GetMinLevelByAge(age), 0), (Info.AnimalAge, Info.AnimalLevel, Info[potion]));
 					Assert.Equal((age, age + "Female"), (pet.Animal.AnimalAge, pet.Animal.name.Replace("(Clone)", "")));
-					Assert.All(bundles, b => Assert.True(File.Exists(Bundle(b))));
+					Assert.All(bundles, b => Assert.True(File.Exists(AgeTests.BundleFile(b))));
 				}
 				Assert.True(settings.IsAgePermanent);
 				Assert.Empty(EngineHost.Exceptions);
@@ -301,8 +298,7 @@ namespace Game.Tests
 			finally
 			{
 				foreach (var dress in clothes) Info[dress.Key] = dress.Value;
-				foreach (var type in bundles.Where(ResourceManager.Instance.IsAssetBundleLoaded)) ResourceManager.Instance.UnloadAssetBundle(type);
-				foreach (var type in bundles) File.Delete(Bundle(type));
+				AgeTests.DropBundles(bundles);
 				(Info.AnimalLevel, Info.MaxAnimalLevel, Info.AnimalAge, Info.AnimalSex, Info.AnimalExperience, Info.AnimalDressType, settings.IsAgePermanent) = saved;
 				restore();
 				ExperienceManager.Instance.LevelChangedFlag = false;

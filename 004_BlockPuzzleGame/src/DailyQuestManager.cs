@@ -68,7 +68,7 @@ public class DailyQuestManager : Singleton<DailyQuestManager>
     {
         //Получаем список всех типов миссий
         var qTypes = (QuestType[])Enum.GetValues(typeof(QuestType));
-        var startQuest = (int)SingletonManual<Profile>.Instance.DailyRewardSettings.CurrentQuest;
+        var startQuest = Array.IndexOf(qTypes, SingletonManual<Profile>.Instance.DailyRewardSettings.CurrentQuest);
         for (int i = startQuest; i < qTypes.Length; i++)
         {
             var qType = qTypes[i];

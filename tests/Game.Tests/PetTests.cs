@@ -467,13 +467,13 @@ namespace Game.Tests
 			badgeGo.SetActive(true);
 			Assert.True(badge.Animator.enabled && badge.Animator.GetBool("Play") && countdown.gameObject.activeSelf);
 			var window = windows.ShowWindow(WindowName.DailyQuestPanel); // the quest button: today's quest is given
-			Assert.Equal((DailyQuestStatus.Activate, QuestType.PhotoWhenSleep), (daily.GetDaylyQuestStatus(), daily.CurrentQuest));
-			Assert.Equal("Take a photo of your pet while it sleeps", window.transform.Find("TaskText").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Equal((DailyQuestStatus.Activate, QuestType.PhotoWhenEat), (daily.GetDaylyQuestStatus(), daily.CurrentQuest));
+			Assert.Equal("Take a photo of your pet while it eats", window.transform.Find("TaskText").GetComponent<UnityEngine.UI.Text>().text);
 			Transform Reward(int i, string part) => window.transform.Find("Rewards/Reward" + i + "/" + part);
-			// A sleep potion, 5 bones and an ice cream: their icons, the count shown where more than one.
-			Assert.Equal(new[] { "HappinessHalf", "Bones", "Icecream" }, Array.ConvertAll(new[] { 1, 2, 3 }, i => Reward(i, "Icon").GetComponent<UnityEngine.UI.Image>().sprite.name));
-			Assert.Equal(new[] { false, true, false }, Array.ConvertAll(new[] { 1, 2, 3 }, i => Reward(i, "CountView").gameObject.activeSelf));
-			Assert.Equal("5", Reward(2, "CountView/Count").GetComponent<UnityEngine.UI.Text>().text);
+			// 3 coins, 5 bones and a chicken: their icons, the count shown where more than one.
+			Assert.Equal(new[] { "Coin", "Bones", "Chicken" }, Array.ConvertAll(new[] { 1, 2, 3 }, i => Reward(i, "Icon").GetComponent<UnityEngine.UI.Image>().sprite.name));
+			Assert.Equal(new[] { true, true, false }, Array.ConvertAll(new[] { 1, 2, 3 }, i => Reward(i, "CountView").gameObject.activeSelf));
+			Assert.Equal(("3", "5"), (Reward(1, "CountView/Count").GetComponent<UnityEngine.UI.Text>().text, Reward(2, "CountView/Count").GetComponent<UnityEngine.UI.Text>().text));
 			EngineHost.Frame();
 			Assert.Matches(@"^\d\d:\d\d:\d\d$", Singleton<DailyQuestManager>.Instance.GetLeftQuestTime());
 			Assert.False(badge.Animator.enabled);
@@ -484,17 +484,16 @@ namespace Game.Tests
 			Singleton<DailyQuestManager>.Instance.ApplyQuestAction(QuestType.RubMyBelly); // another quest's action counts for nothing
 			Assert.Equal(DailyQuestStatus.Activate, daily.GetDaylyQuestStatus());
 			var shooter = QuestWindowTests.Shooter(built);
-			NeedButton(AnimalBehaviourType.HappinesSleep, out _).StartHappines();
-			EngineHost.RunSeconds(1.5f);
-			QuestWindowTests.Shoot(shooter); // a photo of the sleeping dog
+			Info.SetHappinessValue(HappinessType.Feed, 0.5f);
+			NeedButton(AnimalBehaviourType.HappinesFeed, out _).StartHappines();
+			QuestWindowTests.Shoot(shooter); // a photo of the eating dog
 			Assert.Equal(DailyQuestStatus.NeedRewarded, daily.GetDaylyQuestStatus());
-			pet.StartNewBehaviour(AnimalBehaviourType.HappinesToilet); // wakes the dog
 			RunUntilIdle(pet);
 			badgeGo.SetActive(false);
-			int potions = Info[PotionType.HappinessHalf], bones = Info.BonesCount, icecreams = Info[FoodType.Icecream];
+			int coins = MainManager.Instance.AccountInfo.TamabuksCount, bones = Info.BonesCount, chickens = Info[FoodType.Chicken];
 			badgeGo.SetActive(true); // the menu shown again opens the quest panel, which gives the reward
 			Assert.Equal(WindowName.DailyQuestPanel, windows.CurrentWindow.WindowName);
-			Assert.Equal((potions + 1, bones + 5, icecreams + 1), (Info[PotionType.HappinessHalf], Info.BonesCount, Info[FoodType.Icecream]));
+			Assert.Equal((coins + 3, bones + 5, chickens + 1), (MainManager.Instance.AccountInfo.TamabuksCount, Info.BonesCount, Info[FoodType.Chicken]));
 			Assert.Equal(DailyQuestStatus.Complete, daily.GetDaylyQuestStatus());
 			Assert.False(countdown.gameObject.activeSelf);
 			UiTests.Tap(windows.CurrentWindow.transform.Find("RewardView/Collect").GetComponent<UnityEngine.UI.Button>());
@@ -502,8 +501,9 @@ namespace Game.Tests
 			badgeGo.SetActive(false);
 			badgeGo.SetActive(true); // collected once: the menu opens nothing more
 			Assert.Null(windows.CurrentWindow);
-			Assert.Equal(potions + 1, Info[PotionType.HappinessHalf]);
-			(Info[PotionType.HappinessHalf], Info.BonesCount, Info[FoodType.Icecream]) = (potions, bones, icecreams);
+			Assert.Equal(chickens + 1, Info[FoodType.Chicken]);
+			MainManager.Instance.AccountInfo.AddCoins(coins - MainManager.Instance.AccountInfo.TamabuksCount, CoinSourceType.DailyReward);
+			(Info.BonesCount, Info[FoodType.Chicken]) = (bones, chickens);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 

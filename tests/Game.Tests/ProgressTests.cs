@@ -122,6 +122,13 @@ namespace Game.Tests
 				Assert.Equal(AnimalBehaviourType.LevelUp, pet.CurrentBehaviour.BehaviourType); // the dog celebrates
 				Assert.False(menu.enabled); // before the tutorial's step 21 the menu waits
 
+				// The map has a place for every level, the last one too.
+				Info.AnimalLevel = BalanceManager.Instance.MaxAnimalLevel - 1;
+				windows.ShowWindow(WindowName.LevelMapPanel);
+				EngineHost.Frame();
+				Assert.Empty(EngineHost.Exceptions);
+				windows.CloseCurrentWindow();
+
 				// A permanent age stops experience at the last level of the age; else the dog grows up.
 				settings.IsAgePermanent = true;
 				(Info.AnimalLevel, Info.AnimalExperience) = (9, 295);

@@ -377,10 +377,12 @@ namespace Game.Tests
 			var date = Get<SharesDate>(offer, "m_startDate");
 			var savedDate = (Get<int>(date, "m_day"), Get<int>(date, "m_month"));
 			var clothes = offer.Bonus.Cloth.Where(c => !Info[c]).ToArray();
+			var saved = (Info.AnimalAge, Info.AnimalSex, Info.AnimalDressType);
 			var restore = Wallet();
 			var now = DateTime.Now;
 			try
 			{
+				(Info.AnimalAge, Info.AnimalSex, Info.AnimalDressType) = (AnimalAge.Adult, AnimalSex.Male, AnimalDressType.Base);
 				var loader = ui.Scene<SharesBoardLoader>("SharesLoader");
 				var badge = Get<SharesNotification>(loader, "m_notification");
 				EngineHost.Frame();
@@ -427,8 +429,18 @@ namespace Game.Tests
 				GameWorld.RunUntil(() => !board, 2);
 				Assert.True(Tutorial.SharesAcceptTime.ContainsKey(offer.Name));
 				Assert.Equal((coins + 50, pies + 5), (Account.TamabuksCount, Info[FoodType.HalloweenPie]));
-				Assert.All(offer.Bonus.Cloth, c => Assert.True(Info[c]));
+				Assert.True(Info[AnimalDressType.PumpkinAdult]);
 				Assert.False(badge.gameObject.activeSelf);
+
+				// The adult dog wears his pumpkin from the shop's cloth tab.
+				var pet = PetTests.SpawnPet(built);
+				var shop = ShopTests.OpenShop(p => p.OpenClothShopOnStart());
+				var view = Get<ShopClothView>(shop, "m_clothView");
+				ShopTests.Click(view.OwnItems.Single(i => i.ItemType == AnimalDressType.PumpkinAdult));
+				Tap(Get<Button>(view, "m_dressButton"));
+				Assert.Equal(AnimalDressType.PumpkinAdult, Info.AnimalDressType);
+				Assert.Equal(new[] { "PumpkinAdult" }, pet.Animal.SkinedMeshes.Select(m => m.name));
+				ShopTests.Close(shop);
 				Assert.Empty(EngineHost.Exceptions);
 			}
 			finally
@@ -436,6 +448,7 @@ namespace Game.Tests
 				StandInStore.PayNextPurchases = false;
 				Set(date, "m_day", savedDate.Item1);
 				Set(date, "m_month", savedDate.Item2);
+				(Info.AnimalAge, Info.AnimalSex, Info.AnimalDressType) = saved;
 				restore();
 				foreach (var cloth in clothes) Info[cloth] = false;
 				Tutorial.SharesShownTime.Remove(offer.Name);

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using WelmeTix;
@@ -419,7 +421,11 @@ namespace Game.Tests
 			try
 			{
 				Get<Toggle>(panel, "RussianToggle").isOn = true;
-				Assert.Equal(("Russian", "Да", "Collect"), (Profile.Instance.AccountSettings.Localization, "Yes".Translate(), "Collect".Translate()));
+				Assert.Equal(("Russian", "Да", "Забрать"), (Profile.Instance.AccountSettings.Localization, "Yes".Translate(), "Collect".Translate()));
+				// Each table holds the same keys, each text with the same placeholders.
+				Func<string, IEnumerable<string>> keys = language => JsonConvert.DeserializeObject<Dictionary<string, string>>(Resources.Load<TextAsset>("Localization/" + language).text)
+					.Select(t => t.Key + string.Concat(Regex.Matches(t.Value, @"\{\d+").Cast<Match>().Select(m => m.Value).Distinct().OrderBy(m => m))).OrderBy(k => k);
+				Assert.Equal(keys("English"), keys("Russian"));
 				Get<Toggle>(panel, "GermanToggle").isOn = true;
 				Assert.Equal("Yes", "Yes".Translate());
 			}

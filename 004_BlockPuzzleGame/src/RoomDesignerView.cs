@@ -549,9 +549,13 @@ public class RoomDesignerView : MonoBehaviour
 
     private void OnPropButtonClicked(int propIndex)
     {
-        // FindIndex returns -1 if the index is not in the list. That value then reaches
-        // SelectedListIndex and the indexers below.
+        // Only the lock tile passes an index that is not in the list. It stands right after the
+        // listed props.
         int index = m_categoryInfos.FindIndex(t => t.Index == propIndex);
+        if (index == -1)
+        {
+            index = m_categoryInfos.Count;
+        }
 
         // Both buttons are hidden and the lock tile is highlighted without changing the selection,
         // so cancelling can restore it.
@@ -613,7 +617,7 @@ public class RoomDesignerView : MonoBehaviour
             // The lock tile takes the slot right after the last real item, which the pool sized
             // with +1 allows for.
             var preview = m_propsPreviews[m_categoryInfos.Count];
-            preview.SetSprite(m_lockIcon);
+            preview.ChangePreviewToLock(m_lockIcon);
             preview.gameObject.SetActive(true);
             isExtraPreview = true;
         }       

@@ -85,6 +85,17 @@ public class RoomPropPreview : MonoBehaviour
         SetSprite(sprite);
     }
 
+    /// <summary>
+    /// Binds the tile to the lock shown in place of the props still to download. It stays
+    /// clickable and passes -1, which is no prop's index.
+    /// </summary>
+    public void ChangePreviewToLock(Sprite sprite)
+    {
+        m_propIndex = -1;
+        IsAvailable = true;
+        SetSprite(sprite);
+    }
+
     public void SetBacklight(GameObject backlight)
     {
         backlight.transform.SetParent(transform, false);

@@ -237,14 +237,24 @@ namespace Game.Tests
 		{
 			var room = Profile.Instance.RoomSettings;
 			var selected = new Dictionary<RoomPropCategory, int>(room.SelectedRoomProps);
+			int coins = Account.TamabuksCount;
 			string bundle = BundleFile(AssetBundleType.Room);
 			try
 			{
 				var d = RoomEducationTests.OpenDesigner();
 				d.Tab("m_leftGroupButton");
 				Assert.Equal(3, d.Previews.Count(p => p.gameObject.activeSelf));
-				// The lock tile's board confirmed (the tile itself passes no list position the view can match).
-				PetTests.Call(d.View, "OnConfirmAssetBundleDownload");
+				var backlight = Get<GameObject>(d.View, "m_previewBacklight").transform;
+				var before = (backlight.parent, d.Apply.gameObject.activeSelf);
+				// The lock tile after the two default props asks first; Cancel leaves the selection as it was.
+				d.Pick(2);
+				Assert.Equal((MessageBoardType.AssetBundleConfirmRoom, "More props for your room are ready. Download them now?"), (MessageBoardManager.Instance.CurrentMsgType, UiTests.BoardText("Message")));
+				Assert.Equal((d.Previews[2].transform, false, false), (backlight.parent, d.Buy.gameObject.activeSelf, d.Apply.gameObject.activeSelf));
+				Tap(UiTests.BoardButton("Cancel"));
+				Assert.False(MessageBoardManager.Instance.IsShowing);
+				Assert.Equal(before, (backlight.parent, d.Apply.gameObject.activeSelf));
+				d.Pick(2);
+				Tap(UiTests.BoardButton("Ok"));
 				EngineHost.Frame();
 				Assert.Equal(SceneNames.AssetBundleDownloader.ToString(), SceneManager.GetActiveScene().name);
 				RoomEducationTests.Scene<AssetBundleDownloadView>("AssetBundleDownloadView").gameObject.SetActive(true);
@@ -255,18 +265,25 @@ namespace Game.Tests
 				RunUntilInMain();
 				Assert.True(File.Exists(bundle));
 
-				// Back in the designer, the bundle's props follow the default ones.
+				// Back in the designer, the bundle's props follow the default ones, with no lock tile; one is bought and applied.
 				d = RoomEducationTests.OpenDesigner();
 				d.Tab("m_rightGroupButton");
-				Assert.Equal(Enum.GetValues(typeof(RoomGroupRightPropType)).Length, d.Previews.Count(p => p.gameObject.activeSelf));
+				int count = Enum.GetValues(typeof(RoomGroupRightPropType)).Length;
+				Assert.Equal(Enumerable.Range(0, count), Get<List<RoomPreviewInfo>>(d.View, "m_categoryInfos").Select(i => i.Index));
+				Assert.Equal(count, d.Previews.Count(p => p.gameObject.activeSelf));
+				Account.AddCoins(80 - Account.TamabuksCount, CoinSourceType.DailyReward);
 				d.Pick(8);
 				Assert.Equal(("GhostChair", "80"), (Get<MeshFilter>(d.Applyer, "m_groupRightFilter").mesh.name, Get<Text>(d.View, "m_priceText").text));
+				Tap(d.Buy);
+				Assert.Equal((0, true, 8), (Account.TamabuksCount, room.BoughtRoomProps[RoomPropCategory.GroupRight].Contains(8), room.SelectedRoomProps[RoomPropCategory.GroupRight]));
 				Assert.Empty(EngineHost.Exceptions);
 			}
 			finally
 			{
 				DropBundles(new[] { AssetBundleType.Room });
 				foreach (var kv in selected) room.SelectedRoomProps[kv.Key] = kv.Value;
+				room.BoughtRoomProps[RoomPropCategory.GroupRight].Remove(8);
+				Account.AddCoins(coins - Account.TamabuksCount, CoinSourceType.DailyReward);
 				room.IsNeedDownloadRoomProps = false;
 				MessageBoardManager.Instance.TryCloseMessage();
 				LoadManager.Load(LoadManager.MainSceneName);

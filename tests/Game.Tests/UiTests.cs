@@ -137,7 +137,7 @@ namespace Game.Tests
 		internal static void Tap(Button button) => button.OnPointerClick(null);
 
 		internal static GameObject Board => (GameObject)FieldOf(typeof(MessageBoardManager), "m_activeView").GetValue(Boards);
-		static string BoardText(string path) => Board.transform.Find(path).GetComponent<Text>().text;
+		internal static string BoardText(string path) => Board.transform.Find(path).GetComponent<Text>().text;
 		internal static Button BoardButton(string path) => Board.transform.Find(path).GetComponent<Button>();
 
 		/// <summary>The main scene's menu, shown as OnAnimalSet shows it once the player animal is set.</summary>

@@ -153,7 +153,7 @@ namespace Game.Tests
 		internal static void DropBundles(IEnumerable<AssetBundleType> types)
 		{
 			foreach (var type in types.Where(ResourceManager.Instance.IsAssetBundleLoaded)) ResourceManager.Instance.UnloadAssetBundle(type);
-			foreach (var type in types) File.Delete(BundleFile(type));
+			foreach (var type in types.Where(t => File.Exists(BundleFile(t)))) File.Delete(BundleFile(type));
 		}
 
 		/// <summary>

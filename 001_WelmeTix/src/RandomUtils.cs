@@ -21,18 +21,24 @@ namespace WelmeTix
 				return firstValue;
 			}
 
-			if (firstValue < secondValue)
+			lock (s_random)
 			{
-				return s_random.Next(firstValue, secondValue + 1);
-			}
+				if (firstValue < secondValue)
+				{
+					return s_random.Next(firstValue, secondValue + 1);
+				}
 
-			return s_random.Next(secondValue, firstValue + 1);
+				return s_random.Next(secondValue, firstValue + 1);
+			}
 		}
 
         // [inclusive min, exclusive max)
         public static int GetRangeEx(int minValue, int maxValue)
         {
-            return s_random.Next(minValue, maxValue);
+            lock (s_random)
+            {
+                return s_random.Next(minValue, maxValue);
+            }
         }
 
 		public static long GetRange(long firstValue, long secondValue)
@@ -45,7 +51,10 @@ namespace WelmeTix
 			// Eight random bytes form one unsigned 64-bit value, which is reduced modulo the span;
 			// the larger bound is never returned. Example: (10, 13) yields 10, 11 or 12.
 			var longBuffer = new byte[8];
-			s_random.NextBytes(longBuffer);
+			lock (s_random)
+			{
+				s_random.NextBytes(longBuffer);
+			}
 			var longData = BitConverter.ToUInt64(longBuffer, 0);
 
 			var min = Math.Min(firstValue, secondValue);
@@ -64,6 +73,7 @@ namespace WelmeTix
 		{
 			// The shared builder is locked so that concurrent callers do not mix their characters.
 			lock (s_stringBuilder)
+			lock (s_random)
 			{
 				s_stringBuilder.Length = 0;
 

@@ -84,6 +84,9 @@ namespace TorroRo
 				}
 			}
 
+			if (!result)
+				m_bufferCacher.ReturnBuffer(buffer);
+
 			// The sent event fires outside the lock, so handlers may call Send or Disconnect
 			// without deadlocking.
 			if (result)

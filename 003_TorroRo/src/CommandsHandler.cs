@@ -104,19 +104,27 @@ namespace TorroRo
 					continue;
 
 				Type baseHandlerType = null;
+				bool hasDerivedHandler = false;
 				for (Int32 i = 0; i < s_cmdHandlers.Count; ++i)
 				{
 					Type cmdHandler = s_cmdHandlers[i];
 					Assert.TestStrong(cmdHandler != type, "Handler list already contains this type");
 					
-					// A handler derived from one already found replaces it, so only the most
-					// derived handler stays. The reverse order leaves both in the list.
+					// A handler derived from one already found replaces it, and a base of one
+					// already found is skipped, so only the most derived handler stays.
 					if (type.IsSubclassOf(cmdHandler))
 					{
 						baseHandlerType = cmdHandler;
 						break;
 					}
+					if (cmdHandler.IsSubclassOf(type))
+					{
+						hasDerivedHandler = true;
+						break;
+					}
 				}
+				if (hasDerivedHandler)
+					continue;
 				if (baseHandlerType != null)
 					s_cmdHandlers.Remove(baseHandlerType);
 				

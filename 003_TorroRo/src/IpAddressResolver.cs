@@ -25,6 +25,7 @@ namespace TorroRo {
 		bool m_isStoped = false;
 		bool m_isWorking = false;
 		Action<IPAddress> m_callback;
+		object m_resolveToken = null;
 
 		bool m_isFastMode = false;
 		Ping m_ping = null;
@@ -48,12 +49,13 @@ namespace TorroRo {
 			m_callback = callback;
 
 			m_isFastMode = isFast;
+			m_resolveToken = new object();
 
 			IPAddress ipAddress;
 			if (IPAddress.TryParse(address, out ipAddress)) {
 				OnIpAddressReady(ipAddress);
 			} else {
-				Dns.BeginGetHostEntry(address, OnDNSResolved, null);
+				Dns.BeginGetHostEntry(address, OnDNSResolved, m_resolveToken);
 			}
 		}
 
@@ -88,7 +90,7 @@ namespace TorroRo {
 				lock(m_stopSync) {
 					// EndGetHostEntry runs even after Stop so the async operation is completed.
 					IPHostEntry hostEntry = Dns.EndGetHostEntry(asyncResult);
-					if(m_isStoped)
+					if(m_isStoped || asyncResult.AsyncState != m_resolveToken)
 						return;
 					Assert.TestStrong(hostEntry.AddressList.Length != 0, "No addresses found for host '" + hostEntry.HostName + "'");
 					// Fast mode and single-address hosts skip pinging and take the first address.
@@ -111,8 +113,14 @@ namespace TorroRo {
 				}
 				if(ipAddress != null)
 					OnIpAddressReady(ipAddress);
-			} catch {
-				throw;
+			} catch (Exception e) {
+				Logger.LogWarning("Unable to resolve ip address. Error '" + e + "'");
+				lock(m_stopSync) {
+					if(m_isStoped == false && asyncResult.AsyncState == m_resolveToken) {
+						m_isWorking = false;
+						Reset();
+					}
+				}
 			}
 		}
 

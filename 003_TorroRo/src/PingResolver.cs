@@ -22,7 +22,7 @@ namespace TorroRo {
 			Error = string.Empty;
 		}
 
-		public PingResult(string error) {
+		public PingResult(string error): this() {
 			Assert.TestStrong(string.IsNullOrEmpty(error) == false, "Try create ping result but no error provided");
 			PingValue = 0;
 			Error = error;

@@ -238,6 +238,7 @@ public class ARKitController : MonoBehaviour, IARController
 		if (m_anchor != null) {
 			Destroy(m_anchor);
 			m_anchor = null;
+			IsTrackingNow = false;
 		}
 	}
 

@@ -237,7 +237,10 @@ public class ARRoomCameraController : MonoBehaviour, IGameCameraController
     private void OnAnimalSet()
     {
         // Refresh camera
-        MainManager.Instance.PlayerAnimal.IsSceneLightActive = false;
+        if (isActiveAndEnabled)
+        {
+            MainManager.Instance.PlayerAnimal.IsSceneLightActive = false;
+        }
         // Syncs the camera animator at once for a newly set animal instead of waiting for its next
         // behaviour change.
         OnPlayerAnimalBehaviourStarted(MainManager.Instance.PlayerAnimal.CurrentBehaviour.BehaviourType);

@@ -87,6 +87,8 @@ public class AnimalBehaviourScratchTummy : AnimalBehaviourBase
     public void SetMagnitude(float value)
     {
         m_minSqrDeltaMagnitude = value;
+        m_sqrDeltaMagnitude = Screen.height * m_minSqrDeltaMagnitude;
+        m_sqrDeltaMagnitude *= m_sqrDeltaMagnitude;
     }
 
     /// <summary>

@@ -406,8 +406,9 @@ public class AnimalInfoSettings
             SelectedToys[nToySlot] = type;
         }
 
-		// Unlike the other dictionaries, PotionCount is not cleared first, so a second Load throws
-		// on the duplicate Add.
+		// Like the other dictionaries, PotionCount is cleared first, so a second Load starts
+		// from an empty dictionary.
+		PotionCount.Clear();
 		foreach (PotionType potionType in SingletonGameObjectManual<BalanceManager>.Instance.PotionTypes)
 		{
 			int value = prefsImpl.GetInt32(PotionTypePrefixName + potionType.ToString(), DefaultPotionTypeCount);

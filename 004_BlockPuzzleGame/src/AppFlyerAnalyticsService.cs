@@ -69,14 +69,14 @@ public class AppFlyerAnalyticsService : IAnalyticsService
     }
 
     /// <summary>
-    /// The currency is always sent as "USD" and the quantity as 1, whatever currency is passed in.
+    /// The currency is sent as passed in and the quantity as 1.
     /// </summary>
     public void Transaction(string transactionId, string productId, float price, string currency, string receipt, string signature)
     {
         AppsFlyer.trackRichEvent("af_purchase", new Dictionary<string, string>
         {
             {"af_revenue", price.ToString()},
-            {"af_currency", "USD"},
+            {"af_currency", currency},
             {"af_quantity", "1"}
         });
         AppsFlyer.getConversionData();

@@ -359,7 +359,12 @@ public class AssetBundleDownloader
 	void OnDownloadedFileHead(IAsyncResult result)
 	{
 		var syncData = (SyncData)result.AsyncState;
-		syncData.IsFinished = true;
+		lock (m_syncDatas) {
+			if (syncData.IsFinished) {
+				return;
+			}
+			syncData.IsFinished = true;
+		}
 
 		try {
 			using (var response = m_request.EndGetResponse (result)) {
@@ -392,7 +397,12 @@ public class AssetBundleDownloader
 	void OnDownloadedFileResponseStream(IAsyncResult result)
 	{
 		var syncData = (SyncData)result.AsyncState;
-		syncData.IsFinished = true;
+		lock (m_syncDatas) {
+			if (syncData.IsFinished) {
+				return;
+			}
+			syncData.IsFinished = true;
+		}
 
 		try {
 			var response = m_request.EndGetResponse (result);
@@ -414,7 +424,12 @@ public class AssetBundleDownloader
 	void OnDownloadedData(IAsyncResult result)
 	{
 		var syncData = (SyncData)result.AsyncState;
-		syncData.IsFinished = true;
+		lock (m_syncDatas) {
+			if (syncData.IsFinished) {
+				return;
+			}
+			syncData.IsFinished = true;
+		}
 
 		int readLength = 0;
 		try {
@@ -630,6 +645,7 @@ public class AssetBundleDownloader
 						m_syncDatas.RemoveAt (i);
 						i--;
 					} else if (syncData.IsTimeOut) {
+						syncData.IsFinished = true;
 						syncData.CallCallback ();
 						m_syncDatas.RemoveAt (i);
 						i--;

@@ -179,6 +179,7 @@ public class AvatarContainer
             // The texture is rebuilt from the raw bytes so that it can later be encoded to PNG for
             // the cache.
             Texture2D readableTexture = new Texture2D(texture.width, texture.height);
+            UnityEngine.Object.Destroy(texture);
             readableTexture.LoadImage(webRequest.downloadHandler.data);
             int urlHash = url.GetHashCode();
             AvatarInfo info = new AvatarInfo(urlHash, readableTexture);

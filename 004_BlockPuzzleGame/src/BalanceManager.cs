@@ -981,14 +981,19 @@ public class BalanceManager : SingletonGameObjectManualLoader<BalanceManager>
 		{
 		
 			// Each time the level-changed flag is set, reading this getter also applies the
-			// rewards, and the rewards are applied again whenever no rewards are cached. A read
-			// can therefore grant items, and ApplyReward writes the cache through the setter.
-			if (WelmeTix.SingletonManual<Profile>.Instance.AnimalInfoSettings.isLevelChangedFlag || _lastApplyRewards == null)
+			// rewards, and when no rewards are cached the current level's rewards are looked up
+			// without being applied. A read can therefore grant items, and ApplyReward writes the
+			// cache through the setter.
+			if (WelmeTix.SingletonManual<Profile>.Instance.AnimalInfoSettings.isLevelChangedFlag)
 			{
 				Reward[] rewards = GetLevelReward(WelmeTix.Singleton<ExperienceManager>.Instance.AnimalLevel);
 				ApplyReward(rewards);
 				WelmeTix.SingletonManual<Profile>.Instance.AnimalInfoSettings.isLevelChangedFlag = false;
 				return rewards;
+			}
+			if (_lastApplyRewards == null)
+			{
+				_lastApplyRewards = GetLevelReward(WelmeTix.Singleton<ExperienceManager>.Instance.AnimalLevel);
 			}
 			return _lastApplyRewards;
 		}

@@ -38,8 +38,8 @@ namespace BlockPuzzleGame
 
         public static int TryParseInt(this string text, int defaultValue)
         {
-            int.TryParse(text, out defaultValue);
-            return defaultValue;
+            int result;
+            return int.TryParse(text, out result) ? result : defaultValue;
         }
     }
 }

@@ -184,6 +184,7 @@ namespace BlockPuzzleGame
             HelpContent.Find("txt-help3").gameObject.SetActive(true);
             HelpContent.Find("txt-help2").gameObject.SetActive(true);
             helpMode = "Verticle";
+            CancelInvoke("RepeatHandAnimation");
             Invoke("ResetBlockContainer", 1f);
         }
 

@@ -28,6 +28,7 @@ public class EducationGameTutorial : MonoBehaviour
 	private string m_congratulationPhrase = string.Empty;
 	private string m_finishTutorPhrase = string.Empty;
 	private KeyWordType m_leartWord = KeyWordType.None;
+	private bool m_isFinishPhraseShown = false;
 	// --- Methods ---
 	// System ------------------
 	protected void Awake()
@@ -76,7 +77,7 @@ public class EducationGameTutorial : MonoBehaviour
 		
 		m_sticker.AddActiveObject(m_micro);
 		m_sticker.IsShadingEnable = true;
-		m_sticker.StickerText = m_checkPhrase;
+		m_sticker.StickerText = m_isFinishPhraseShown ? m_finishTutorPhrase : m_checkPhrase;
 	}
 	
 	protected void OnDestroy()
@@ -133,6 +134,7 @@ public class EducationGameTutorial : MonoBehaviour
 		{
 			// A nursery step skipped earlier is picked up on the next recognition attempt;
 			// clearing the flag lets this happen once.
+			m_isFinishPhraseShown = true;
 			gameObject.SetActive(true);
 			m_sticker.AddActiveObject(m_micro);
 			m_sticker.IsShadingEnable = true;

@@ -288,6 +288,11 @@ public class EducationInstitutionView : MonoBehaviour
 	public virtual void DeselectCubeImmediate()
 	{
 		CloseSelectedCube();
+		if (m_selectedSticker)
+		{
+			m_selectedSticker.Deselect();
+		}
+		m_selectedSticker = null;
 		// Runs the finish handler directly, so words are saved and cards unlocked without waiting
 		// for an animation.
 		OnStickerDeselectFinished();

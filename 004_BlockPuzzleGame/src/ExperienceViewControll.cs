@@ -49,21 +49,21 @@ public class ExperienceViewControll : MonoBehaviour
     
     /// <summary>
     /// Eases the progress fill toward the back fill over roughly m_AddedTime. Each frame covers a
-    /// share of the gap that is left, so it slows as it closes in. The clamp handles only an
-    /// overshoot upward.
+    /// share of the gap that is left, so it slows as it closes in. The fill snaps to the target
+    /// when it passes it in either direction or stops moving.
     /// </summary>
     private IEnumerator AnimatedAddedExp()
     {
         m_isAnimated = true;
-        // Exact float equality ends the loop only when the clamp snaps the fill. When the target
-        // is lower, the fill approaches it without ever snapping.
+        // Exact float equality ends the loop once the fill snaps to the target.
         while (m_ExpBack.fillAmount != m_ExpProgress.fillAmount)
         {
             float step = (m_ExpBack.fillAmount - m_ExpProgress.fillAmount) / m_AddedTime;
+            float previous = m_ExpProgress.fillAmount;
 
             m_ExpProgress.fillAmount += step * Time.deltaTime;
 
-            if (m_ExpProgress.fillAmount > m_ExpBack.fillAmount)
+            if ((step > 0f) == (m_ExpProgress.fillAmount > m_ExpBack.fillAmount) || (Time.deltaTime > 0f && m_ExpProgress.fillAmount == previous))
                 m_ExpProgress.fillAmount = m_ExpBack.fillAmount;
             yield return null;
         }

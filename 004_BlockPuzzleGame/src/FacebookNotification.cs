@@ -160,6 +160,7 @@ public class FacebookNotification : MonoBehaviour
 
 		case State.NeedLogin:
 		case State.NeedLoginPressed:
+			m_root.SetActive(true);
 			m_facebookImage.gameObject.SetActive(true);
 
 			// Login stages show the three-coin sprite and join stages the one-coin sprite;
@@ -178,6 +179,7 @@ public class FacebookNotification : MonoBehaviour
 
 		case State.NeedJoin:
 		case State.NeedJoinPressed:
+			m_root.SetActive(true);
 			m_facebookImage.gameObject.SetActive(true);
 
 			m_coinImage.overrideSprite = m_oneCoinSprite;
@@ -257,8 +259,8 @@ public class FacebookNotification : MonoBehaviour
 		{
 			ExperienceManager.Instance.EventLevelChanged -= OnLevelChanged;
 
-			// Unlocking skips straight to NeedJoin, bypassing the login stages.
-			SetState(State.NeedJoin);
+			// Unlocking starts at NeedLogin, so the login stages come before the join stages.
+			SetState(State.NeedLogin);
 			UpdateVisibility();
 		}
 	}

@@ -17,6 +17,8 @@ public class FingerAnimatorUi : MonoBehaviour
         // case in the switch below is never reached.
         if (fingerType == TutorialManager.FingerType.Rotate || fingerType == TutorialManager.FingerType.Scale || fingerType == TutorialManager.FingerType.Reposition)
         {
+            m_FingerAnimator.enabled = true;
+            m_Finger.gameObject.SetActive(true);
             m_FingerAnimator.Play(fingerType.ToString());
             return;
         }

@@ -75,18 +75,18 @@ public class GUISwipeArea : MonoBehaviour
     #region main methods
     protected void Awake()
     {
-        // Big-swipe thresholds are given in reference pixels and converted to real screen pixels,
-        // e.g. 300 / 1440 * 720 = 150 on a 720-wide screen.
-        m_bigDragValueXFinal = m_bigDragValueX / m_refScreenWidth * Screen.width;
-        m_bigDragValueYFinal = m_bigDragValueY / m_refScreenHeight * Screen.height;
+        // Big-swipe thresholds are given in reference pixels, the unit of the scaled deltas they
+        // are compared with.
+        m_bigDragValueXFinal = m_bigDragValueX;
+        m_bigDragValueYFinal = m_bigDragValueY;
 
         //speed up for emulation
         m_bigDragValueXFinal /= 5;
         m_bigDragValueYFinal /= 5;
 
         // Per-axis factor used to scale each frame's raw pixel delta before it is reported.
-        m_screenFraction.x = (float)Screen.width / m_refScreenWidth;
-        m_screenFraction.y = (float)Screen.height / m_refScreenHeight;
+        m_screenFraction.x = m_refScreenWidth / (float)Screen.width;
+        m_screenFraction.y = m_refScreenHeight / (float)Screen.height;
     }
 
     protected void Update()

@@ -55,7 +55,7 @@ public class GameInput : SingletonGameObjectManual<GameInput>
 	protected void Update () 
     {
         m_curClickedGameObject = null;
-        if (Input.GetKey(KeyCode.Escape) && EventEscape != null)
+        if (Input.GetKeyDown(KeyCode.Escape) && EventEscape != null)
         {
             EventEscape();
         }

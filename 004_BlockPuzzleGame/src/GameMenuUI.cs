@@ -484,9 +484,13 @@ public class GameMenuUI : MonoBehaviour
         }
 
         // Any open window, message board or pending level-up reward blocks the tutorials; they are
-        // retried by a later call.
+        // retried by a later call, or when the pending reward's popup closes.
         if (WindowController.runtime.CurrentWindow!=null || Singleton<ExperienceManager>.Instance.LevelChangedFlag || SingletonManual<MessageBoardManager>.Instance.IsShowing)
         {
+            if (Singleton<ExperienceManager>.Instance.LevelChangedFlag)
+            {
+                WindowController.runtime.SubscrideOnWindowClose(WindowName.LeveRewardPopup, OnLevelRewardPopupClosed);
+            }
             return;
         }
 
@@ -575,6 +579,20 @@ public class GameMenuUI : MonoBehaviour
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// The close event comes while the popup is still the current window, so the check waits until
+    /// the close has finished.
+    /// </summary>
+    void OnLevelRewardPopupClosed()
+    {
+        Invoke("ResumeTutorial", 0f);
+    }
+
+    void ResumeTutorial()
+    {
+        CheckTutorial();
     }
 
     void ActivateTutorial23()

@@ -35,7 +35,8 @@ public class HappinesTipController : MonoBehaviour
     {
         // Starts hidden each time; no tips at all while the animal level is 0 or below.
         ReleaseViewTip();
-        if (SingletonManual<MainManager>.Instance.AnimalInfo.AnimalLevel <= 0)
+        if (SingletonManual<MainManager>.Instance != null && SingletonManual<MainManager>.Instance.AnimalInfo != null
+            && SingletonManual<MainManager>.Instance.AnimalInfo.AnimalLevel <= 0)
         {
             return;
         }
@@ -50,6 +51,10 @@ public class HappinesTipController : MonoBehaviour
 	        || SingletonManual<MainManager>.Instance.AnimalInfo == null)
         {
             yield return new WaitForEndOfFrame();
+        }
+        if (SingletonManual<MainManager>.Instance.AnimalInfo.AnimalLevel <= 0)
+        {
+            yield break;
         }
 
         if(SingletonManual<MainManager>.Instance.AnimalInfo != null)

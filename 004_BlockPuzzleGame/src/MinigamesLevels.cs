@@ -171,8 +171,12 @@ public class MinigamesLevels : MonoBehaviour
     {
         currentLevel = 0;
         currentProgress = 0;
-        // ResetState does not clear isRecordTime, so after the last level the view stays in record
-        // mode and CheckLevel still returns early.
+        // ResetState clears isRecordTime, so after the last level the view leaves record mode and
+        // levels advance again.
+        isRecordTime = false;
+        ProgressPanel.SetActive(true);
+        Icon.gameObject.SetActive(true);
+        IconRecord.gameObject.SetActive(false);
         OnSpeedChanged.SafeInvoke(MinigameLevel[currentLevel].Speed);
         ViewLevel();
     }

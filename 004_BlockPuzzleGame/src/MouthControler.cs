@@ -46,9 +46,9 @@ public class MouthControler : MonoBehaviour
 		
 		curCount--;
 		SetProgress ();
-		// Strokes after zero keep going: curCount goes negative and ShowClaw starts again, which
-		// can raise OnComplete more than once.
+		// Once the count reaches zero, later strokes are ignored and ShowClaw runs only once.
 		if (curCount <= 0) {
+			isActivate = false;
 			YellowTooth.color = new Color (YellowTooth.color.r, YellowTooth.color.g, YellowTooth.color.b, 0);
 			StartCoroutine (ShowClaw ());
 		}

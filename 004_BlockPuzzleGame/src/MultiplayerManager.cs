@@ -438,6 +438,7 @@ public class MultiplayerManager
 
     private void OnConnectClientToHostAnswer(CmdConnectClientToHostAnswerDesc desc)
     {
+        CmdConnectClientToHostAnswer.EventExecute -= OnConnectClientToHostAnswer;
         using (DdMonitor.Lock(m_connectionSync))
         {
             if (!IsStarted) { return; }

@@ -67,7 +67,7 @@ public class PlayerController : MonoBehaviour
     {
         // Delta between frames, not from the press point; reset to the current pointer so a held
         // but still finger gives zero.
-        action = (touchPosition - Input.mousePosition).x;
+        action = (Input.mousePosition - touchPosition).x;
         touchPosition = Input.mousePosition;
     }
 

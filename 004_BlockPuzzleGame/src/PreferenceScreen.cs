@@ -214,6 +214,8 @@ public class PreferenceScreen : MonoBehaviour
             {
                 CurrentChoiceButton.image.color = Color.white;
             }
+            m_currentChoice = -1;
+            m_nextButton.interactable = false;
             CurrentScreen--;
             UpdateScreenContent();
         }

@@ -226,7 +226,12 @@ public class ResourceManager : WelmeTix.SingletonManual<ResourceManager>
 		var handler = (DownloadHandlerAssetBundle)www.downloadHandler;
 		bundle = handler.assetBundle;
 
-		m_bundles.Add (bundleType, bundle);
+		AssetBundle existing;
+		if (m_bundles.TryGetValue (bundleType, out existing)) {
+			bundle = existing;
+		} else {
+			m_bundles.Add (bundleType, bundle);
+		}
 		callback.Invoke (bundle);
 	}
 }

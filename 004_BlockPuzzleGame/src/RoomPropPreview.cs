@@ -59,8 +59,9 @@ public class RoomPropPreview : MonoBehaviour
                 var isUnlocked = Profile.Instance.TutorialSettings.IsRoomItemUnlocked(category, index);
                 if (!isUnlocked)
                 {
-                    // A lock that was still needed stays referenced here; m_lock is replaced by a
-                    // new instance without destroying the old one.
+                    // A lock that was still needed is destroyed before m_lock is replaced by a
+                    // new instance.
+                    if (m_lock != null) Destroy(m_lock.gameObject);
                     m_lock = Instantiate(m_lockPrototype, transform);
                     m_lock.Level = level;
                     IsNeedUnlock = true;
@@ -70,6 +71,7 @@ public class RoomPropPreview : MonoBehaviour
         }
         else
         {
+            if (m_lock != null) Destroy(m_lock.gameObject);
             m_lock = Instantiate(m_lockPrototype, transform);
             m_lock.Level = level;
             isNeed = true;
@@ -77,8 +79,8 @@ public class RoomPropPreview : MonoBehaviour
 
         if (m_lock != null && !isNeed)
         {
-            // Destroys the ShopItemLock component, not its GameObject.
-            Destroy(m_lock);
+            // Destroys the ShopItemLock GameObject.
+            Destroy(m_lock.gameObject);
             m_lock = null;
         }
 
@@ -93,6 +95,12 @@ public class RoomPropPreview : MonoBehaviour
     {
         m_propIndex = -1;
         IsAvailable = true;
+        IsNeedUnlock = false;
+        if (m_lock != null)
+        {
+            Destroy(m_lock.gameObject);
+            m_lock = null;
+        }
         SetSprite(sprite);
     }
 
@@ -108,7 +116,10 @@ public class RoomPropPreview : MonoBehaviour
     {
         if (IsNeedUnlock)
         {
-            m_lock.Reveal();
+            if (m_lock != null)
+            {
+                m_lock.Reveal();
+            }
 
             // Persisted so the reveal animation plays only once per item.
             Profile.Instance.TutorialSettings.SetRoomItemUnlocked(m_category, m_propIndex);
@@ -131,7 +142,7 @@ public class RoomPropPreview : MonoBehaviour
         // dropped when the tile is hidden.
         if (IsAvailable && m_lock != null)
         {
-            Destroy(m_lock);
+            Destroy(m_lock.gameObject);
             m_lock = null;
         }
     }

@@ -56,13 +56,19 @@ public class SharesTypeInfo
         
     /// <summary>
     /// The stored month and day are placed in the current year, so the offer recurs yearly; an
-    /// offer whose span crosses New Year resolves to this year's start.
+    /// offer whose span crosses New Year resolves to last year's start while that span is still running.
     /// </summary>
     public DateTime StartDate
     {
         get
         {
-            return new DateTime(DateTime.Now.Year, m_startDate.Month, m_startDate.Day);
+            DateTime now = DateTime.Now;
+            DateTime start = new DateTime(now.Year, m_startDate.Month, m_startDate.Day);
+            if (start > now && start.AddYears(-1) + Duration > now)
+            {
+                return start.AddYears(-1);
+            }
+            return start;
         }
     }
 

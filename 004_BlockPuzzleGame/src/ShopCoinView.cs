@@ -127,8 +127,8 @@ public class ShopCoinView : MonoBehaviour
     }
 
     /// <summary>
-    /// Unsubscribes and forgets every item, then unloads the balance tables Init loaded. The cloned
-    /// GameObjects are not destroyed here.
+    /// Unsubscribes, destroys and forgets every listed item, then unloads the balance tables Init
+    /// loaded.
     /// </summary>
     public void DeInit()
     {
@@ -136,6 +136,7 @@ public class ShopCoinView : MonoBehaviour
         {
             extraShopItem.EventItemSelected -= OnExtraItemSelected;
             extraShopItem.EventItemBought -= OnPackageInappBought;
+            Destroy(extraShopItem.gameObject);
         }
         m_packageList.Clear();
 
@@ -143,18 +144,20 @@ public class ShopCoinView : MonoBehaviour
         {
             extraShopItem.EventItemSelected -= OnExtraItemSelected;
             extraShopItem.EventItemBought -= OnExtraItemBought;
+            Destroy(extraShopItem.gameObject);
         }
         m_extrasList.Clear();
         foreach (var shopItem in m_coinsList)
         {
             shopItem.EventInappBought -= OnInAppBought;
             shopItem.EventItemSelected -= OnCoinsItemSelected;
-
+            Destroy(shopItem.gameObject);
         }
         m_coinsList.Clear();
         foreach (var shopItem in m_bonesList)
         {
             shopItem.EventItemSelected -= OnTamabonesItemSelected;
+            Destroy(shopItem.gameObject);
         }
         m_bonesList.Clear();
 

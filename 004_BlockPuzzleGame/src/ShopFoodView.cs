@@ -62,12 +62,26 @@ public class ShopFoodView : MonoBehaviour
     {
         SingletonGameObjectManual<BalanceManager>.Instance.ShopBalance.LoadFoods();
         m_camera = cam;
-        // Clears plate slots left from an earlier Init so stale items are not treated as still on
-        // a plate.
+        // Removes items and plate slots left from an earlier Init so stale items are not treated
+        // as still listed or on a plate.
         for (int i = 0; i < m_selectedItems.Length; ++i)
         {
+            if (m_selectedItems[i] != null)
+            {
+                Destroy(m_selectedItems[i].gameObject);
+            }
             m_selectedItems[i] = null;
         }
+        foreach (FoodShopItem oldItem in m_ownItems.Concat(m_buyItems).Concat(m_specialItems))
+        {
+            if (oldItem != null)
+            {
+                Destroy(oldItem.gameObject);
+            }
+        }
+        m_ownItems.Clear();
+        m_buyItems.Clear();
+        m_specialItems.Clear();
         AnimalInfo animalInfo = SingletonManual<MainManager>.Instance.AnimalInfo;
         FoodShopItemInfo[] shopInfos = SingletonGameObjectManual<BalanceManager>.Instance.ShopBalance.Foods;
         foreach (FoodShopItemInfo info in shopInfos)
@@ -186,7 +200,7 @@ public class ShopFoodView : MonoBehaviour
             FoodShopItemInfo info = shopInfos[i];
 
             // Skips food types already shown as owned, either in the list or on a plate, so only
-            // newly owned types get an item; the count is taken as it stands, even if zero.
+            // newly owned types get an item; types with a zero count are skipped.
             bool isContinue = m_ownItems.Any(t => t.ItemType == info.FoodType);
             if (isContinue)
             {
@@ -199,6 +213,10 @@ public class ShopFoodView : MonoBehaviour
             }
 
             int count = WelmeTix.SingletonManual<MainManager>.Instance.AnimalInfo[info.FoodType];
+            if (count <= 0)
+            {
+                continue;
+            }
             FoodShopItem shopItem = CreateShopItem(m_ownRoot.transform);
             shopItem.InitConsumable(info.Icon, count, info.FoodType);
             m_ownItems.Add(shopItem);

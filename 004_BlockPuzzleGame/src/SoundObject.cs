@@ -100,8 +100,9 @@ public class SoundObject : MonoBehaviour
         }
         else
         {
-            // The random branch only assigns the clip and does not start playback.
+            // The random branch picks any clip from the array and plays it.
             m_audioSource.clip = m_AudioClips[Random.Range(0, m_AudioClips.Length)];
+            m_audioSource.Play();
         }
     }
 

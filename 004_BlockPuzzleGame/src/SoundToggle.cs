@@ -16,11 +16,12 @@ public class SoundToggle : MonoBehaviour
     private Image DisabledImage;
 
     /// <summary>
-    /// The control only flips the setting, so on Start it flips it once too.
+    /// On Start the overlay only reflects the saved setting, without flipping it.
     /// </summary>
     private void Start()
     {
-        SetSoundToggle();
+        float value = Type == SoundButtonType.Music ? WelmeTix.SingletonManual<Profile>.Instance.ApplicationSettings.MusicVolume : WelmeTix.SingletonManual<Profile>.Instance.ApplicationSettings.SoundVolume;
+        DisabledImage.enabled = value == 0f;
     }
 
     /// <summary>

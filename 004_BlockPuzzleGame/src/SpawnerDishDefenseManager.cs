@@ -21,10 +21,20 @@ public class SpawnerDishDefenseManager : MonoBehaviour
         // removed.
         for (int i = 0; i < 10; i++)
             {
-                Destroy(GameObject.Find("Enemy_Easy(Clone)"));
-                Destroy(GameObject.Find("Enemy_Medium(Clone)"));
-                Destroy(GameObject.Find("Enemy_Hard(Clone)"));
+                DestroyFound("Enemy_Easy(Clone)");
+                DestroyFound("Enemy_Medium(Clone)");
+                DestroyFound("Enemy_Hard(Clone)");
             }
+    }
+
+    private static void DestroyFound(string name)
+    {
+        GameObject found = GameObject.Find(name);
+        if (found != null)
+        {
+            found.SetActive(false);
+            Destroy(found);
+        }
     }
 
 

@@ -47,6 +47,7 @@ public class TargetTip : MonoBehaviour
     /// </summary>
     public void DeactivateView()
     {
+        CancelInvoke();
         gameObject.SetActive(false);
         OnCloseTargetTip.SafeInvoke();
     }

@@ -16,11 +16,12 @@ namespace Telsanor
 
         [SerializeField] private float m_TimeClose = 3;
 
+        private bool m_closing;
+
         protected void Awake()
         {
             m_button.onClick.AddListener(OnButtonClicked);
-            // Both the timer and the button call OnButtonClicked, so a click before the timer runs
-            // can start a second load.
+            // Both the timer and the button call OnButtonClicked; only the first call takes effect.
             Invoke("OnButtonClicked", m_TimeClose);
         }
 
@@ -56,6 +57,13 @@ namespace Telsanor
 
         private void OnButtonClicked()
         {
+            if (m_closing)
+            {
+                return;
+            }
+            m_closing = true;
+            CancelInvoke("OnButtonClicked");
+
             // A rewarded ad is offered only when the game was opened from the mini-games menu. The
             // same exit runs whether the ad finishes or fails.
             if (LoadManager.PreviousScene != SceneNames.MiniGames)

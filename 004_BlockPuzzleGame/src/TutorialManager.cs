@@ -513,13 +513,16 @@ public class TutorialManager : MonoBehaviour
         currentTutorial.StateComplete();
     }
 
-    private void OnDestoy()
+    private void OnDestroy()
     {
-        instantiate = null;
         DeselectButton();
         m_FingerUI.Hide();
-        CompleteAction = null;
-        TutorialTarget = null;
+        if (instantiate == gameObject)
+        {
+            instantiate = null;
+            CompleteAction = null;
+            TutorialTarget = null;
+        }
         if (currentTutorial != null)
         {
             currentTutorial.OnStateComplete -= OnCloseTutorState;

@@ -98,6 +98,7 @@ public class TutorialState6 : TutorialState
     {
         SingletonManual<MainManager>.Instance.ARController.EventTrackingObjectLost -= this.OnTackingEnded;
         SingletonManual<MainManager>.Instance.PlayerAnimal.EventBehaviourEnded -= this.EndTutorial;
+        this.hideObject.enabled = true;
         this.hideObject = null;
         this.HappinesPanel.ShowAndFixed();
         this.HappinesPanel = null;

@@ -216,7 +216,7 @@ public class MicrophoneRecorder : MonoBehaviour
         goAudioSource.loop = true;
 
         // 마이크가 켜질때 까지 기다려주는 부분입니다
-        while (!(Microphone.GetPosition(null) > 0)) { }
+        while (Microphone.devices.Length > 0 && !(Microphone.GetPosition(null) > 0)) { }
         goAudioSource.Play();
 
         isMicrophoneStart = true;

@@ -237,6 +237,13 @@ namespace Game.Tests
 			Libraries.WaitFor(() => literal != null && named != null);
 			Assert.Equal(System.Net.IPAddress.Loopback, literal);
 			Assert.True(System.Net.IPAddress.IsLoopback(named));
+
+			// A name that DNS cannot resolve frees the resolver for the next resolve.
+			var resolver = new IpAddressResolver();
+			resolver.ResolveIPAddress("nothing.invalid", ip => { });
+			System.Net.IPAddress next = null;
+			Libraries.WaitFor(() => { try { resolver.ResolveIPAddress("127.0.0.1", ip => next = ip); return true; } catch (WelmeTix.AssertException) { return false; } });
+			Assert.Equal(literal, next);
 		}
 	}
 }

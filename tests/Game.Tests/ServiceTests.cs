@@ -354,6 +354,7 @@ namespace Game.Tests
 			try
 			{
 				foreach (var step in selfieSteps) tutorial[step] = true;
+				tutorial[TutorialStateType.T_17_1] = false; // the move step's tutorial shows its finger
 				tutorial.IsCameraPermissionAsked = false;
 				PermissionChecker.Undecided.Add("Camera");
 				Inactive<GameMenuUI>().OpenSelfieSceneClicked();
@@ -373,6 +374,7 @@ namespace Game.Tests
 				Assert.True(((NatCamU.Core.UI.NatCamFocuser)Get(selfie, "m_natCamFocuser")).IsTracking);
 
 				var dog = (RectTransform)Get(selfie, "m_DogTransform");
+				Assert.True(((RectTransform)Get(Get(UiTests.ShownTutorial, "m_FingerUI"), "m_Finger")).gameObject.activeSelf);
 				var image = dog.GetComponent<DogImageController>();
 				var changes = new List<string>();
 				image.OnPositionChanged += () => changes.Add("moved");

@@ -82,9 +82,7 @@ public class RoomSettings
 
             var selectedRoomPropToSave = SelectedRoomPropPrefixName + categories[i];
             var selectedRoomProp = prefsImpl.GetInt32(selectedRoomPropToSave, DefaultSelectedRoomProp);
-            // Dictionary.Add throws on an existing key, so Load expects an instance whose
-            // SelectedRoomProps does not yet hold these categories.
-            SelectedRoomProps.Add(categories[i], selectedRoomProp);
+            SelectedRoomProps[categories[i]] = selectedRoomProp;
         }
     }
 

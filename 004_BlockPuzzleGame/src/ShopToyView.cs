@@ -162,7 +162,7 @@ public class ShopToyView : MonoBehaviour
     /// <summary>
     /// Adds own-list entries for toys that have neither an owned copy nor a plate copy. Toys
     /// already shown are skipped, so calling this twice adds no duplicates. A toy with count 0
-    /// still gets an entry.
+    /// gets no entry.
     /// </summary>
     public void UpdateCount()
     {
@@ -175,6 +175,8 @@ public class ShopToyView : MonoBehaviour
                 continue;
 
             var count = animalInfo[info.ToyType];
+            if (count <= 0)
+                continue;
             var ownItem = CreateShopItem(m_ownRoot.transform);
             ownItem.InitConsumable(info.Icon, count, info.ToyType);
 

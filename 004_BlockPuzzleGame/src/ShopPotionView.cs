@@ -129,25 +129,28 @@ public class ShopPotionView : MonoBehaviour
     }
 
     /// <summary>
-    /// Only unsubscribes and clears the lists. The item GameObjects are not destroyed here.
+    /// Unsubscribes, destroys and forgets every listed item.
     /// </summary>
     public void DeInit()
     {
         foreach (var item in m_specialItems)
         {
             item.EventItemSelected -= OnItemSelected;
+            Destroy(item.gameObject);
         }
         m_specialItems.Clear();
 
         foreach (var item in m_sellableItems)
         {
             item.EventItemSelected -= OnItemSelected;
+            Destroy(item.gameObject);
         }
         m_sellableItems.Clear();
 
         foreach (var item in m_ownItems)
         {
             item.EventItemSelected -= OnItemSelected;
+            Destroy(item.gameObject);
         }
         m_ownItems.Clear();
 

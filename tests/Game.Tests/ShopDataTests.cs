@@ -376,6 +376,8 @@ namespace Game.Tests
 			var offer = Offer(SharesType.Holiday);
 			var date = Get<SharesDate>(offer, "m_startDate");
 			var savedDate = (Get<int>(date, "m_day"), Get<int>(date, "m_month"));
+			var span = Get<SharesTimeSpan>(offer, "m_duration");
+			long savedSpan = Get<long>(span, "m_seconds");
 			var clothes = offer.Bonus.Cloth.Where(c => !Info[c]).ToArray();
 			var saved = (Info.AnimalAge, Info.AnimalSex, Info.AnimalDressType);
 			var restore = Wallet();
@@ -393,6 +395,13 @@ namespace Game.Tests
 					EngineHost.RunFrames(3);
 					Assert.Null(loader.GetComponentInChildren<SharesBoard>());
 				}
+
+				// An offer from New Year's Eve that still runs today is active: it started last year.
+				Set(date, "m_day", 30);
+				Set(date, "m_month", 11);
+				Set(span, "m_seconds", (long)(now - new DateTime(now.Year - 1, 12, 31)).TotalSeconds + 604800);
+				Assert.True(BalanceManager.Instance.SharesBalance.IsHolidayActive(offer));
+				Set(span, "m_seconds", savedSpan);
 
 				// The clock can't be moved: the offer's dates are, to start today.
 				Set(date, "m_day", now.Day - 1);
@@ -448,6 +457,7 @@ namespace Game.Tests
 				StandInStore.PayNextPurchases = false;
 				Set(date, "m_day", savedDate.Item1);
 				Set(date, "m_month", savedDate.Item2);
+				Set(span, "m_seconds", savedSpan);
 				(Info.AnimalAge, Info.AnimalSex, Info.AnimalDressType) = saved;
 				restore();
 				foreach (var cloth in clothes) Info[cloth] = false;

@@ -416,6 +416,10 @@ namespace Game.Tests
 			Get<Toggle>(panel, "SoundToggle").isOn = true;
 			Get<Toggle>(panel, "MusicToggle").isOn = true;
 			Assert.Equal((1f, 1f), (app.SoundVolume, app.MusicVolume));
+			// A music button loaded with the scene shows the saved setting and leaves it as it is.
+			var button = Scene<SoundToggle>("MusicButton");
+			EngineHost.Frame();
+			Assert.Equal((1f, false), (app.MusicVolume, Get<Image>(button, "DisabledImage").enabled));
 
 			Assert.True(Get<Toggle>(panel, "EnglishToggle").isOn);
 			try

@@ -491,10 +491,13 @@ namespace Game.Tests
 				room.IsNeedDownloadRoomProps = true;
 				LoadManager.LoadFirstLevel();
 				Assert.Equal(LoadManager.MainSceneName, LoadManager.CurrentScene);
-				AssetBundle loaded = null;
+				AssetBundle loaded = null, again = null;
 				ResourceManager.Instance.LoadAssetBundle(AssetBundleType.Room, b => loaded = b);
-				Until(() => ResourceManager.Instance.IsAssetBundleLoaded(AssetBundleType.Room));
+				// A second request before the first is done gets the same bundle.
+				ResourceManager.Instance.LoadAssetBundle(AssetBundleType.Room, b => again = b);
+				Until(() => ResourceManager.Instance.IsAssetBundleLoaded(AssetBundleType.Room) && again != null);
 				Assert.Equal(name, loaded?.name);
+				Assert.Same(loaded, again);
 				Until(() => InMain);
 				Assert.Empty(EngineHost.Exceptions);
 			}

@@ -382,6 +382,30 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void APendingLevelRewardHoldsTheTutorialUntilItsPopupCloses()
+		{
+			var windows = Windows();
+			ExperienceManager.Instance.LevelChangedFlag = true;
+			try
+			{
+				Menu();
+				Assert.False(TutorialManager.IsTutorialShowNow);
+				ExperienceManager.Instance.LevelChangedFlag = false; // the reward taken by the popup
+				windows.ShowWindow(WindowName.LeveRewardPopup);
+				windows.CloseCurrentWindow();
+				EngineHost.Frame();
+				EngineHost.Frame();
+				Assert.Equal("Tap here to see what your pet needs", Get<Text>(ShownTutorial, "m_TutorialText").text);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				ExperienceManager.Instance.LevelChangedFlag = false;
+				if (ShownTutorial != null) Object.Destroy(ShownTutorial.gameObject);
+			}
+		}
+
 		// ---- settings panel (§17)
 
 		SettingsPanel Settings()

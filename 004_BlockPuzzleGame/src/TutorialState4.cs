@@ -100,6 +100,7 @@ public class TutorialState4 : TutorialState
 	{
 		MainManager.Instance.ARController.EventTrackingObjectLost -= OnTackingEnded;
 		MainManager.Instance.PlayerAnimal.EventBehaviourEnded -= EndTutorial;
+		hideObject.enabled = true;
 		hideObject = null;
 		HappinesPanel.ShowAndFixed();
 		HappinesPanel = null;

@@ -133,6 +133,10 @@ public class TutorialState5 : TutorialState
     {
         SingletonManual<MainManager>.Instance.ARController.EventTrackingObjectLost -= this.OnTackingEnded;
         SingletonManual<MainManager>.Instance.PlayerAnimal.EventBehaviourEnded -= this.EndTutorial;
+        if (this.hideObject != null)
+        {
+            this.hideObject.enabled = true;
+        }
         this.hideObject = null;
         if (this.HappinesPanel != null)
         {

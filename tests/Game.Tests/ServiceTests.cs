@@ -253,6 +253,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheFacebookPromptShowsAtTheLoginStageOnceTheLevelUnlocksIt()
+		{
+			AccountSettings account = Profile.Instance.AccountSettings;
+			AnimalInfo info = MainManager.Instance.AnimalInfo;
+			var saved = (account.FacebookNotifyState, info.AnimalLevel, info.AnimalExperience);
+			(account.FacebookNotifyState, info.AnimalLevel) = (0, BalanceManager.Instance.StartShowFacebookLevel - 1);
+			var notification = BuildFacebookNotification();
+			var root = (GameObject)Get(notification, "m_root");
+			try
+			{
+				Assert.False(root.activeSelf);
+				ExperienceManager.Instance.OpenCompleteCurrentLevel();
+				Assert.Equal((1, true), (account.FacebookNotifyState, root.activeSelf));
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				(account.FacebookNotifyState, info.AnimalLevel, info.AnimalExperience) = saved;
+				ExperienceManager.Instance.LevelChangedFlag = false;
+				UnityEngine.Object.Destroy(notification.gameObject);
+			}
+		}
+
+		[Fact]
 		public void SharingPuppiesSendsAFacebookInvite()
 		{
 			var screen = Inactive<SharePuppiesScreen>();

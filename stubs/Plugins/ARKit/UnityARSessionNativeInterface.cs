@@ -58,19 +58,4 @@ namespace UnityEngine.XR.iOS
 			s_session = null;
 		}
 	}
-
-	public class UnityARUserAnchorComponent : MonoBehaviour
-	{
-		private string m_anchorId;
-
-		private void Awake()
-		{
-			m_anchorId = UnityARSessionNativeInterface.GetARSessionNativeInterface().AddUserAnchorFromGameObject(gameObject).identifierStr;
-		}
-
-		private void OnDestroy()
-		{
-			UnityARSessionNativeInterface.GetARSessionNativeInterface().RemoveUserAnchor(m_anchorId);
-		}
-	}
 }

@@ -7,7 +7,7 @@ namespace UnityEngine.XR.iOS
     /// Keeps one ARKit user anchor in step with this object; a reset swaps the old anchor for a new
     /// one at the new position.
     /// </summary>
-    public class UnityARDalrerioAnchorComponent : MonoBehaviour
+    public class UnityARUserAnchorComponent : MonoBehaviour
     {
         public string AnchorId { get; private set; }
 

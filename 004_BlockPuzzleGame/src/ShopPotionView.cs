@@ -361,10 +361,10 @@ public class ShopPotionView : MonoBehaviour
     }
 
     /// <summary>
-    /// alalala true means the owned item is selected without calling ClickSelect. Buying uses this
+    /// skipClickSelect true means the owned item is selected without calling ClickSelect. Buying uses this
     /// so the purchase does not also trigger the item's click action.
     /// </summary>
-    private void OnItemSelected(ShopItem item, bool alalala)
+    private void OnItemSelected(ShopItem item, bool skipClickSelect)
     {
         if (m_selectedShopItem != null)
         {
@@ -403,7 +403,7 @@ public class ShopPotionView : MonoBehaviour
             m_selectButton.gameObject.SetActive(true);
 
             m_selectButton.interactable = item.CanSelect();
-            if (!alalala)
+            if (!skipClickSelect)
             {
                 m_selectedShopItem.ClickSelect();
             }

@@ -33,25 +33,25 @@ public class PurchaseProcessor
         accountInfo.AddCoins(bonus.CoinsCount, CoinSourceType.SpecialOffer, false);
         AnimalInfo animalInfo = SingletonManual<MainManager>.Instance.AnimalInfo;
         animalInfo.BonesCount += bonus.BonesCount;
-        foreach (SharesFood current in bonus.Food)
+        foreach (SharesFood food in bonus.Food)
         {
-            animalInfo[current.FoodType] += current.Count;
+            animalInfo[food.FoodType] += food.Count;
         }
-        foreach (AnimalDressType current2 in bonus.Cloth)
+        foreach (AnimalDressType cloth in bonus.Cloth)
         {
-            animalInfo[current2] = true;
+            animalInfo[cloth] = true;
         }
-        foreach (SharesPotion current3 in bonus.Potions)
+        foreach (SharesPotion potion in bonus.Potions)
         {
-            animalInfo[current3.PotionType] += current3.Count;
+            animalInfo[potion.PotionType] += potion.Count;
         }
-        foreach (SharesToy current4 in bonus.Toys)
+        foreach (SharesToy toy in bonus.Toys)
         {
-            animalInfo[current4.ToyType] += current4.Count;
+            animalInfo[toy.ToyType] += toy.Count;
         }
-        foreach (SharesRoomProp current5 in bonus.RoomProps)
+        foreach (SharesRoomProp roomProp in bonus.RoomProps)
         {
-            SingletonManual<Profile>.Instance.RoomSettings.BoughtRoomProps[current5.Category].Add(current5.Index);
+            SingletonManual<Profile>.Instance.RoomSettings.BoughtRoomProps[roomProp.Category].Add(roomProp.Index);
         }
     }
 
@@ -89,17 +89,17 @@ public class PurchaseProcessor
         case PurchaseProductType.ClothPackage:
             {
                 AnimalInfo animalInfo = SingletonManual<MainManager>.Instance.AnimalInfo;
-                foreach (AnimalDressType current2 in SingletonGameObjectManual<BalanceManager>.Instance.ClothTypes)
+                foreach (AnimalDressType clothType in SingletonGameObjectManual<BalanceManager>.Instance.ClothTypes)
                 {
-                    if (!(current2.GetAnimalSex().IsCompatible(animalInfo.AnimalSex)))
+                    if (!(clothType.GetAnimalSex().IsCompatible(animalInfo.AnimalSex)))
                     {
                         continue;
                     }
-                    if (current2.GetAnimalAge() != animalInfo.AnimalAge)
+                    if (clothType.GetAnimalAge() != animalInfo.AnimalAge)
                     {
                         continue;
                     }
-                    SingletonManual<MainManager>.Instance.AnimalInfo[current2] = true;
+                    SingletonManual<MainManager>.Instance.AnimalInfo[clothType] = true;
                 }
             }
             break;

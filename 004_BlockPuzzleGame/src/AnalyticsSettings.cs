@@ -33,11 +33,11 @@ public class AnalyticsSettings
     
     public DateTime DressUpTime { get; set; }
     
-    private Dictionary<SceneNames, bool> ScenesFU { get; set; }
+    private Dictionary<SceneNames, bool> ScenesVisited { get; set; }
 
     public AnalyticsSettings()
     {
-        ScenesFU = new Dictionary<SceneNames, bool>();
+        ScenesVisited = new Dictionary<SceneNames, bool>();
     }
 
     /// <summary>
@@ -48,16 +48,16 @@ public class AnalyticsSettings
     {
         get
         {
-            return ScenesFU[type];
+            return ScenesVisited[type];
         }
         set
         {
-            var contains = ScenesFU[type];
+            var contains = ScenesVisited[type];
             if (contains == value)
             {
                 return;
             }
-            ScenesFU[type] = value;
+            ScenesVisited[type] = value;
         }
     }
 
@@ -78,13 +78,13 @@ public class AnalyticsSettings
         ScratchTummy = prefsImpl.GetBoolean("ScratchTummy", false);
         DogCameraLick = prefsImpl.GetBoolean("DogCameraLick", false);
         FirstLaunch = prefsImpl.GetBoolean("FirstLaunch", true);
-        ScenesFU.Clear();
+        ScenesVisited.Clear();
         // Rebuilds one entry per enum member, so a newly added scene starts as not visited.
         var scenes = Enum.GetValues(typeof(SceneNames)) as SceneNames[];
         foreach (var scene in scenes)
         {
             var new_value = prefsImpl.GetBoolean(scene.ToString(), false);
-            ScenesFU.Add(scene, new_value);
+            ScenesVisited.Add(scene, new_value);
         }
     }
 
@@ -106,7 +106,7 @@ public class AnalyticsSettings
         prefsImpl.SetBoolean("DogCameraLick", DogCameraLick);
         prefsImpl.SetBoolean("FirstLaunch", FirstLaunch);
 
-        foreach (var scene in ScenesFU)
+        foreach (var scene in ScenesVisited)
         {
             prefsImpl.SetBoolean(scene.Key.ToString(), scene.Value);
         }

@@ -340,8 +340,8 @@ public class ShopClothView : MonoBehaviour {
 
     private void UpdateArrowsAnimations(Animator left, Animator right, float x, float width)
     {
-        left.SetBool("IsAnimated", true);
-        right.SetBool("IsAnimated", true);
+        left.SetBool(ShopPanel.ArrowAnimTriggerName, true);
+        right.SetBool(ShopPanel.ArrowAnimTriggerName, true);
     }
 
     /// <summary>

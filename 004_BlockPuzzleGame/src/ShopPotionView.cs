@@ -315,8 +315,8 @@ public class ShopPotionView : MonoBehaviour
         width = Mathf.Abs(width);
 
         float position = x * width;
-        left.SetBool("IsAnimated", position >= 20f);
-        right.SetBool("IsAnimated", position <= width - 20f);
+        left.SetBool(ShopPanel.ArrowAnimTriggerName, position >= ShopPanel.ArrowOffset);
+        right.SetBool(ShopPanel.ArrowAnimTriggerName, position <= width - ShopPanel.ArrowOffset);
     }
 
     private void UpdateAvailability()

@@ -370,8 +370,8 @@ public class ShopToyView : MonoBehaviour
             return;
         width = Mathf.Abs(width);
         var pos = x * width;
-        left.SetBool("IsAnimated", pos >= 20);
-        right.SetBool("IsAnimated", pos <= width - 20);
+        left.SetBool(ShopPanel.ArrowAnimTriggerName, pos >= ShopPanel.ArrowOffset);
+        right.SetBool(ShopPanel.ArrowAnimTriggerName, pos <= width - ShopPanel.ArrowOffset);
     }
 
     private IEnumerator CheckRevealedItems()

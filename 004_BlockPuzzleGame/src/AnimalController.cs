@@ -19,7 +19,7 @@ public class AnimalController : BaseAnimalController
     private bool m_rotated;
     private readonly List<AnimalBehaviourBase> m_animalBehaviours = new List<AnimalBehaviourBase>();
 
-    public readonly int HappyParamNameHash = Animator.StringToHash("Happiness");
+    public readonly int HappyParamNameHash = Animator.StringToHash(AnimalBehaviourHappines.HappyParamName);
 
     public AnimalSoundCollection Sounds { get; private set; }
 

@@ -479,7 +479,7 @@ public class TutorialSettings
         }
 
         SharesShownLevel.Clear();
-        var sharesShownLevelCount = prefsImpl.GetInt32(SharesShownLevelPrefix + "Count", DefaultSharesShownCount);
+        var sharesShownLevelCount = prefsImpl.GetInt32(SharesShownLevelPrefix + CountPostfix, DefaultSharesShownCount);
         for(int i = 0; i < sharesShownLevelCount; ++i)
         {
             // A missing key reads as an empty string. Dictionary.Add throws on duplicates, so two
@@ -490,7 +490,7 @@ public class TutorialSettings
         }
 
         SharesShownTime.Clear();
-        sharesShownLevelCount = prefsImpl.GetInt32(SharesShownTimePrefix + "Count", DefaultSharesShownCount);
+        sharesShownLevelCount = prefsImpl.GetInt32(SharesShownTimePrefix + CountPostfix, DefaultSharesShownCount);
         for(int i = 0; i < sharesShownLevelCount; ++i)
         {
             var key = prefsImpl.GetString(SharesShownTimePrefix + KeyPrefix + i, string.Empty);
@@ -500,7 +500,7 @@ public class TutorialSettings
         }
 
         SharesAcceptTime.Clear();
-        sharesShownLevelCount = prefsImpl.GetInt32(SharesAcceptTimePrefix + "Count", DefaultSharesShownCount);
+        sharesShownLevelCount = prefsImpl.GetInt32(SharesAcceptTimePrefix + CountPostfix, DefaultSharesShownCount);
         for(int i = 0; i < sharesShownLevelCount; ++i)
         {
             var key = prefsImpl.GetString(SharesAcceptTimePrefix + KeyPrefix + i, string.Empty);
@@ -619,7 +619,7 @@ public class TutorialSettings
         }
 
         var sharesShownLevel = SharesShownLevel.Count;
-        prefsImpl.SetInt32(SharesShownLevelPrefix + "Count", sharesShownLevel);
+        prefsImpl.SetInt32(SharesShownLevelPrefix + CountPostfix, sharesShownLevel);
         var index = 0;
         // Key i and value i are written together, so pairing is kept whatever order the dictionary
         // enumerates in.
@@ -631,7 +631,7 @@ public class TutorialSettings
         }
 
         sharesShownLevel = SharesShownTime.Count;
-        prefsImpl.SetInt32(SharesShownTimePrefix + "Count", sharesShownLevel);
+        prefsImpl.SetInt32(SharesShownTimePrefix + CountPostfix, sharesShownLevel);
         index = 0;
         foreach(var keyValuePair in SharesShownTime)
         {
@@ -641,7 +641,7 @@ public class TutorialSettings
         }
 
         sharesShownLevel = SharesAcceptTime.Count;
-        prefsImpl.SetInt32(SharesAcceptTimePrefix + "Count", sharesShownLevel);
+        prefsImpl.SetInt32(SharesAcceptTimePrefix + CountPostfix, sharesShownLevel);
         index = 0;
         foreach(var keyValuePair in SharesAcceptTime)
         {

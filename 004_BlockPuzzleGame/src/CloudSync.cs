@@ -141,7 +141,7 @@ public class CloudSync
             if (ourDeviceId != SystemInfo.deviceUniqueIdentifier)
                 return true;
 
-            var date = m_cloudImpl.GetDateTime("SetupDate", default(DateTime));
+            var date = m_cloudImpl.GetDateTime(AccountSettings.SetupDateName, default(DateTime));
             if (date != Profile.Instance.AccountSettings.SetupDate)
                 return true;
 

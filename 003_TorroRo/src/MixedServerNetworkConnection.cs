@@ -41,7 +41,7 @@ namespace TorroRo
         /// <summary>
         /// Seconds.
         /// </summary>
-        int m_clientPingCheckDelay = 59;
+        int m_clientPingCheckDelay = PingController.DefaultPingCheckDelay;
         #endregion
 
         #region IServerNetworkConnection implementation

@@ -88,7 +88,7 @@ namespace TorroRo {
 
 				// Gives the connection's own period check 15 seconds more than the ping delay, so
 				// a ping round can finish before that check fires.
-				m_clientConnection.CheckPeriod = 15 + value;//server period check + checkTime
+				m_clientConnection.CheckPeriod = NetworkConnectionChecker.DefaultCheckPeriod + value;//server period check + checkTime
 			}
 		}
 

@@ -467,7 +467,7 @@ public class AnimalController : BaseAnimalController
         // The behaviour is recorded even when inactive; it actually starts on OnEnable.
         if (gameObject.activeSelf)
         {
-            AnimalAnimator.SetInteger("Index", CurrentBehaviour.BehaviourIndex);
+            AnimalAnimator.SetInteger(AnimalBehaviourBase.IndexParamName, CurrentBehaviour.BehaviourIndex);
             CurrentBehaviour.StartBehaviour();
         }
     }

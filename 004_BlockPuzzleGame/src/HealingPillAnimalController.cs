@@ -27,7 +27,7 @@ public class HealingPillAnimalController : BaseAnimalController
     /// </summary>
     public override bool StartNewBehaviour(AnimalBehaviourType behaviourName)
     {
-        AnimalAnimator.SetInteger("Index", 24);
+        AnimalAnimator.SetInteger(AnimalBehaviourBase.IndexParamName, 24);
         AnimalAnimator.Play("Pill_Idle");
         return true;
     }

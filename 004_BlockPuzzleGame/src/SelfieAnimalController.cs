@@ -8,7 +8,7 @@ public class SelfieAnimalController : BaseAnimalController
 {
     protected override void SetAnimator()
     {
-        AnimalAnimator.SetInteger("Index", 20);
+        AnimalAnimator.SetInteger(AnimalBehaviourBase.IndexParamName, 20);
         AnimalAnimator.Play("Selfie");
     }
 

@@ -10,7 +10,7 @@ public class ShowerAnimalController : BaseAnimalController
     /// </summary>
     protected override void SetAnimator()
     {
-        AnimalAnimator.SetInteger("Index", 23);
+        AnimalAnimator.SetInteger(AnimalBehaviourBase.IndexParamName, 23);
         AnimalAnimator.Play("ShowerIdle");
         AnimalAnimator.SetBool("Complete", false);
     }

@@ -75,7 +75,7 @@ public class AnimalLoader : MonoBehaviour
 
     private void LoadAnimalController()
     {
-        m_loadedAnimal = Instantiate(m_animalPrototype, Vector3.zero, Quaternion.identity) as BaseAnimalController;
+        m_loadedAnimal = Instantiate(m_animalPrototype, Vector3.zero, Quaternion.identity);
         m_loadedAnimal.gameObject.SetActive(true);
 
         if (m_parent == null)

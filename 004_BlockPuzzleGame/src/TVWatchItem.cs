@@ -31,7 +31,7 @@ public class TVWatchItem : MonoBehaviour
         SetActive(SingletonManual<Profile>.Instance.AnimalInfoSettings.IsCanWatchShopAds());
         m_priceText.text = CoinsReward.ToString();
         m_button.onClick.AddListener(OnWatchADS);
-        ((RectTransform)GetComponent<RectTransform>()).SetAsLastSibling();
+        GetComponent<RectTransform>().SetAsLastSibling();
     }
 
     private void SetActive(bool isActive)

@@ -27,7 +27,7 @@ public class TutorialState20_1 : TutorialState
 		// skip.
 		if (ShowerGameController.runtime)
 		{
-			(ShowerGameController.runtime as ShowerGameController).OnInstumentAction.AddListener(OnInstrumentActived);
+			ShowerGameController.runtime.OnInstumentAction.AddListener(OnInstrumentActived);
 		}
 
 		tutorial.ShowFinger(new Vector3(50, 750), TutorialManager.FingerType.Touch);
@@ -46,7 +46,7 @@ public class TutorialState20_1 : TutorialState
 	{
 		if (ShowerGameController.runtime)
 		{
-			(ShowerGameController.runtime as ShowerGameController).OnInstumentAction.RemoveListener(OnInstrumentActived);
+			ShowerGameController.runtime.OnInstumentAction.RemoveListener(OnInstrumentActived);
 		}
 
 		tutorial.DeselectButton();
@@ -57,7 +57,7 @@ public class TutorialState20_1 : TutorialState
 	{
 		if (ShowerGameController.runtime)
 		{
-			(ShowerGameController.runtime as ShowerGameController).OnInstumentAction.RemoveListener(OnInstrumentActived);
+			ShowerGameController.runtime.OnInstumentAction.RemoveListener(OnInstrumentActived);
 		}
 
 		// Skipping ends the whole shower group and marks steps 20_2 and 20_5 as seen so they are

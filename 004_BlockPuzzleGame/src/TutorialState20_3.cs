@@ -26,7 +26,7 @@ public class TutorialState20_3 : TutorialState
 		// Without a running shower game nothing is subscribed and only a skip can end this step.
 		if (ShowerGameController.runtime)
 		{
-			(ShowerGameController.runtime as ShowerGameController).OnInstumentAction.AddListener(OnInstrumentActived);
+			ShowerGameController.runtime.OnInstumentAction.AddListener(OnInstrumentActived);
 		}
 
 		// The finger points lower left, away from the shower position used by the other steps.
@@ -46,7 +46,7 @@ public class TutorialState20_3 : TutorialState
 	{
 		if (ShowerGameController.runtime)
 		{
-			(ShowerGameController.runtime as ShowerGameController).OnInstumentAction.RemoveListener(OnInstrumentActived);
+			ShowerGameController.runtime.OnInstumentAction.RemoveListener(OnInstrumentActived);
 		}
 
 		tutorial.DeselectButton();
@@ -57,7 +57,7 @@ public class TutorialState20_3 : TutorialState
 	{
 		if (ShowerGameController.runtime)
 		{
-			(ShowerGameController.runtime as ShowerGameController).OnInstumentAction.RemoveListener(OnInstrumentActived);
+			ShowerGameController.runtime.OnInstumentAction.RemoveListener(OnInstrumentActived);
 		}
 
 		// Skipping ends the shower group and marks 20_2 and 20_5 seen so the chain does not

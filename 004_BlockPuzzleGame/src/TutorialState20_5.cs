@@ -26,7 +26,7 @@ public class TutorialState20_5 : TutorialState
 		// Without a running shower game nothing is subscribed and only a skip can end this step.
 		if (ShowerGameController.runtime)
 		{
-			(ShowerGameController.runtime as ShowerGameController).OnInstumentAction.AddListener(OnInstrumentActived);
+			ShowerGameController.runtime.OnInstumentAction.AddListener(OnInstrumentActived);
 		}
 
 		tutorial.ShowFinger(new Vector3(50, 750), TutorialManager.FingerType.Touch);
@@ -45,7 +45,7 @@ public class TutorialState20_5 : TutorialState
 	{
 		if (ShowerGameController.runtime)
 		{
-			(ShowerGameController.runtime as ShowerGameController).OnInstumentAction.RemoveListener(OnInstrumentActived);
+			ShowerGameController.runtime.OnInstumentAction.RemoveListener(OnInstrumentActived);
 		}
 
 		tutorial.DeselectButton();
@@ -56,7 +56,7 @@ public class TutorialState20_5 : TutorialState
 	{
 		if (ShowerGameController.runtime)
 		{
-			(ShowerGameController.runtime as ShowerGameController).OnInstumentAction.RemoveListener(OnInstrumentActived);
+			ShowerGameController.runtime.OnInstumentAction.RemoveListener(OnInstrumentActived);
 		}
 
 		// Skipping ends the shower group and marks 20_2 and 20_5 seen so the chain does not

@@ -25,7 +25,7 @@ public class TutorialState20_6 : TutorialState
 
 		if (ShowerGameController.runtime)
 		{
-			(ShowerGameController.runtime as ShowerGameController).OnInstumentAction.AddListener(OnInstrumentActived);
+			ShowerGameController.runtime.OnInstumentAction.AddListener(OnInstrumentActived);
 		}
 
 		// The finger points lower right, mirroring the soap position.
@@ -45,7 +45,7 @@ public class TutorialState20_6 : TutorialState
 	{
 		if (ShowerGameController.runtime)
 		{
-			(ShowerGameController.runtime as ShowerGameController).OnInstumentAction.RemoveListener(OnInstrumentActived);
+			ShowerGameController.runtime.OnInstumentAction.RemoveListener(OnInstrumentActived);
 		}
 
 		tutorial.DeselectButton();
@@ -61,7 +61,7 @@ public class TutorialState20_6 : TutorialState
 	{
 		if (ShowerGameController.runtime)
 		{
-			(ShowerGameController.runtime as ShowerGameController).OnInstumentAction.RemoveListener(OnInstrumentActived);
+			ShowerGameController.runtime.OnInstumentAction.RemoveListener(OnInstrumentActived);
 		}
 
 		tutorial.SetTutorialComplete(TutorialGroupType.Shower);

@@ -370,8 +370,7 @@ public class AnimalInfo {
     /// Returns -1 when the food is not stocked, since it is then absent from ShopFoodOrder.
     /// </summary>
     public int GetFoodOrder(FoodType foodType) {
-        var foodIndex = Profile.Instance.TutorialSettings.ShopFoodOrder.IndexOf(foodType);
-        return foodIndex;
+        return Profile.Instance.TutorialSettings.ShopFoodOrder.IndexOf(foodType);
     }
 
     /// <summary>
@@ -396,13 +395,11 @@ public class AnimalInfo {
     }
 
     public int GetClothOrder(AnimalDressType clothType) {
-        var clothIndex = Profile.Instance.TutorialSettings.ShopClothOrder.IndexOf(clothType);
-        return clothIndex;
+        return Profile.Instance.TutorialSettings.ShopClothOrder.IndexOf(clothType);
     }
 
     public int GetPotionOrder(PotionType potionType) {
-        var potionIndex = Profile.Instance.TutorialSettings.ShopPotionOrder.IndexOf(potionType);
-        return potionIndex;
+        return Profile.Instance.TutorialSettings.ShopPotionOrder.IndexOf(potionType);
     }
 
     public float GetHappinessValue(HappinessType hapType) {

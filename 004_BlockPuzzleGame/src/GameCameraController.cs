@@ -377,8 +377,7 @@ public class GameCameraController : MonoBehaviour, IGameCameraController
         }
 
         // Only hits on objects tagged KudanBlock count; other hits fall through to placing.
-        var isBlock = hit.transform.tag == BlockTag;
-        return isBlock;
+        return hit.transform.tag == BlockTag;
     }
 
     /// <summary>

@@ -19,8 +19,7 @@ public class ObbPermissionSimulator : MonoBehaviour
 	{
 		get
 		{
-			var res = m_activity.Call<bool>("IsObbPermission");
-			return res;
+			return m_activity.Call<bool>("IsObbPermission");
 		}
 	}
 
@@ -33,8 +32,7 @@ public class ObbPermissionSimulator : MonoBehaviour
 		{
 			// True only when permission is not granted and the Java side reports it is not
 			// undefined; the names read inverted against the result.
-			var res = !IsObbPermission && !m_activity.Call<bool>("IsObbPermissionUndefined");
-			return res;
+			return !IsObbPermission && !m_activity.Call<bool>("IsObbPermissionUndefined");
 		}
 	}
 

@@ -291,8 +291,7 @@ public class ShopItemsBalance
     public FoodShopItemInfo LoadFoodShopInfo(FoodType type)
     {
         string foodPath = string.Format("{0}{1}", FoodShopItemsPath, type.ToString());
-        FoodShopItemInfo item = (FoodShopItemInfo)Resources.Load(foodPath, typeof(FoodShopItemInfo));
-        return item;
+        return (FoodShopItemInfo)Resources.Load(foodPath, typeof(FoodShopItemInfo));
     }
 
     /// <summary>
@@ -304,8 +303,7 @@ public class ShopItemsBalance
         AnimalAge age = type.GetAnimalAge();
         AnimalSex sex = type.GetAnimalSex();
         string clothesPath = string.Format("{0}{1}/{2}/{3}", ClothShopItemsPath, age.ToString(), sex.ToString(), type.ToString());
-        ClothShopItemInfo item = SingletonManual<ResourceManager>.Instance.LoadAgeAsset<ClothShopItemInfo>(age, clothesPath);
-        return item;
+        return SingletonManual<ResourceManager>.Instance.LoadAgeAsset<ClothShopItemInfo>(age, clothesPath);
     }
     /// <summary>
     /// Returns null when no asset named after the potion type exists.
@@ -313,8 +311,7 @@ public class ShopItemsBalance
     public PotionShopItemInfo LoadPotionShopInfo(PotionType type)
     {
         string potionPath = string.Format("{0}{1}", PotionShopItemsPath, type.ToString());
-        PotionShopItemInfo item = (PotionShopItemInfo)Resources.Load(potionPath, typeof(PotionShopItemInfo));
-        return item;
+        return (PotionShopItemInfo)Resources.Load(potionPath, typeof(PotionShopItemInfo));
     }
 
     /// <summary>
@@ -323,8 +320,7 @@ public class ShopItemsBalance
     public ToyShopItemInfo LoadToyShopInfo(ToyType toyType)
     {
         string toyPath = string.Format("{0}{1}", ToyShopItemsPath, toyType.ToString());
-        ToyShopItemInfo item = (ToyShopItemInfo)Resources.Load(toyPath, typeof(ToyShopItemInfo));
-        return item;
+        return (ToyShopItemInfo)Resources.Load(toyPath, typeof(ToyShopItemInfo));
     }
     #endregion
 }

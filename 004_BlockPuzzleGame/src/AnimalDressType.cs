@@ -8,8 +8,8 @@ public enum AnimalDressType
 	Base = 0,
 	BlueEars = 1,
 	/// <summary>
-	/// Entries marked BalanceSkip are excluded by whatever reads that attribute from the TMG
-	/// namespace; add or remove the mark deliberately.
+	/// Entries marked BalanceSkip are left out of BalanceManager's cloth types (the global
+	/// BalanceSkipAttribute); add or remove the mark deliberately.
 	/// </summary>
 	[BalanceSkip] Camouflage = 2,
 	[BalanceSkip] Checked = 3,

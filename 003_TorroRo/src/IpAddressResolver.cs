@@ -139,8 +139,7 @@ namespace TorroRo {
 				}
 				m_pingInfos[m_pingInfoIndex] = pingInfo;
 
-				// Three samples per address, matching PingCheckCount.
-				if(pingInfo.PingValues.Count == 3) {
+				if(pingInfo.PingValues.Count == PingCheckCount) {
 					m_pingInfoIndex++;
 				}
 

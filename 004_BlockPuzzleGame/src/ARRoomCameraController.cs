@@ -263,8 +263,8 @@ public class ARRoomCameraController : MonoBehaviour, IGameCameraController
         var age = MainManager.Instance.AnimalInfo.AnimalAge;
         // Reads the pet animator's own Index and Random parameters so the camera plays the
         // matching animation.
-        var behaviourIndex = MainManager.Instance.PlayerAnimal.AnimalAnimator.GetInteger("Index");
-        var behaviourRandom = MainManager.Instance.PlayerAnimal.AnimalAnimator.GetFloat("Random");
+        var behaviourIndex = MainManager.Instance.PlayerAnimal.AnimalAnimator.GetInteger(AnimalBehaviourBase.IndexParamName);
+        var behaviourRandom = MainManager.Instance.PlayerAnimal.AnimalAnimator.GetFloat(AnimalBehaviourBase.RandomParamName);
         // Rounds the float to the nearest int, with halves going to the even number, so 1.5 and
         // 2.5 both become 2.
         var behaviourParam = Convert.ToInt32(behaviourRandom);

@@ -279,7 +279,7 @@ public class AssetBundleDownloader
 		var version = ResourceManager.GetAssetBundleVersion (CurrentBundle);
 		var versionStr = string.Format ("{0}_{1}_{2}", version.Major, version.Minor, version.Build);
 
-		var bundleName = string.Format ("{0}.{1}", CurrentBundle.ToString().ToLowerWithUnderscores (), "unity3d");
+		var bundleName = string.Format ("{0}.{1}", CurrentBundle.ToString().ToLowerWithUnderscores (), ResourceManager.BunleExtention);
 		var urlString = string.Format ("http://{0}{1}/{2}/{3}", AssetBundlesUrl, platform, versionStr, bundleName);
 		
 		m_requestUri = new Uri (urlString);

@@ -384,7 +384,7 @@ public class AnimalInfoSettings
 
         for(int nToySlot = 0; nToySlot < SelectedToys.Length; nToySlot++)
         {
-            int rawValue = prefsImpl.GetInt32(SelectedToyPrefixName + nToySlot.ToString(), (int)DefaultSelectedToyValue);
+            int rawValue = prefsImpl.GetInt32(SelectedToyPrefixName + nToySlot.ToString(), DefaultSelectedToyValue);
             ToyType type = ToyType.None;
             // A missing slot, or one saved as -1, gets its fixed default toy: slot 0 Ball, 1
             // Frisbee, 2 Baloon.

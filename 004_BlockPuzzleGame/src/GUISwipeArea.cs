@@ -85,8 +85,8 @@ public class GUISwipeArea : MonoBehaviour
         m_bigDragValueYFinal /= 5;
 
         // Per-axis factor used to scale each frame's raw pixel delta before it is reported.
-        m_screenFraction.x = m_refScreenWidth / (float)Screen.width;
-        m_screenFraction.y = m_refScreenHeight / (float)Screen.height;
+        m_screenFraction.x = m_refScreenWidth / Screen.width;
+        m_screenFraction.y = m_refScreenHeight / Screen.height;
     }
 
     protected void Update()
@@ -99,8 +99,8 @@ public class GUISwipeArea : MonoBehaviour
             Vector2 pos = Input.mousePosition;
             // Normalise to 0..1 so the position can be tested against m_area, which is a fraction
             // of the screen.
-            pos.x = (float)(pos.x / Screen.width);
-            pos.y = (float)(pos.y / Screen.height);
+            pos.x = pos.x / Screen.width;
+            pos.y = pos.y / Screen.height;
             if(m_area.Contains(pos))
             {
                 m_isCheckingDragging = true;

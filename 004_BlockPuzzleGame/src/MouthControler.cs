@@ -70,7 +70,7 @@ public class MouthControler : MonoBehaviour
 
     private void SetProgress()
 	{
-		var process = (float)curCount/ ActionCount;
+		var process = curCount/ ActionCount;
 		YellowTooth.color = new Color (YellowTooth.color.r, YellowTooth.color.g, YellowTooth.color.b, process);
 	}
 

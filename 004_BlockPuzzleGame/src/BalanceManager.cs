@@ -231,15 +231,13 @@ public class BalanceManager : SingletonGameObjectManualLoader<BalanceManager>
 	public AnimalSoundCollection LoadAnimalSoundCollection(AnimalAge age, AnimalSex sex)
 	{
 		string BalancePath = string.Format("{0}{1}{2}", AnimalSoundCollectionPath, age.ToString(), sex.ToString());
-		AnimalSoundCollection result = WelmeTix.SingletonManual<ResourceManager>.Instance.LoadAgeAsset<AnimalSoundCollection>(age, BalancePath);
-		return result;
+		return WelmeTix.SingletonManual<ResourceManager>.Instance.LoadAgeAsset<AnimalSoundCollection>(age, BalancePath);
 	}
 
 	public T LoadAnimalPropInfo<T>(AnimalPropType propType, AnimalAge age, AnimalSex sex) where T : AnimalPropInfo
 	{
 		string BalancePath = string.Format("{0}{1}/{2}/{3}", AnimalPropsPath, age.ToString(), sex.ToString(), propType.ToString());
-		T result = WelmeTix.SingletonManual<ResourceManager>.Instance.LoadAgeAsset<T>(age, BalancePath);
-		return result;
+		return WelmeTix.SingletonManual<ResourceManager>.Instance.LoadAgeAsset<T>(age, BalancePath);
 	}
 
 	protected override void Init()

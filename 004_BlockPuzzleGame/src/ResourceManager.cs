@@ -58,8 +58,7 @@ public class ResourceManager : WelmeTix.SingletonManual<ResourceManager>
 	{
 		var bundle = AssetBundleVersion.Instance().AssetBundleInfos.First (t => t.AssetBundleType == bundleType);
 
-		var version = bundle.Version;
-		return version;
+		return bundle.Version;
 	}
 
 	public static string GetAssetBundleName(AssetBundleType bundleType)
@@ -67,8 +66,7 @@ public class ResourceManager : WelmeTix.SingletonManual<ResourceManager>
 		var version = GetAssetBundleVersion (bundleType);
 		var name = bundleType.ToString ().ToLowerWithUnderscores ();
 
-		var bundleName = string.Format ("{0}_{1}.{2}", name, version.ToString (), BunleExtention);
-		return bundleName;
+		return string.Format ("{0}_{1}.{2}", name, version.ToString (), BunleExtention);
 	}
 
 	public static bool IsNeedLoadAssetBundleRoom()

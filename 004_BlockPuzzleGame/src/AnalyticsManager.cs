@@ -142,7 +142,7 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 
     public void SendLevelUp(int level)
     {
-        DateTime lastLU = Profile.Instance.AnalyticsSettings.LastLevelUpTime;
+        DateTime lastLevelUpTime = Profile.Instance.AnalyticsSettings.LastLevelUpTime;
         // The timestamp is taken before sending, so game_time is the minutes since the previous
         // level-up. N2 formatting follows the current culture.
         Profile.Instance.AnalyticsSettings.LastLevelUpTime = DateTime.Now;
@@ -150,7 +150,7 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
         string eventName = "level_progress";
         Dictionary<string, object> eventData = new Dictionary<string, object>();
         eventData.Add("level_num", level);
-        eventData.Add("game_time", (DateTime.Now - lastLU).TotalMinutes.ToString("N2"));
+        eventData.Add("game_time", (DateTime.Now - lastLevelUpTime).TotalMinutes.ToString("N2"));
 
         CustomEvent(eventName, eventData);
 

@@ -285,9 +285,9 @@ public class AnimalBehaviourScratchTummy : AnimalBehaviourBase
 
         // Converts a per-frame cursor delta to speed per second, scaled down by 10.
         Vector2 vel = vec / Time.deltaTime / 10f;
-        float mgn = vel.sqrMagnitude;
+        float sqrMagnitude = vel.sqrMagnitude;
 
-        if (mgn > m_sqrDeltaMagnitude)
+        if (sqrMagnitude > m_sqrDeltaMagnitude)
         {
 
             // With m_scratchTime 6, continuous fast rubbing fills from 0 to 1 in about 6 seconds.

@@ -208,9 +208,9 @@ public class AnimalController : BaseAnimalController
 
         float happy = 0;
 
-        bool isDiser = MainManager.Instance.AnimalInfo.DiseaseValue.IsDisease();
+        bool isDiseased = MainManager.Instance.AnimalInfo.DiseaseValue.IsDisease();
         
-        if (!isDiser)
+        if (!isDiseased)
         {
             var happyLevel = GetHappinesLevel();
 

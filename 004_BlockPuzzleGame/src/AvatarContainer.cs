@@ -141,9 +141,9 @@ public class AvatarContainer
         UnityMainThread.CallCoroutine(m_coroutine);
     }
 
-    public void CancelLoadImage(IEnumerator rator)
+    public void CancelLoadImage(IEnumerator loading)
     {
-        UnityMainThread.CancelCoroutine(rator);
+        UnityMainThread.CancelCoroutine(loading);
     }
 
     [System.Diagnostics.DebuggerStepThrough]

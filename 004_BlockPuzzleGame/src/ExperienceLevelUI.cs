@@ -25,7 +25,7 @@ public class ExperienceLevelUI : WindowBehavior
     private readonly Dictionary<int, ExperienceLevelGroup> m_lvlGroups = new Dictionary<int, ExperienceLevelGroup>();
     private readonly AvatarContainer m_avatarContainer = new AvatarContainer();
 
-    private IEnumerator m_levelRator;
+    private IEnumerator m_levelRetrieval;
     private bool m_queriedLevels;
     private int m_currentFriend;
 
@@ -128,9 +128,9 @@ public class ExperienceLevelUI : WindowBehavior
         m_sound.StopMusic();
         UnsubscribeFacebook();
 
-        if (m_levelRator != null)
+        if (m_levelRetrieval != null)
         {
-            ExperienceManager.Instance.CancelRetrieval(m_levelRator);
+            ExperienceManager.Instance.CancelRetrieval(m_levelRetrieval);
         }
     }
 
@@ -214,7 +214,7 @@ public class ExperienceLevelUI : WindowBehavior
         m_queriedLevels = true;
 
         ExperienceManager.Instance.RetrieveFacebookUserLevel(
-            m_friends.Select(t => t.UserID).ToList(), OnFriendLevelsGot, out m_levelRator);
+            m_friends.Select(t => t.UserID).ToList(), OnFriendLevelsGot, out m_levelRetrieval);
     }
 
     private void UnsubscribeFacebook()
@@ -239,7 +239,7 @@ public class ExperienceLevelUI : WindowBehavior
 
     private void OnFriendLevelsGot(Dictionary<string, int> levels)
     {
-        m_levelRator = null;
+        m_levelRetrieval = null;
 
         if (levels == null)
         {

@@ -105,15 +105,15 @@ public class ExperienceManager : Singleton<ExperienceManager>
         }
     }
 
-    public void RetrieveFacebookUserLevel(IList<string> fbIds, Action<Dictionary<string, int>> callback, out IEnumerator rator)
+    public void RetrieveFacebookUserLevel(IList<string> fbIds, Action<Dictionary<string, int>> callback, out IEnumerator retrieval)
     {
-        rator = RetrieveUser(fbIds, callback);
-        UnityMainThread.CallCoroutine(rator);
+        retrieval = RetrieveUser(fbIds, callback);
+        UnityMainThread.CallCoroutine(retrieval);
     }
 
-    public void CancelRetrieval(IEnumerator rator)
+    public void CancelRetrieval(IEnumerator retrieval)
     {
-        UnityMainThread.CancelCoroutine(rator);
+        UnityMainThread.CancelCoroutine(retrieval);
     }
 
     protected override void Init()

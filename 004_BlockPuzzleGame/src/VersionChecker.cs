@@ -93,13 +93,13 @@ public class VersionChecker : MonoBehaviour {
 		if (serverVersionStr == null) {
 			yield break;
 		}
-		Version serVer = TryParseServerVersion(serverVersionStr);
-		if (serVer == null) {
+		Version parsedServerVersion = TryParseServerVersion(serverVersionStr);
+		if (parsedServerVersion == null) {
 			yield break;
 		}
 
 		// записать обновленную информацию о версии
-		SingletonManual<Profile>.Instance.ApplicationSettings.ServerVersion = serVer.ToString(fieldCount: 3);
+		SingletonManual<Profile>.Instance.ApplicationSettings.ServerVersion = parsedServerVersion.ToString(fieldCount: 3);
 	}
 
 	/// <summary>

@@ -18,7 +18,7 @@ namespace Game.Tests
 		public FreshGameServerProcess() : base(ownBundles: false) { }
 	}
 
-	/// <summary>Issue 21: a dog of every age and sex, from the content the game ships.</summary>
+	/// <summary>A dog of every age and sex, from the content the game ships.</summary>
 	public class AgeTests : IClassFixture<FreshGameServerProcess>, IDisposable
 	{
 		readonly List<GameObject> built = new List<GameObject>();

@@ -144,7 +144,7 @@ namespace Game.Tests
 	}
 
 	/// <summary>
-	/// Issue 9: the network jobs through the game's own classes against the servers' stand-in.
+	/// The network jobs through the game's own classes against the servers' stand-in.
 	/// </summary>
 	public class NetworkJobTests : IClassFixture<GameServerProcess>
 	{

@@ -11,7 +11,7 @@ using Assert = Xunit.Assert;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Issue 10's remaining jobs: the profile's other stores, experience and level rewards, the daily
+	/// The profile's other stores, experience and level rewards, the daily
 	/// reward, notifications, belly rub, need tips, celebrations and the rub and clothes quests.
 	/// </summary>
 	public class ProgressTests : IDisposable
@@ -79,7 +79,7 @@ namespace Game.Tests
 			return fake;
 		}
 
-		// ---- experience and levels (§11)
+		// ---- experience and levels
 
 		[Fact]
 		public void LevelUpOpensTheMapThenTheRewardPopupThatGrantsTheLevelsReward()
@@ -152,7 +152,7 @@ namespace Game.Tests
 			}
 		}
 
-		// ---- daily reward (§12)
+		// ---- daily reward
 
 		static void Tap(Component window, string path) => window.transform.Find(path).GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
 
@@ -219,7 +219,7 @@ namespace Game.Tests
 			}
 		}
 
-		// ---- notifications (§16)
+		// ---- notifications
 
 		[Fact]
 		public void PausingSchedulesRemindersFromTheNeedsAndAMissedDailyReward()
@@ -264,7 +264,7 @@ namespace Game.Tests
 			}
 		}
 
-		// ---- belly rub (§4) and its daily quest (§13)
+		// ---- belly rub and its daily quest
 
 		/// <summary>
 		/// Drags over the dog for the given frames: GameInput raises this event for a drag whose ray hits
@@ -318,7 +318,7 @@ namespace Game.Tests
 			}
 		}
 
-		// ---- need tips (§4)
+		// ---- need tips
 
 		[Fact]
 		public void TheMostPressingLowNeedShowsItsTipUntilItIsSeenTo()
@@ -371,7 +371,7 @@ namespace Game.Tests
 			}
 		}
 
-		// ---- new outfit (§4) and the clothes quest (§13)
+		// ---- new outfit and the clothes quest
 
 		[Fact]
 		public void ANewOutfitIsShownOffAfterTheShopAndDressingDoesTheClothesQuest()
@@ -431,7 +431,7 @@ namespace Game.Tests
 			}
 		}
 
-		// ---- profile (§2)
+		// ---- profile
 
 		[Fact]
 		public void TheOtherStoresKeepTheWholeProfileAcrossARestart()

@@ -14,7 +14,7 @@ using UAnalytics = UnityEngine.Analytics.Analytics;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Issue 14: selfie, screenshot, video and share; AR; ads; analytics; Facebook; permissions; cloud save.
+	/// Selfie, screenshot, video and share; AR; ads; analytics; Facebook; permissions; cloud save.
 	/// </summary>
 	public class ServiceTests
 	{
@@ -63,7 +63,7 @@ namespace Game.Tests
 			return ((Text)Get(view, "m_messageText")).text;
 		}
 
-		// ---------------------------------------------------------------- Permissions (§27)
+		// ---------------------------------------------------------------- Permissions
 
 		[Fact]
 		public void PermissionChecksExplainAskShowTheRefusalAndRememberTheAnswer()
@@ -124,7 +124,7 @@ namespace Game.Tests
 			}
 		}
 
-		// ---------------------------------------------------------------- Ads (§22)
+		// ---------------------------------------------------------------- Ads
 
 		[Fact]
 		public void RewardedVideoPaysOnlyAFinishedAdAndReportsEveryResult()
@@ -145,7 +145,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Finished", "Skipped" }, UAnalytics.Events.Where(e => e.Key == "ads_showed").Select(e => (string)e.Value["result"]));
 		}
 
-		// ---------------------------------------------------------------- Analytics (§23)
+		// ---------------------------------------------------------------- Analytics
 
 		[Fact]
 		public void AnalyticsReachEveryRegisteredService()
@@ -192,7 +192,7 @@ namespace Game.Tests
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
-		// ---------------------------------------------------------------- Facebook (§24)
+		// ---------------------------------------------------------------- Facebook
 
 		static FacebookNotification BuildFacebookNotification()
 		{
@@ -292,7 +292,7 @@ namespace Game.Tests
 			UnityEngine.Object.Destroy(screen.gameObject);
 		}
 
-		// ---------------------------------------------------------------- Screenshot, video and share (§20)
+		// ---------------------------------------------------------------- Screenshot, video and share
 
 		[Fact]
 		public void ScreenshotButtonTakesAndSharesAShotButNotWhileRecording()
@@ -523,7 +523,7 @@ namespace Game.Tests
 			}
 		}
 
-		// ---------------------------------------------------------------- AR (§21)
+		// ---------------------------------------------------------------- AR
 
 		internal static KudanController BuildKudanPrototype()
 		{
@@ -663,7 +663,7 @@ namespace Game.Tests
 			Assert.Null(MainManager.Instance.ARController);
 		}
 
-		// ---------------------------------------------------------------- Cloud save (§2.3, §2.4)
+		// ---------------------------------------------------------------- Cloud save
 
 		static SettingsPanel BuildSyncPanel()
 		{

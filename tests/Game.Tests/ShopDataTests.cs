@@ -13,7 +13,7 @@ using static Game.Tests.UiTests;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Issue 20: the foods, toys, potions, extras and special offers the balance offers, met the way a
+	/// The foods, toys, potions, extras and special offers the balance offers, met the way a
 	/// player meets them, from the project's own data.
 	/// </summary>
 	public class ShopDataTests : IClassFixture<FreshGameServerProcess>, IDisposable

@@ -13,8 +13,8 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Issue 17: jobs that rest on the stand-ins answering as the real services do (a later frame, their own
-	/// data); issue 19: friends' levels on the level map, with the servers' stand-in running.
+	/// Jobs that rest on the stand-ins answering as the real services do (a later frame, their own
+	/// data); friends' levels on the level map, with the servers' stand-in running.
 	/// </summary>
 	public class StandInTests : IClassFixture<GameServerProcess>, IDisposable
 	{

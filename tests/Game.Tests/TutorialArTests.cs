@@ -17,7 +17,7 @@ namespace Game.Tests
 
 		public void Dispose() => ui.Dispose();
 
-		// ---- tutorial (§18)
+		// ---- tutorial
 
 		/// <summary>
 		/// Runs body with the care-button tutorial done at the given level, no food view pending and the nursery
@@ -198,7 +198,7 @@ namespace Game.Tests
 			}, TutorialStateType.T_21, TutorialStateType.T_22, TutorialStateType.T_23, TutorialStateType.T_17, TutorialStateType.T_15);
 		}
 
-		// ---- AR (§21)
+		// ---- AR
 
 		[Fact]
 		public void ADragOnTheRotateAreaTurnsThePlacedIdleDogWhichFollowsTheTrackRoot()

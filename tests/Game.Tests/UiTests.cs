@@ -160,7 +160,7 @@ namespace Game.Tests
 
 		static void ResetQuit() => typeof(Application).GetField("quitRequested", Any).SetValue(null, false);
 
-		// ---- navigation (§1)
+		// ---- navigation
 
 		[Fact]
 		public void BackOnTheMenuAsksToExitAndYesSavesAndQuits()
@@ -201,7 +201,7 @@ namespace Game.Tests
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
-		// ---- message board (§15)
+		// ---- message board
 
 		[Fact]
 		public void DenialBoardKeepsItsDontShowAgainCheck()
@@ -282,7 +282,7 @@ namespace Game.Tests
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
-		// ---- navigation: windows (§1)
+		// ---- navigation: windows
 
 		[Fact]
 		public void WindowControllerOpensTheQueuedWindowWhenTheCurrentOneCloses()
@@ -308,7 +308,7 @@ namespace Game.Tests
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
-		// ---- tutorial (§18)
+		// ---- tutorial
 
 		internal static TutorialManager ShownTutorial => Object.FindObjectOfType<TutorialManager>();
 
@@ -406,7 +406,7 @@ namespace Game.Tests
 			}
 		}
 
-		// ---- settings panel (§17)
+		// ---- settings panel
 
 		SettingsPanel Settings()
 		{

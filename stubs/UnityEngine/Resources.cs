@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: Resources (assets built from JSON files, blank placeholders for art, each one told by a
 // warning line), TextAsset and JsonUtility.
 //
-// Asset files live in 004_BlockPuzzleGame/Resources (copied next to the build output as Resources/). <path>.json is either
+// Asset files live in BlockPuzzleGame/Resources (copied next to the build output as Resources/). <path>.json is either
 //   a data asset:  the ScriptableObject's serialized fields, or {"type": "FullTypeName", "fields": {...}}
 //   a prefab:      {"name": "..", "active": true, "tag": "..", "layer": 0, "rect": false,
 //                   "transform": {"localPosition": {"x":0,"y":0,"z":0}, "localEulerAngles":..., "localScale":..., "anchorMin":...,
@@ -44,7 +44,7 @@ namespace UnityEngine
 				if (roots != null) return roots;
 				var list = new List<string> { Path.Combine(AppContext.BaseDirectory, "Resources") };
 				for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-					if (Directory.Exists(Path.Combine(d.FullName, "004_BlockPuzzleGame", "Resources"))) { list.Add(Path.Combine(d.FullName, "004_BlockPuzzleGame", "Resources")); break; }
+					if (Directory.Exists(Path.Combine(d.FullName, "BlockPuzzleGame", "Resources"))) { list.Add(Path.Combine(d.FullName, "BlockPuzzleGame", "Resources")); break; }
 				return roots = list.Where(Directory.Exists).ToArray();
 			}
 		}

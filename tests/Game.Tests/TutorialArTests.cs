@@ -101,6 +101,41 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ThePlayStepInArGivesTheMainMenuItsClicksBackWhenTheFrisbeeGameEnds()
+		{
+			var pets = new PetTests();
+			ui.Windows();
+			try
+			{
+				AfterCareButtons(0, () =>
+				{
+					var pet = pets.SpawnPet();
+					var ar = RoomEducationTests.Scene<FakeKudanController>("ARController"); // tracking on
+					pets.built.Add(ar.gameObject);
+					ar.gameObject.SetActive(true);
+					PanelAnimationUI needs = null;
+					var menu = ui.Menu(m =>
+					{
+						needs = Panel(m, "DownPanel/HappinesPanel", "Play");
+						Panel(m, "DownPanel/PlayPanel", "Frisbee");
+					});
+					Tutorial[TutorialStateType.T_6] = false;
+					needs.ActivateTutorial();
+					EngineHost.RunSeconds(0.4f);
+					Tap(TutorialButton("Play"));
+					Assert.False(menu.GetComponent<GraphicRaycaster>().enabled);
+					Assert.Equal(AnimalBehaviourType.HappinesPlay, pet.CurrentBehaviour.BehaviourType);
+					GameWorld.RunUntil(() => pet.CurrentBehaviour.BehaviourType != AnimalBehaviourType.HappinesPlay);
+					Assert.True(menu.GetComponent<GraphicRaycaster>().enabled);
+				}, TutorialStateType.T_6);
+			}
+			finally
+			{
+				pets.Dispose();
+			}
+		}
+
+		[Fact]
 		public void InTheCameraSceneATapThenASlidePlaceTheDogBeforeTheCareButtons()
 		{
 			KudanController kudan = null;

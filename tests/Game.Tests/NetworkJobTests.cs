@@ -58,15 +58,19 @@ namespace Game.Tests
 				}
 		}
 
+		/// <summary>The HTTP port counts once a request is served: its listener accepts before its paths are set.</summary>
 		static bool Answers(int port)
 		{
 			try
 			{
+				if (port == 8080)
+					using (var http = new System.Net.Http.HttpClient())
+						return http.GetAsync("http://127.0.0.1:8080/versiong.php?platform=test").Result.IsSuccessStatusCode;
 				using (var client = new TcpClient())
 					client.Connect("127.0.0.1", port);
 				return true;
 			}
-			catch (SocketException)
+			catch (Exception e) when (e is SocketException || e is AggregateException)
 			{
 				return false;
 			}

@@ -33,13 +33,8 @@ public class HappinesTipController : MonoBehaviour
 
     private void OnEnable()
     {
-        // Starts hidden each time; no tips at all while the animal level is 0 or below.
+        // Starts hidden each time.
         ReleaseViewTip();
-        if (SingletonManual<MainManager>.Instance != null && SingletonManual<MainManager>.Instance.AnimalInfo != null
-            && SingletonManual<MainManager>.Instance.AnimalInfo.AnimalLevel <= 0)
-        {
-            return;
-        }
         StartCoroutine(Initialize());
     }
 
@@ -52,6 +47,7 @@ public class HappinesTipController : MonoBehaviour
         {
             yield return new WaitForEndOfFrame();
         }
+        // No tips at all while the animal level is 0 or below.
         if (SingletonManual<MainManager>.Instance.AnimalInfo.AnimalLevel <= 0)
         {
             yield break;

@@ -743,25 +743,23 @@ public class MessageBoardManager : SingletonManual<MessageBoardManager>
     // Message response
     private void OnNormalOkButtonPressed()
     {
-        // The callback runs before the board closes, while m_activeView still points at it. If the
-        // callback opens another board, that board becomes the active view and is the one hidden
-        // by the close that follows.
-        m_confirmCallback.SafeInvoke();
-        // Permanent boards stay shown after the callback, so only a later TryCloseMessage or
-        // another handler closes them.
+        // The board closes before the callback runs, so a board that the callback opens stays
+        // shown. Permanent boards stay shown, so only a later TryCloseMessage or another handler
+        // closes them.
         if(!m_isPermanent)
         {
             TryCloseMessage();
         }
+        m_confirmCallback.SafeInvoke();
     }
 
     private void OnNormalCancelButtonPressed()
     {
-        m_cancelCallback.SafeInvoke();
         if(!m_isPermanent)
         {
             TryCloseMessage();
         }
+        m_cancelCallback.SafeInvoke();
     }
 
     private void OnCheckOkButtonClicked(bool checkValue)

@@ -104,6 +104,14 @@ namespace Game.Tests
 				PermissionManager.Instance.CheckPhoto(granted => answers.Add("photo " + granted));
 				Assert.False(MessageBoardManager.Instance.IsShowing);
 
+				// Location settings off: Retry checks again and its board stays up until Ok answers no.
+				PermissionChecker.Denied.Add("LocationSettings");
+				PermissionManager.Instance.CheckLocation(granted => answers.Add("location " + granted));
+				Assert.Equal(MessageBoardType.LocationSettingsDenied, MessageBoardManager.Instance.CurrentMsgType);
+				PressBoard("m_cancelButton");
+				Assert.True(MessageBoardManager.Instance.IsShowing);
+				PressBoard();
+
 				// Camera refusals answer no without a board; a granted permission answers yes at once.
 				PermissionChecker.Denied.Add("Camera");
 				PermissionManager.Instance.CheckCamera(granted => answers.Add("camera " + granted));
@@ -112,7 +120,7 @@ namespace Game.Tests
 				EngineHost.Frame();
 				PermissionChecker.Denied.Clear();
 				PermissionManager.Instance.CheckNotification(granted => answers.Add("notification " + granted));
-				Assert.Equal(new[] { "audio False", "photo False", "photo False", "camera False", "notification True" }, answers);
+				Assert.Equal(new[] { "audio False", "photo False", "photo False", "location False", "camera False", "notification True" }, answers);
 				Assert.False(MessageBoardManager.Instance.IsShowing);
 				Assert.Empty(EngineHost.Exceptions);
 			}
